@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class XLoginAlremex : MonoBehaviour {
+
+	void Start() {	
+
+	}
+
+	void Update() {
+
+	}
+}
