@@ -333,16 +333,16 @@ public class ZGameMusic
 		userScore.Sort();
 		rankScore.Sort();
 
-		int rank = 1;
-		int score = 0;
+		int rank = 0;
+		int score = -1;
 		foreach (UserScore data in userScore)
 		{
-			data.rank = rank;
 			if (score != data.score)
 			{
 				rank += 1;
 				score = data.score;
 			}
+			data.rank = rank;
 		}
 
 		rank = 1;

@@ -1,0 +1,47 @@
+// 게임 공용 정의
+
+public enum ITEM_ID
+{
+	NONE = 0,
+	STUMSTARTER = 1001,
+	STUMCHARGE = 1002,
+	DOUBLESTUM = 1003,
+	LUCKYLINE = 1004,
+	LIFECAPSULE = 1005,
+	SHIELD = 1006,
+	REVIVE = 1007,
+	TIMEMACHINE = 1008,
+	BUYALL = 1009,
+	REPLAY = 1010,
+}
+
+public enum SKILL_ID
+{
+	NONE = 0,
+	GOLD_BONUS,
+	EXP_BONUS,
+	LINE_BONUS,
+	LIFE_BONUS,
+	STIME_BONUS,
+	CHARGE_BONUS,
+}
+
+// 작을수록 좋은 등급
+public enum StumRank
+{
+	RANK_P = 0,
+	RANK_S,
+	RANK_A,
+	RANK_B,
+	RANK_C,
+	RANK_D,
+	RANK_F,
+	NONE,
+}
+
+public enum MusicRankingType
+{
+	NONE = 0,
+	TOTAL,
+	FRIEND,
+}

@@ -1,0 +1,162 @@
+// Stand-in for the Unity engine (UnityEngine.dll): assets. Textures keep their pixels (PNG and JPEG
+// through SkiaSharp), audio clips a name and a length, asset bundles are zip archives.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using SkiaSharp;
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+	}
+
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+	public class Texture2D : Texture
+	{
+		Color[] m_Pixels;
+
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+			m_Pixels = new Color[width * height];
+		}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+
+		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
+
+		public void SetPixels(Color[] colors) { m_Pixels = (Color[])colors.Clone(); }
+
+		public Color GetPixel(int x, int y)
+		{
+			x = Mathf.Clamp(x, 0, width - 1);
+			y = Mathf.Clamp(y, 0, height - 1);
+			return m_Pixels[y * width + x];
+		}
+
+		public void SetPixel(int x, int y, Color color)
+		{
+			if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color;
+		}
+
+		public void Apply() { }
+
+		// rows bottom-up, as Unity keeps them
+		public bool LoadImage(byte[] data)
+		{
+			using (SKBitmap bmp = SKBitmap.Decode(data))
+			{
+				if (bmp == null) return false;
+				width = bmp.Width;
+				height = bmp.Height;
+				m_Pixels = new Color[width * height];
+				for (int y = 0; y < height; y++)
+					for (int x = 0; x < width; x++)
+					{
+						SKColor c = bmp.GetPixel(x, height - 1 - y);
+						m_Pixels[y * width + x] = new Color32(c.Red, c.Green, c.Blue, c.Alpha);
+					}
+			}
+			return true;
+		}
+
+		internal SKBitmap ToBitmap()
+		{
+			SKBitmap bmp = new SKBitmap(width, height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
+			for (int y = 0; y < height; y++)
+				for (int x = 0; x < width; x++)
+				{
+					Color32 c = m_Pixels[y * width + x];
+					bmp.SetPixel(x, height - 1 - y, new SKColor(c.r, c.g, c.b, c.a));
+				}
+			return bmp;
+		}
+
+		public byte[] EncodeToPNG()
+		{
+			using (SKBitmap bmp = ToBitmap())
+			using (SKImage img = SKImage.FromBitmap(bmp))
+				return img.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+		}
+	}
+
+	public sealed class AudioClip : Object
+	{
+		public float length { get; private set; }
+
+		internal static AudioClip New(string name, float length) { return new AudioClip { name = name, length = length }; }
+
+		// any file is a clip of that name; a WAV file gives its real length
+		internal static AudioClip FromFile(string name, byte[] data)
+		{
+			float length = 0f;
+			if (data.Length >= 44 && Encoding.ASCII.GetString(data, 0, 4) == "RIFF")
+			{
+				int byteRate = BitConverter.ToInt32(data, 28);
+				if (byteRate > 0) length = (data.Length - 44) / (float)byteRate;
+			}
+			return New(name, length);
+		}
+	}
+
+	public class TextAsset : Object
+	{
+		public byte[] bytes { get; internal set; }
+		public string text { get { return Encoding.UTF8.GetString(bytes); } }
+	}
+
+	public class Material : Object { }
+
+	public sealed class AssetBundle : Object
+	{
+		readonly Dictionary<string, byte[]> m_Entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+
+		internal static AssetBundle FromZip(byte[] data)
+		{
+			AssetBundle bundle = new AssetBundle();
+			try
+			{
+				using (ZipArchive zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
+					foreach (ZipArchiveEntry e in zip.Entries)
+					{
+						if (e.Name.Length == 0) continue;
+						string key = Path.GetFileNameWithoutExtension(e.Name);
+						using (MemoryStream ms = new MemoryStream())
+						{
+							using (Stream s = e.Open()) s.CopyTo(ms);
+							bundle.m_Entries[key] = ms.ToArray();
+						}
+					}
+			}
+			catch (InvalidDataException)
+			{
+				return null;
+			}
+			return bundle;
+		}
+
+		public bool Contains(string name) { return m_Entries.ContainsKey(name); }
+
+		public Object Load(string name, Type type)
+		{
+			if (!m_Entries.TryGetValue(name, out byte[] data)) return null;
+			if (type == typeof(TextAsset)) return new TextAsset { name = name, bytes = data };
+			if (type == typeof(Texture) || type == typeof(Texture2D))
+			{
+				Texture2D tex = new Texture2D(2, 2) { name = name };
+				return tex.LoadImage(data) ? tex : null;
+			}
+			if (type == typeof(AudioClip)) return AudioClip.FromFile(name, data);
+			return null;
+		}
+
+		public void Unload(bool unloadAllLoadedObjects) { m_Entries.Clear(); }
+	}
+}

@@ -1,0 +1,56 @@
+// Stand-in for the Unity engine (UnityEngine.dll): built-in components. Nothing is drawn or played;
+// an AudioSource's time advances with game time while it plays.
+namespace UnityEngine
+{
+	public sealed class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		bool m_Playing;
+		float m_StartTime, m_StartOffset;
+
+		public float time
+		{
+			get
+			{
+				if (!m_Playing) return m_StartOffset;
+				float t = m_StartOffset + (Time.time - m_StartTime) * pitch;
+				return loop && clip != null && clip.length > 0f ? t % clip.length : t;
+			}
+			set
+			{
+				m_StartOffset = value;
+				m_StartTime = Time.time;
+			}
+		}
+
+		public bool isPlaying { get { return m_Playing && clip != null && (loop || time < clip.length); } }
+
+		public void Play()
+		{
+			if (!m_Playing) m_StartTime = Time.time;
+			m_Playing = true;
+		}
+
+		public void Stop()
+		{
+			m_Playing = false;
+			m_StartOffset = 0f;
+		}
+
+		public void Pause()
+		{
+			m_StartOffset = time;
+			m_Playing = false;
+		}
+	}
+
+	public class Camera : Behaviour { }
+
+	public class Collider : Component
+	{
+		public bool enabled = true;
+	}
+}

@@ -1,0 +1,61 @@
+// Test helpers: the server stand-in in-process on a free port, the client's hosts sent to it, a fresh
+// PlayerPrefs folder, and coroutines run in the engine stand-in's frame loop.
+using System;
+using System.Collections;
+using System.IO;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Game
+{
+	public static readonly StumServer Server = new StumServer(0);
+	static readonly string s_Data = Path.Combine(Path.GetTempPath(), "stum-tests-" + Guid.NewGuid());
+
+	/// <summary>A fresh player: no objects, the client's hosts sent to the server stand-in.</summary>
+	public static void Start()
+	{
+		Environment.SetEnvironmentVariable("WWW_HOSTS", Server.HostsSetting);
+		Environment.SetEnvironmentVariable("STUM_DATA", s_Data);
+		PlayerLoop.Reset();
+	}
+
+	class Runner : MonoBehaviour { }
+
+	/// <summary>Starts the routine on an object, as a script would, and runs frames until it ends.</summary>
+	public static void Run(IEnumerator routine)
+	{
+		GameObject go = new GameObject("runner");
+		Coroutine c = go.AddComponent<Runner>().StartCoroutine(routine);
+		bool done = false;
+		go.GetComponent<Runner>().StartCoroutine(Wait(c, () => done = true));
+		for (int i = 0; i < 60 * 60 && !done; i++) PlayerLoop.Frame();
+		UnityEngine.Object.DestroyImmediate(go);
+		Assert.True(done, "the coroutine did not end");
+	}
+
+	static IEnumerator Wait(Coroutine c, Action onDone)
+	{
+		yield return c;
+		onDone();
+	}
+
+	/// <summary>Loads the catalogue as the login scene does, with the game data bundle.</summary>
+	public static void LoadCatalogue()
+	{
+		ZMusicDB.Clear();
+		WWW data = new WWW(ZGameURL.GameDataAssetURL);
+		Run(WaitFor(data));
+		ZGameApp.dataAssetBundle = data.assetBundle;
+		string error = "not called";
+		Run(ZMusicDB.LoadMusicData(e => error = e, p => { }));
+		Assert.Null(error);
+	}
+
+	static IEnumerator WaitFor(WWW www)
+	{
+		yield return www;
+	}
+}
