@@ -9,6 +9,9 @@ using Prime31;
 
 public static class ZGameNet
 {
+	public const int ZERROR_NONE = 0;
+	public enum Error { OK = 0 }
+
 	public static AESEncoder aesEncoder = new AESEncoder("YOUR_AES_KEY_16B", "YOUR_AES_KEY_16B");
     public static string netSequence = string.Empty;
     public static string netPlayKey = string.Empty;

@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace GameServer
 {
-	public sealed class StumServer : IDisposable
+	public sealed partial class StumServer : IDisposable
 	{
 		public const int DefaultPort = 39520;
 
@@ -32,6 +32,7 @@ namespace GameServer
 		public StumServer(int port = DefaultPort, string dataFolder = null)
 		{
 			m_Data = dataFolder ?? DataFolder;
+			State = new State(m_Data);
 			if (port == 0)
 			{
 				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -68,7 +69,7 @@ namespace GameServer
 			try
 			{
 				string path = ctx.Request.Url.AbsolutePath;
-				byte[] body = ReadAsset(Path.GetFileName(path));
+				byte[] body = path.EndsWith(".php") ? HandlePhp(ctx) : ReadAsset(Path.GetFileName(path));
 				if (body == null) ctx.Response.StatusCode = 404;
 				else ctx.Response.OutputStream.Write(body, 0, body.Length);
 			}

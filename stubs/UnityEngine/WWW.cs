@@ -51,6 +51,7 @@ namespace UnityEngine
 			if (headers != null)
 				foreach (DictionaryEntry h in headers)
 				{
+					if (h.Value == null) continue;
 					string name = h.Key.ToString();
 					if (name.Equals("Content-Type", StringComparison.OrdinalIgnoreCase) && request.Content != null)
 					{
@@ -144,7 +145,16 @@ namespace UnityEngine
 			}
 		}
 
-		public AssetBundle assetBundle { get { return m_Error == null ? AssetBundle.FromZip(m_Bytes) : null; } }
+		AssetBundle m_Bundle;
+
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (m_Bundle == null && m_Error == null) m_Bundle = AssetBundle.FromZip(m_Bytes);
+				return m_Bundle;
+			}
+		}
 
 		public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
 

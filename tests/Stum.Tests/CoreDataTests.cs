@@ -48,27 +48,14 @@ public class CoreDataTests
 	[Fact]
 	public void Catalogue_reports_a_broken_music_list()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "stum-data-" + Guid.NewGuid());
-		Directory.CreateDirectory(folder);
-		foreach (string f in Directory.GetFiles(StumServer.DataFolder)) File.Copy(f, Path.Combine(folder, Path.GetFileName(f)));
-		File.WriteAllText(Path.Combine(folder, "musicdata.xml"), "<MUSICDATA><MUSIC>");
-		string hosts = Environment.GetEnvironmentVariable("WWW_HOSTS");
-		using (StumServer broken = new StumServer(0, folder))
+		using (Game.ServeChanged(("musicdata.xml", "<MUSICDATA><MUSIC>")))
 		{
-			Environment.SetEnvironmentVariable("WWW_HOSTS", broken.HostsSetting);
-			try
-			{
-				ZMusicDB.Clear();
-				string error = null;
-				Game.Run(ZMusicDB.LoadMusicData(e => error = e, p => { }));
-				Assert.Equal("musicdata.xml load error", error);
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("WWW_HOSTS", hosts);
-				ZMusicDB.Clear();
-			}
+			ZMusicDB.Clear();
+			string error = null;
+			Game.Run(ZMusicDB.LoadMusicData(e => error = e, p => { }));
+			Assert.Equal("musicdata.xml load error", error);
 		}
+		ZMusicDB.Clear();
 	}
 
 	static IEnumerator Wait(WWW www)

@@ -22,6 +22,37 @@ static class Game
 		PlayerLoop.Reset();
 	}
 
+	/// <summary>Sends the client's hosts to a second server whose data has these files changed, until disposed.</summary>
+	public static IDisposable ServeChanged(params (string file, string text)[] changes)
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "stum-data-" + Guid.NewGuid());
+		foreach (string f in Directory.GetFiles(StumServer.DataFolder, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(folder, Path.GetRelativePath(StumServer.DataFolder, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		foreach (var (file, text) in changes) File.WriteAllText(Path.Combine(folder, file), text);
+		return new Changed(new StumServer(0, folder));
+	}
+
+	sealed class Changed : IDisposable
+	{
+		readonly StumServer m_Server;
+
+		public Changed(StumServer server)
+		{
+			m_Server = server;
+			Environment.SetEnvironmentVariable("WWW_HOSTS", server.HostsSetting);
+		}
+
+		public void Dispose()
+		{
+			m_Server.Dispose();
+			Environment.SetEnvironmentVariable("WWW_HOSTS", Server.HostsSetting);
+		}
+	}
+
 	class Runner : MonoBehaviour { }
 
 	/// <summary>Starts the routine on an object, as a script would, and runs frames until it ends.</summary>
@@ -52,6 +83,16 @@ static class Game
 		string error = "not called";
 		Run(ZMusicDB.LoadMusicData(e => error = e, p => { }));
 		Assert.Null(error);
+	}
+
+	/// <summary>A user the server stand-in knows, logged in through ZGameNet.ReqLogin.</summary>
+	public static User Login(string name = "tester", string password = "pass1234")
+	{
+		User user = Server.State.FindUser(name) ?? Server.State.AddUser(name, password, name.ToUpperInvariant());
+		string error = "not called";
+		Run(ZGameNet.ReqLogin(name, password, e => error = e));
+		Assert.Null(error);
+		return user;
 	}
 
 	static IEnumerator WaitFor(WWW www)

@@ -1,0 +1,63 @@
+// Stand-in for the STUM game server: accounts (login, register, logout, position).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+	public sealed partial class StumServer
+	{
+		/// <summary>The profile as the login answer gives it (ZPlayer.SetPlayerInfo).</summary>
+		object[] Profile(User u)
+		{
+			u.Recharge(DateTime.Now);
+			return new object[] { u.Nickname, u.Uid, u.Level, u.SkillPoint, u.PaidSkillPoint,
+				State.SkillBonus(u, "GOLD_BONUS"), State.SkillBonus(u, "EXP_BONUS"), State.SkillBonus(u, "LIFE_BONUS"),
+				State.SkillBonus(u, "LINE_BONUS"), State.SkillBonus(u, "STIME_BONUS"), State.SkillBonus(u, "CHARGE_BONUS"),
+				(int)Math.Round(u.Exp * 100), u.EmailVerified ? 1 : 0, u.PhoneVerified ? 1 : 0, u.FreeEnergy, u.NextCharge, u.FullCharge };
+		}
+
+		static object[] ItemList(User u) { return u.Items.Select(p => (object)new[] { p.Key, p.Value }).ToArray(); }
+
+		[Path("/stum/login.php", Session = false)]
+		Dictionary<string, object> Login(Call c)
+		{
+			User u = State.FindUser(c.Get("username"));
+			if (u == null || u.Password != c.Get("passwd")) return Answer(4, "msg", "wrong id or password");
+			StartSession(c, u);
+			return Ok("user", Profile(u),
+				"records", u.Records.Select(p => (object)new object[] { p.Key, p.Value.Score, p.Value.Rank, p.Value.PlayCount }).ToArray(),
+				"items", ItemList(u),
+				"favorites", u.Favorites.ToArray(),
+				"skills", u.Skills.Select(p => (object)new object[] { p.Key, p.Value }).ToArray(),
+				"shoptable", State.Table("shoptable"), "itemtable", State.Table("itemtable"), "skilltable", State.Table("skilltable"),
+				"saletable", State.Table("saletable"), "attendtable", State.Table("attendtable"));
+		}
+
+		[Path("/dots/register.php", Session = false)]
+		Dictionary<string, object> Register(Call c)
+		{
+			string name = c.Get("username"), nickname = c.Get("nickname"), password = c.Get("passwd1");
+			if (State.FindUser(name) != null || State.Users.Exists(u => u.Nickname == nickname))
+				return Answer(3, "msg", "the name is taken");
+			if (password.Length == 0 || password != c.Get("passwd2")) return Answer(3, "msg", "the passwords differ");
+			State.AddUser(name, password, nickname);
+			return Ok();
+		}
+
+		[Path("/dots/logout.php")]
+		Dictionary<string, object> Logout(Call c)
+		{
+			State.EndSessions(c.User);
+			return Ok();
+		}
+
+		[Path("/dots/position.php")]
+		Dictionary<string, object> Position(Call c)
+		{
+			c.User.Latitude = float.Parse(c.Get("latitude"), System.Globalization.CultureInfo.InvariantCulture);
+			c.User.Longitude = float.Parse(c.Get("longitude"), System.Globalization.CultureInfo.InvariantCulture);
+			return Ok();
+		}
+	}
+}

@@ -1,0 +1,110 @@
+// Stand-in for the STUM game server: what it stores, in memory (users, sessions), and its fixed tables
+// (data/tables.json: shop, play items, skills, sales, attendance, notices, coupons).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace GameServer
+{
+	public sealed class Record
+	{
+		public int Score, PlayCount;
+		public string Rank = "F";
+	}
+
+	public sealed class User
+	{
+		public const int Crystal = 1, Gold = 2, Energy = 3;
+		public const int FreeSlots = 5;
+		public static readonly TimeSpan ChargeTime = TimeSpan.FromMinutes(10);
+
+		public int Uid;
+		public string Name, Password, Nickname;
+		public string Email = "", Phone = "";
+		public bool EmailVerified, PhoneVerified;
+		public int Level = 1;
+		public float Exp;
+		public int SkillPoint, PaidSkillPoint;
+		public int FreeEnergy = FreeSlots;
+		public DateTime ChargeFrom;
+		public float Latitude, Longitude;
+		public readonly Dictionary<int, int> Items = new Dictionary<int, int> { { Crystal, 0 }, { Gold, 1000 }, { Energy, 0 } };
+		public readonly Dictionary<string, int> Skills = new Dictionary<string, int>();
+		public readonly List<int> Favorites = new List<int>();
+		public readonly Dictionary<int, Record> Records = new Dictionary<int, Record>();
+
+		public int Item(int id) { return Items.GetValueOrDefault(id); }
+
+		/// <summary>Free energy comes back one at a time, for a user with a verified phone.</summary>
+		public void Recharge(DateTime now)
+		{
+			if (!PhoneVerified || FreeEnergy >= FreeSlots) { ChargeFrom = now; return; }
+			while (FreeEnergy < FreeSlots && now - ChargeFrom >= ChargeTime)
+			{
+				FreeEnergy++;
+				ChargeFrom += ChargeTime;
+			}
+		}
+
+		public string NextCharge
+		{
+			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime).ToString("yyyy-MM-dd HH:mm:ss") : null; }
+		}
+
+		public string FullCharge
+		{
+			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime * (FreeSlots - FreeEnergy)).ToString("yyyy-MM-dd HH:mm:ss") : null; }
+		}
+	}
+
+	public sealed class State
+	{
+		public readonly List<User> Users = new List<User>();
+		readonly Dictionary<string, int> m_Sessions = new Dictionary<string, int>();
+		public readonly JsonElement Tables;
+
+		public State(string dataFolder)
+		{
+			using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataFolder, "tables.json"))))
+				Tables = doc.RootElement.Clone();
+		}
+
+		public JsonElement Table(string name) { return Tables.GetProperty(name); }
+
+		public User FindUser(int uid) { return Users.Find(u => u.Uid == uid); }
+
+		public User FindUser(string name) { return Users.Find(u => u.Name == name); }
+
+		public User AddUser(string name, string password, string nickname)
+		{
+			User user = new User { Uid = Users.Count == 0 ? 1 : Users.Max(u => u.Uid) + 1, Name = name, Password = password, Nickname = nickname, ChargeFrom = DateTime.Now };
+			Users.Add(user);
+			return user;
+		}
+
+		public string NewSession(User user)
+		{
+			string id = Guid.NewGuid().ToString("N");
+			m_Sessions[id] = user.Uid;
+			return id;
+		}
+
+		public User SessionUser(string id) { return m_Sessions.TryGetValue(id, out int uid) ? FindUser(uid) : null; }
+
+		public void EndSessions(User user)
+		{
+			foreach (string id in m_Sessions.Where(p => p.Value == user.Uid).Select(p => p.Key).ToList()) m_Sessions.Remove(id);
+		}
+
+		/// <summary>The bonus of the user's level of a skill (skilltable: id, level, -, bonus, need point, -, reset price).</summary>
+		public int SkillBonus(User user, string skill)
+		{
+			int level = user.Skills.GetValueOrDefault(skill);
+			foreach (JsonElement row in Table("skilltable").EnumerateArray())
+				if (row[0].GetString() == skill && row[1].GetInt32() == level) return row[3].GetInt32();
+			return 0;
+		}
+	}
+}

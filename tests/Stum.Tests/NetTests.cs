@@ -1,0 +1,116 @@
+// C4 and C3 through the wire: encrypted requests, the queue, re-login, the network-lost alert, login,
+// and the version check with the game data download.
+using System;
+using System.Collections.Generic;
+using GameServer;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class NetTests
+{
+	public NetTests()
+	{
+		Game.Start();
+		PlayerLoop.RegisterScene("Login", () => { });
+		Game.LoadCatalogue();
+	}
+
+	static Dictionary<string, string> Registration(string name)
+	{
+		return new Dictionary<string, string> { { "username", name }, { "nickname", name + "nick" }, { "passwd1", "pw1234" }, { "passwd2", "pw1234" } };
+	}
+
+	[Fact]
+	public void Requests_are_encrypted_queued_and_answered_in_order()
+	{
+		string a = "a" + Guid.NewGuid().ToString("N").Substring(0, 6), b = "b" + a;
+		List<string> answers = new List<string>();
+		GameObject go = new GameObject("caller");
+		MonoBehaviour caller = go.AddComponent<XCaller>();
+		caller.StartCoroutine(ZGameNet.ReqServer(ZGameURL.RegisterURL, Registration(a), (r, d) => answers.Add(a + ":" + r)));
+		caller.StartCoroutine(ZGameNet.ReqServer(ZGameURL.RegisterURL, Registration(a), (r, d) => answers.Add("again:" + r)));
+		caller.StartCoroutine(ZGameNet.ReqServer(ZGameURL.RegisterURL, Registration(b), (r, d) => answers.Add(b + ":" + r)));
+		PlayerLoop.RunUntilIdle();
+
+		Assert.Equal(new[] { a + ":0", "again:3", b + ":0" }, answers);
+		Assert.NotNull(Game.Server.State.FindUser(b));
+		Assert.False(ZGameNet.bRequest);
+	}
+
+	[Fact]
+	public void Lost_session_logs_in_again_and_the_request_is_answered()
+	{
+		User user = Game.Login();
+		Game.Server.State.EndSessions(user);
+		ZGameApp.LocationLatitude = 0;
+		int result = -2;
+		Game.Run(ZGameNet.ReqServer(ZGameURL.PositionURL, new Dictionary<string, string> { { "latitude", "37.5" }, { "longitude", "127" } }, (r, d) => result = r));
+		PlayerLoop.RunUntilIdle();
+
+		Assert.Equal(0, result);
+		Assert.Equal(37.5f, user.Latitude);
+		Assert.False(ZReconnect.Instance.isLogging);
+	}
+
+	[Fact]
+	public void Server_that_does_not_answer_ends_in_the_network_lost_alert()
+	{
+		Game.Login();
+		Environment.SetEnvironmentVariable("WWW_HOSTS", "game-server.example=http://127.0.0.1:1");
+		int result = -2;
+		try
+		{
+			Game.Run(ZGameNet.ReqServer(ZGameURL.LogoutURL, new Dictionary<string, string>(), (r, d) => result = r));
+		}
+		finally
+		{
+			Game.Start();
+		}
+		Assert.Equal(-1, result);
+		Assert.NotNull(EtceteraAndroid.openAlert);
+		EtceteraAndroid.answerAlert(EtceteraAndroid.openAlert[0]);
+		PlayerLoop.Frame();
+		Assert.Equal("Login", PlayerLoop.loadedLevelName);
+		Assert.False(ZGameApp.IsSessionCookieIsSet);
+	}
+
+	[Fact]
+	public void Login_sets_the_session_and_the_profile_and_a_wrong_password_is_refused()
+	{
+		User user = Game.Login();
+		user.Items[User.Gold] = 4321;
+		string error = "not called";
+		Game.Run(ZGameNet.ReqLogin("tester", "wrong", e => error = e));
+		Assert.Equal("아이디와 암호가 올바르지 않습니다.\n다시한번 확인해 주세요.", error);
+		Assert.False(ZGameApp.IsSessionCookieIsSet);
+
+		Game.Login();
+		Assert.True(ZGameApp.IsSessionCookieIsSet);
+		Assert.Equal("tester", ZGameApp.UserID);
+		Assert.Equal((user.Uid, "TESTER", 4321), (ZGameApp.Player.uid, ZGameApp.Player.userName, ZGameApp.Player.gold));
+		Assert.Equal(300, ZPlayItem.Find(ITEM_ID.SHIELD).price);
+	}
+
+	[Fact]
+	public void Version_check_loads_the_game_data_or_asks_for_an_update_or_reports_the_check()
+	{
+		ZGameApp.dataAssetBundle = null;
+		List<(ZReqVersion.RESULT, string)> results = new List<(ZReqVersion.RESULT, string)>();
+		WWW patch = null;
+		Game.Run(ZReqVersion.ReqVersion((r, e) => results.Add((r, e)), w => patch = w));
+		Assert.Equal((ZReqVersion.RESULT.OK, (string)null), results[0]);
+		Assert.NotNull(patch);
+		Assert.NotNull(ZGameApp.dataAssetBundle.Load("A0001", typeof(Texture)));
+
+		string stum = "<STUM><VERSION_CODE>{0}</VERSION_CODE><CHECK>{1}</CHECK><ASSET_VERSION>1</ASSET_VERSION></STUM>";
+		using (Game.ServeChanged(("stum.xml", string.Format(stum, 2, 0))))
+			Game.Run(ZReqVersion.ReqVersion((r, e) => results.Add((r, e)), w => { }));
+		using (Game.ServeChanged(("stum.xml", string.Format(stum, 1, 1))))
+			Game.Run(ZReqVersion.ReqVersion((r, e) => results.Add((r, e)), w => { }));
+		Assert.Equal(ZReqVersion.RESULT.UPDATE, results[1].Item1);
+		Assert.Equal(ZReqVersion.RESULT.CHECK, results[2].Item1);
+	}
+
+	class XCaller : MonoBehaviour { }
+}
