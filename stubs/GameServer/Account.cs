@@ -59,5 +59,41 @@ namespace GameServer
 			c.User.Longitude = float.Parse(c.Get("longitude"), System.Globalization.CultureInfo.InvariantCulture);
 			return Ok();
 		}
+	
+		[Path("/dots/login_find_name.php", Session = false)]
+		Dictionary<string, object> FindName(Call c)
+		{
+			string email = c.Get("email");
+			return State.Users.Exists(u => u.Email == email) ? Ok() : Answer(5, "msg", "no such email");
+		}
+
+		[Path("/dots/login_find_passwd.php", Session = false)]
+		Dictionary<string, object> FindPassword(Call c)
+		{
+			User u = State.FindUser(c.Get("username"));
+			return u != null && u.Email == c.Get("email") ? Ok() : Answer(5, "msg", "no such account");
+		}
+
+		// photos are served under the live server's host, which WWW_HOSTS sends here
+		const string PhotoPath = "/dots/photo/";
+
+		static string PhotoUrl(User u, int slot) { return "http://game-server.example:39520" + PhotoPath + u.Uid + "_" + slot + ".jpg"; }
+
+		byte[] ReadPhoto(string name)
+		{
+			string[] parts = name.Split('_');
+			lock (State)
+			{
+				User u = State.FindUser(int.Parse(parts[0]));
+				return u == null ? null : u.Photos[int.Parse(parts[1])];
+			}
+		}
+
+		[Path("/dots/image.php")]
+		Dictionary<string, object> Image(Call c)
+		{
+			User u = State.FindUser(c.Int("useruid"));
+			return Ok("src", u != null && u.Photos[u.MainPhoto] != null ? PhotoUrl(u, u.MainPhoto) : "0");
+		}
 	}
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
 		{
 			for (Type t = type; t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly)
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType))
 						yield return f;
 		}
 
@@ -55,7 +55,6 @@ namespace UnityEngine
 				if (c is Transform || c.m_Destroyed) continue;
 				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
 				cc.m_GameObject = clone;
-				cc.name = clone.name;
 				if (c is Behaviour b) ((Behaviour)cc).m_Enabled = b.m_Enabled;
 				clone.m_Components.Add(cc);
 				map[c] = cc;

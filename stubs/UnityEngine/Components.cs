@@ -47,7 +47,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class Camera : Behaviour { }
+	public class Camera : Behaviour
+	{
+		public Color backgroundColor;
+		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public float depth;
+	}
 
 	public class Collider : Component
 	{

@@ -57,12 +57,6 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Console.WriteLine("[Application] OpenURL " + url); }
 	}
 
-	public static class Screen
-	{
-		public static int width { get { return 1280; } }
-		public static int height { get { return 720; } }
-	}
-
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;

@@ -14,7 +14,9 @@ namespace UnityEngine
 		internal bool m_Destroyed;
 		internal bool m_DontDestroy;
 
-		public string name { get; set; }
+		string m_Name;
+
+		public virtual string name { get { return m_Name; } set { m_Name = value; } }
 
 		public int GetInstanceID() { return m_InstanceID; }
 
@@ -126,6 +128,12 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return this; } }
 
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+
+		public Camera camera { get { return GetComponent<Camera>(); } }
+
+		public Collider collider { get { return GetComponent<Collider>(); } }
+
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
 		public bool activeInHierarchy
@@ -164,7 +172,6 @@ namespace UnityEngine
 				if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
-			c.name = name;
 			m_Components.Add(c);
 			if (fill) Placeholders.Fill(c);
 			PlayerLoop.ComponentAdded(c);
@@ -288,6 +295,8 @@ namespace UnityEngine
 		internal GameObject m_GameObject;
 
 		public GameObject gameObject { get { return m_GameObject; } }
+
+		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 
 		public Transform transform { get { return m_GameObject.transform; } }
 

@@ -74,6 +74,19 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 		}
 
+		/// <summary>Makes Input.GetKeyDown(key) true for the next frame.</summary>
+		public static void PressKey(KeyCode key)
+		{
+			Input.s_Key = key;
+			Input.s_KeyFrame = Time.frameCount + 1;
+		}
+
+		/// <summary>The objects at the top of the hierarchy, active or not.</summary>
+		public static GameObject[] RootObjects()
+		{
+			return GameObject.s_All.FindAll(go => go.transform.m_Parent == null && !go.m_Destroyed).ToArray();
+		}
+
 		/// <summary>Runs one frame.</summary>
 		public static void Frame()
 		{
@@ -124,15 +137,16 @@ namespace UnityEngine
 			while (Time.time < end - 0.0001f) Frame();
 		}
 
-		/// <summary>Runs frames until one second (or the given game time) has passed with no WWW started.</summary>
+		/// <summary>Runs frames until one second (or the given game time) has passed with no WWW started and no
+		/// Invoke waiting, within ten minutes of game time.</summary>
 		public static void RunUntilIdle(float seconds = 1f)
 		{
-			float idleFrom = Time.time;
-			while (Time.time < idleFrom + seconds - 0.0001f)
+			float idleFrom = Time.time, limit = Time.time + 600f;
+			while (Time.time < idleFrom + seconds - 0.0001f && Time.time < limit)
 			{
 				int started = WWW.s_Started;
 				Frame();
-				if (WWW.s_Started != started) idleFrom = Time.time;
+				if (WWW.s_Started != started || s_Behaviours.Exists(b => b.m_Invokes.Exists(i => i.repeat <= 0f))) idleFrom = Time.time;
 			}
 		}
 

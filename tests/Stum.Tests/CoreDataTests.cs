@@ -48,6 +48,7 @@ public class CoreDataTests
 	[Fact]
 	public void Catalogue_reports_a_broken_music_list()
 	{
+		Game.LoadCatalogue();
 		using (Game.ServeChanged(("musicdata.xml", "<MUSICDATA><MUSIC>")))
 		{
 			ZMusicDB.Clear();

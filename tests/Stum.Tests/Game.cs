@@ -12,15 +12,42 @@ using Xunit;
 static class Game
 {
 	public static readonly StumServer Server = new StumServer(0);
-	static readonly string s_Data = Path.Combine(Path.GetTempPath(), "stum-tests-" + Guid.NewGuid());
+	static readonly StringWriter s_Output = new StringWriter();
+	static readonly PlayerConsole s_Console = new PlayerConsole(s_Output);
 
-	/// <summary>A fresh player: no objects, the client's hosts sent to the server stand-in.</summary>
+	/// <summary>A fresh player start: no objects, no session, fresh PlayerPrefs, the client's hosts sent
+	/// to the server stand-in.</summary>
 	public static void Start()
 	{
 		Environment.SetEnvironmentVariable("WWW_HOSTS", Server.HostsSetting);
-		Environment.SetEnvironmentVariable("STUM_DATA", s_Data);
+		Environment.SetEnvironmentVariable("STUM_DATA", Path.Combine(Path.GetTempPath(), "stum-tests-" + Guid.NewGuid()));
 		PlayerLoop.Reset();
+		ZGameApp.ClearSessionCookie();
+		ZGameApp.dataAssetBundle = null;
+		ZMusicDB.Clear();
 	}
+
+	/// <summary>Starts the player as the start does: the scene table and the scene, run until idle.</summary>
+	public static void Boot(string scene = "Login")
+	{
+		Scenes.Register();
+		PlayerLoop.LoadScene(scene);
+		PlayerLoop.RunUntilIdle();
+	}
+
+	/// <summary>Runs console commands; gives what they printed.</summary>
+	public static string Play(params string[] commands)
+	{
+		s_Output.GetStringBuilder().Clear();
+		foreach (string command in commands) s_Console.Execute(command);
+		return s_Output.ToString();
+	}
+
+	public static GameObject Find(string path) { return PlayerConsole.Find(path); }
+
+	public static bool Shown(string path) { GameObject go = Find(path); return go != null && go.activeInHierarchy; }
+
+	public static string Label(string path) { return Find(path).GetComponent<UILabel>().text; }
 
 	/// <summary>Sends the client's hosts to a second server whose data has these files changed, until disposed.</summary>
 	public static IDisposable ServeChanged(params (string file, string text)[] changes)

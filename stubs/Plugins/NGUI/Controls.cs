@@ -1,0 +1,122 @@
+// Replacement for NGUI 2 (the UI library of the scenes): the controls. A button sends its message on
+// OnClick; a checkbox, slider or input sends its function to its event receiver when the value changes
+// or is submitted.
+using UnityEngine;
+
+public class UIButton : MonoBehaviour
+{
+	public bool isEnabled
+	{
+		get { Collider c = collider; return enabled && (c == null || c.enabled); }
+		set { Collider c = collider; if (c != null) c.enabled = value; else enabled = value; }
+	}
+}
+
+public class UIButtonMessage : MonoBehaviour
+{
+	[HideInInspector] public GameObject target;
+	public string functionName;
+
+	void OnClick()
+	{
+		if (enabled && !string.IsNullOrEmpty(functionName))
+			(target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+	}
+}
+
+// shows or hides its target on a click (set up in the scenes)
+public class UIButtonActivate : MonoBehaviour
+{
+	[HideInInspector] public GameObject target;
+	public bool state = true;
+
+	void OnClick()
+	{
+		if (enabled && target != null) target.SetActive(state);
+	}
+}
+
+public class UIInput : MonoBehaviour
+{
+	public UILabel label;
+	[HideInInspector] public GameObject eventReceiver;
+	public string functionName = "OnSubmit";
+	[SerializeField] string mText = "";
+
+	public string text { get { return mText; } set { mText = value ?? ""; if (label != null) label.text = mText; } }
+
+	/// <summary>The Enter key: sends the text to the receiver.</summary>
+	public void Submit()
+	{
+		if (!string.IsNullOrEmpty(functionName))
+			(eventReceiver != null ? eventReceiver : gameObject).SendMessage(functionName, mText, SendMessageOptions.DontRequireReceiver);
+	}
+}
+
+public class UICheckbox : MonoBehaviour
+{
+	[HideInInspector] public GameObject eventReceiver;
+	public string functionName = "OnActivate";
+	public bool startsChecked = true;
+	[HideInInspector] public Transform radioButtonRoot;
+	[SerializeField] bool mChecked = true;
+
+	public bool isChecked
+	{
+		get { return mChecked; }
+		set
+		{
+			if (value && radioButtonRoot != null)
+				foreach (UICheckbox other in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
+					if (other != this && other.mChecked) other.isChecked = false;
+			mChecked = value;
+			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+				eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	void OnClick()
+	{
+		if (enabled) isChecked = radioButtonRoot == null ? !mChecked : true;
+	}
+}
+
+public class UISlider : MonoBehaviour
+{
+	[HideInInspector] public GameObject eventReceiver;
+	public string functionName = "OnSliderChange";
+	[SerializeField] float rawValue = 1f;
+
+	public float sliderValue
+	{
+		get { return rawValue; }
+		set
+		{
+			rawValue = Mathf.Clamp01(value);
+			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+				eventReceiver.SendMessage(functionName, rawValue, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}
+
+public class UICamera : MonoBehaviour
+{
+	/// <summary>The camera whose events are being handled: the scene's UI camera.</summary>
+	public static UICamera current { get { return Object.FindObjectOfType<UICamera>(); } }
+}
+
+public class UITable : MonoBehaviour
+{
+	public float padding = 0f;
+
+	/// <summary>Orders the active children by name, top to bottom.</summary>
+	public void Reposition()
+	{
+		System.Collections.Generic.List<Transform> children = new System.Collections.Generic.List<Transform>();
+		foreach (Transform child in transform)
+			if (child.gameObject.activeSelf) children.Add(child);
+		children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		for (int i = 0; i < children.Count; i++)
+			children[i].localPosition = new Vector3(0f, -i * (100f + padding), 0f);
+	}
+}

@@ -1,0 +1,35 @@
+// Replacement for NGUI 2 (the UI library of the scenes): widgets hold their values; nothing is drawn.
+// Event targets that the scene may leave unset are [HideInInspector], so they get no placeholder.
+using UnityEngine;
+
+public class UIWidget : MonoBehaviour
+{
+	[SerializeField] Color mColor = Color.white;
+
+	public Color color { get { return mColor; } set { mColor = value; } }
+
+	public float alpha { get { return mColor.a; } set { mColor.a = value; } }
+
+	public void MakePixelPerfect() { }
+}
+
+public class UILabel : UIWidget
+{
+	[SerializeField] string mText = "";
+
+	public bool password;
+
+	public string text { get { return mText; } set { mText = value ?? ""; } }
+}
+
+public class UISprite : UIWidget
+{
+	[SerializeField] string mSpriteName = "";
+
+	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
+}
+
+public class UITexture : UIWidget
+{
+	public Texture mainTexture;
+}
