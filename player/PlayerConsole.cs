@@ -71,11 +71,16 @@ public sealed class PlayerConsole
 				if (call.Length == 1) Target(w[1]).SendMessage(call[0]);
 				else Target(w[1]).SendMessage(call[0], Argument(call[1]));
 				return true;
-			case "tap": Target(w[1]).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return true;
+			case "tap":
+				GameObject button = Target(w[1]);
+				if (Array.Exists(button.GetComponents<Collider>(), c => !c.enabled)) throw new InvalidOperationException(w[1] + " is disabled");
+				button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				return true;
 			case "press": Target(w[1]).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); return true;
 			case "release": Target(w[1]).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
 			case "set":
 				UIInput input = Target(w[1]).GetComponent<UIInput>();
+				if (!input.enabled) throw new InvalidOperationException(w[1] + " is disabled");
 				input.text = rest ?? "";
 				input.Submit();
 				return true;

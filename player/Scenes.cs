@@ -50,6 +50,29 @@ public static class Scenes
 		go.SetActive(active);
 		return go;
 	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		return Child(parent, name, true).AddComponent<T>();
+	}
+
+	static void Submit(UIInput input, GameObject receiver, string functionName)
+	{
+		input.eventReceiver = receiver;
+		input.functionName = functionName;
+	}
+
+	static void Notify(UISlider slider, GameObject receiver, string functionName)
+	{
+		slider.eventReceiver = receiver;
+		slider.functionName = functionName;
+	}
+
+	static void Notify(UICheckbox checkbox, GameObject receiver, string functionName)
+	{
+		checkbox.eventReceiver = receiver;
+		checkbox.functionName = functionName;
+	}
 	#endregion
 
 	static void Login()
@@ -82,5 +105,55 @@ public static class Scenes
 		credit.visualizerObj = manager.visualizerObj;
 		Activate(manager.creaditBtn, credit.gameObject);
 		Activate(manager.creaditBtn, manager.ScreenObject, false);
+
+		// registration popup: policy agreement, input with the checks on each submit, summary, complete
+		GameObject registration = Child(root, "RegistrationObject");
+		XRegistrationObject register = registration.AddComponent<XRegistrationObject>();
+		Tween<TweenAlpha>(register.tweenAlpha.gameObject, registration, "OnBlurTweenComplete", 0.3f);
+		Activate(manager.registerBtn, registration);
+		Submit(register.inputID, registration, "OnSubmitID");
+		Submit(register.inputPW, registration, "OnSubmitPW");
+		Submit(register.inputPWVerify, registration, "OnSubmitPWVerify");
+		Submit(register.inputNickname, registration, "OnSubmitNickname");
+		XRegistrationPolicy policy = Child(root, "PolicyObject").AddComponent<XRegistrationPolicy>();
+		foreach (string name in new[] { "Dot", "Gps", "Privacy", "Using" })
+		{
+			GameObject button = Child(register.policyObj, "open" + name + "Policy", true);
+			Activate(button, policy.gameObject);
+			Button(button, policy.gameObject, "Open" + name + "Policy");
+		}
+
+		// verify panel after registering: the phone code, then the email; its end leads to touch-to-start
+		XRegistrationPhone phone = manager.verifyObject.AddComponent<XRegistrationPhone>();
+		for (int i = 0; i < phone.inputNum.Length; i++) phone.inputNum[i] = Child<UIInput>(manager.verifyObject, "inputNum" + i);
+		XRegistrationEmail email = manager.verifyObject.AddComponent<XRegistrationEmail>();
+		Submit(email.inputNewEmail, manager.verifyObject, "OnSubmitEmail");
+		Button(phone.nextButton.gameObject, root, "OnButtonVerifyComplete");
+		Activate(phone.nextButton.gameObject, manager.verifyObject, false);
+
+		// the option panels over the visualizer
+		GlowEffect glow = manager.mainCamera.gameObject.AddComponent<GlowEffect>();
+		GameObject visual = Child(root, "VisualizerOption");
+		XOptionVisualizer options = visual.AddComponent<XOptionVisualizer>();
+		options.visObject = manager.visualizerObj;
+		options.glowEffect = glow;
+		options.mainCamera = manager.mainCamera;
+		Notify(options.sliderBright, visual, "OnBrightnessChange");
+		Notify(options.sliderGlow, visual, "OnGlowChange");
+		Notify(options.sliderBlur, visual, "OnBlurChange");
+		options.checkBox = new UICheckbox[4];
+		for (int i = 0; i < 4; i++)
+		{
+			options.checkBox[i] = Child<UICheckbox>(visual, "checkEx" + (i + 1));
+			options.checkBox[i].radioButtonRoot = visual.transform;
+			Notify(options.checkBox[i], visual, "OnActiveEx" + (i + 1));
+		}
+		Activate(Child(manager.ScreenObject, "optionBtn", true), visual);
+		XOptionCredit optionCredit = Child(root, "OptionCredit").AddComponent<XOptionCredit>();
+		optionCredit.visObject = manager.visualizerObj;
+		optionCredit.visManager = manager.visualizerObj;
+		optionCredit.glowEffect = glow;
+		optionCredit.imgBlend = options.imgBlend;
+		Activate(Child(visual, "creditBtn", true), optionCredit.gameObject);
 	}
 }

@@ -45,6 +45,73 @@ namespace GameServer
 			return Ok();
 		}
 
+		static Dictionary<string, object> Use(bool taken) { return Ok("use", taken ? 1 : 0); }
+
+		[Path("/dots/register_check_name.php", Session = false)]
+		Dictionary<string, object> CheckName(Call c) { return Use(State.FindUser(c.Get("username")) != null); }
+
+		[Path("/dots/register_check_nickname.php", Session = false)]
+		Dictionary<string, object> CheckNickname(Call c)
+		{
+			string nickname = c.Get("nickname");
+			return Use(State.Users.Exists(u => u.Nickname == nickname));
+		}
+
+		[Path("/dots/register_check_email.php", Session = false)]
+		Dictionary<string, object> CheckEmail(Call c)
+		{
+			string email = c.Get("email");
+			return Use(State.Users.Exists(u => u.Email == email));
+		}
+
+		[Path("/dots/register_check_passwd.php", Session = false)]
+		Dictionary<string, object> CheckPassword(Call c)
+		{
+			return c.Get("passwd").Length >= 4 ? Ok() : Answer(3, "msg", "the password is too short");
+		}
+
+		/// <summary>Sends a code to the phone: the stand-in's SMS is a console line (and User.PhoneCode). Three a day.</summary>
+		[Path("/dots/phonecert_request.php")]
+		Dictionary<string, object> PhoneCertRequest(Call c)
+		{
+			User u = c.User;
+			string phone = c.Get("phone1") + "-" + c.Get("phone2") + "-" + c.Get("phone3");
+			DateTime now = DateTime.Now;
+			u.PhoneRequests.RemoveAll(t => now - t >= TimeSpan.FromDays(1));
+			if (u.PhoneRequests.Count >= 3)
+				return Ok("user", new object[] { phone, u.PhoneRequests[0].AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") });
+			u.PhoneRequests.Add(now);
+			u.PendingPhone = phone;
+			u.PhoneCode = m_Random.Next(100000, 1000000).ToString();
+			Console.WriteLine("[SMS to " + phone + "] STUM 인증번호 " + u.PhoneCode);
+			return Ok("user", new object[] { phone, null });
+		}
+
+		readonly Random m_Random = new Random(0);
+
+		[Path("/dots/phonecert_confirm.php")]
+		Dictionary<string, object> PhoneCertConfirm(Call c)
+		{
+			User u = c.User;
+			if (u.PhoneCode == null || c.Get("certkey") != u.PhoneCode) return Answer(3, "msg", "인증번호가 일치하지 않습니다.");
+			u.Phone = u.PendingPhone;
+			u.PhoneVerified = true;
+			u.PhoneCode = null;
+			return Ok();
+		}
+
+		/// <summary>Stores the email, to be verified by the mail the stand-in does not send.</summary>
+		[Path("/dots/change_email.php")]
+		Dictionary<string, object> ChangeEmail(Call c)
+		{
+			string email = c.Get("email1");
+			if (email != c.Get("email2") || c.Get("passwd") != c.User.Password) return Answer(3, "msg", "the email or password is wrong");
+			if (State.Users.Exists(u => u.Email == email && u != c.User)) return Answer(3, "msg", "the email is taken");
+			c.User.Email = email;
+			c.User.EmailVerified = false;
+			return Ok();
+		}
+
 		[Path("/dots/logout.php")]
 		Dictionary<string, object> Logout(Call c)
 		{

@@ -34,6 +34,8 @@ namespace GameServer
 		public readonly Dictionary<string, int> Skills = new Dictionary<string, int>();
 		public readonly List<int> Favorites = new List<int>();
 		public readonly Dictionary<int, Record> Records = new Dictionary<int, Record>();
+		public string PhoneCode, PendingPhone;
+		public readonly List<DateTime> PhoneRequests = new List<DateTime>();
 		public readonly byte[][] Photos = new byte[4][];
 		public int MainPhoto;
 

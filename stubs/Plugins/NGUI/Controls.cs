@@ -57,9 +57,8 @@ public class UICheckbox : MonoBehaviour
 {
 	[HideInInspector] public GameObject eventReceiver;
 	public string functionName = "OnActivate";
-	public bool startsChecked = true;
 	[HideInInspector] public Transform radioButtonRoot;
-	[SerializeField] bool mChecked = true;
+	[SerializeField] bool mChecked;
 
 	public bool isChecked
 	{

@@ -7,8 +7,9 @@ public static class EtceteraAndroid
 {
 	static int s_NextNotification = 1;
 
-	/// <summary>The buttons of the alert on screen, or null when none is open.</summary>
+	/// <summary>The buttons of the alert on screen, or null when none is open; the text of the last alert.</summary>
 	public static string[] openAlert { get; private set; }
+	public static string lastAlert { get; private set; }
 
 	public static void showAlert(string title, string message, string positiveButton)
 	{
@@ -18,7 +19,8 @@ public static class EtceteraAndroid
 	public static void showAlert(string title, string message, string positiveButton, string negativeButton)
 	{
 		openAlert = string.IsNullOrEmpty(negativeButton) ? new[] { positiveButton } : new[] { positiveButton, negativeButton };
-		Console.WriteLine("[alert] " + title + ": " + message + " [" + string.Join("] [", openAlert) + "]");
+		lastAlert = "[" + title + "] " + message;
+		Console.WriteLine("[alert] " + lastAlert + " [" + string.Join("] [", openAlert) + "]");
 	}
 
 	/// <summary>Answers the open alert with a button, or with "cancel" (the Back key).</summary>
