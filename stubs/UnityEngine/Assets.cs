@@ -15,6 +15,24 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 	}
 
+	public enum RenderTextureFormat { ARGB32 = 0 }
+
+	/// <summary>A texture a camera draws into; nothing is drawn here.</summary>
+	public class RenderTexture : Texture
+	{
+		public int depth;
+		public bool generateMips, useMipMap;
+
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+		{
+			this.width = width;
+			this.height = height;
+			this.depth = depth;
+		}
+
+		public void Release() { }
+	}
+
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture2D : Texture

@@ -34,6 +34,9 @@ namespace UnityEngine
 			m_Playing = true;
 		}
 
+		/// <summary>Nothing is played.</summary>
+		public void PlayOneShot(AudioClip clip) { }
+
 		public void Stop()
 		{
 			m_Playing = false;
@@ -52,6 +55,10 @@ namespace UnityEngine
 		public Color backgroundColor;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public float depth;
+		public RenderTexture targetTexture;
+
+		/// <summary>Draws nothing: the target texture keeps its blank pixels.</summary>
+		public void Render() { }
 	}
 
 	public class Collider : Component

@@ -250,6 +250,17 @@ namespace UnityEngine
 		}
 	}
 
+	public struct Vector4
+	{
+		public float x, y, z, w;
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+	}
+
+	public struct Bounds
+	{
+		public Vector3 min, max;
+	}
+
 	public struct Rect
 	{
 		public float x, y, width, height;

@@ -120,3 +120,63 @@ public class UITable : MonoBehaviour
 			children[i].localPosition = new Vector3(0f, -i * (100f + padding), 0f);
 	}
 }
+
+public class UIGrid : UITable { }
+
+public class UIScrollBar : MonoBehaviour
+{
+	public float scrollValue;
+	public float barSize;
+}
+
+public class UIPanel : MonoBehaviour
+{
+	/// <summary>The clip area: centre x, y and width, height.</summary>
+	public Vector4 clipRange;
+
+	/// <summary>The offset that brings the rectangle min..max inside the clip area (NGUIMath.ConstrainRect).</summary>
+	public Vector3 CalculateConstrainOffset(Vector2 min, Vector2 max)
+	{
+		return new Vector3(Constrain(min.x, max.x, clipRange.x, clipRange.z), Constrain(min.y, max.y, clipRange.y, clipRange.w), 0f);
+	}
+
+	static float Constrain(float min, float max, float centre, float size)
+	{
+		float areaMin = centre - size * 0.5f, areaMax = centre + size * 0.5f;
+		if (max - min > size)
+		{
+			areaMin -= max - min - size;
+			areaMax += max - min - size;
+		}
+		return min < areaMin ? areaMin - min : max > areaMax ? areaMax - max : 0f;
+	}
+}
+
+/// <summary>A panel dragged by touch; the rows are its children.</summary>
+public class UIDraggablePanel : MonoBehaviour
+{
+	public delegate void OnDragFinished();
+
+	public UIScrollBar verticalScrollBar;
+	public OnDragFinished onDragFinished;
+
+	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
+
+	/// <summary>The rectangle of the children's positions.</summary>
+	public Bounds bounds
+	{
+		get
+		{
+			Bounds b = new Bounds();
+			bool first = true;
+			foreach (Transform child in transform)
+			{
+				Vector3 p = child.localPosition;
+				b.min = first ? p : new Vector3(Mathf.Min(b.min.x, p.x), Mathf.Min(b.min.y, p.y), 0f);
+				b.max = first ? p : new Vector3(Mathf.Max(b.max.x, p.x), Mathf.Max(b.max.y, p.y), 0f);
+				first = false;
+			}
+			return b;
+		}
+	}
+}

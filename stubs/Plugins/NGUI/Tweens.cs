@@ -91,3 +91,56 @@ public class TweenAlpha : UITweener
 		if (w != null) w.alpha = Mathf.Lerp(from, to, f);
 	}
 }
+
+public class TweenColor : UITweener
+{
+	public Color from = Color.white, to = Color.white;
+
+	protected override void OnUpdate(float f, bool isFinished)
+	{
+		UIWidget w = GetComponent<UIWidget>();
+		if (w != null) w.color = Color.Lerp(from, to, f);
+	}
+}
+
+/// <summary>Tweens the volume of the object's AudioSource.</summary>
+public class TweenVolume : UITweener
+{
+	public float from = 0f, to = 1f;
+
+	public float volume { get { return audio.volume; } set { audio.volume = value; } }
+
+	protected override void OnUpdate(float f, bool isFinished) { volume = Mathf.Lerp(from, to, f); }
+}
+
+/// <summary>Plays the tweens of its target (itself if none) on a click or when told; when given a receiver
+/// and a function, the tweens send it when they finish.</summary>
+public class UIButtonTween : MonoBehaviour
+{
+	public enum Direction { Reverse = -1, Forward = 1 }
+
+	[HideInInspector] public GameObject tweenTarget;
+	public Direction playDirection = Direction.Forward;
+	[HideInInspector] public GameObject eventReceiver;
+	public string callWhenFinished;
+
+	void OnClick()
+	{
+		if (enabled) Play(true);
+	}
+
+	public void Play(bool forward)
+	{
+		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
+		go.SetActive(true);
+		foreach (UITweener tw in go.GetComponents<UITweener>())
+		{
+			tw.Play(playDirection == Direction.Forward ? forward : !forward);
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+			{
+				tw.eventReceiver = eventReceiver;
+				tw.callWhenFinished = callWhenFinished;
+			}
+		}
+	}
+}

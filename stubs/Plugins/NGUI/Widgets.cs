@@ -20,6 +20,18 @@ public class UILabel : UIWidget
 	public bool password;
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
+
+	/// <summary>The text's size in characters and lines (NGUI gives it relative to the font size).</summary>
+	public Vector2 relativeSize
+	{
+		get
+		{
+			string[] lines = mText.Split('\n');
+			int width = 0;
+			foreach (string line in lines) width = Mathf.Max(width, line.Length);
+			return new Vector2(width, lines.Length);
+		}
+	}
 }
 
 public class UISprite : UIWidget
@@ -32,4 +44,10 @@ public class UISprite : UIWidget
 public class UITexture : UIWidget
 {
 	public Texture mainTexture;
+}
+
+public static class NGUITools
+{
+	/// <summary>Nothing is played.</summary>
+	public static void PlaySound(AudioClip clip) { }
 }

@@ -47,7 +47,7 @@ public class XMailBoxPanel : MonoBehaviour {
 
 		int boardSeq = 1;
 
-		foreach( KeyValuePair<int, ZNoticeBox> item in ZNoticeBox.GetEnumerator() ) {
+		for( Dictionary<int, ZNoticeBox>.Enumerator it = ZNoticeBox.GetEnumerator(); it.MoveNext(); ) { KeyValuePair<int, ZNoticeBox> item = it.Current;
 			ZNoticeBox noticeItem = item.Value;
 
 			GameObject itemObj = GameObject.Instantiate( noticeItemPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity ) as GameObject;
@@ -71,7 +71,7 @@ public class XMailBoxPanel : MonoBehaviour {
 
 		boardSeq = 1;
 
-		foreach( KeyValuePair<int, ZMailBox> item in ZMailBox.GetEnumerator() ) {
+		for( Dictionary<int, ZMailBox>.Enumerator it = ZMailBox.GetEnumerator(); it.MoveNext(); ) { KeyValuePair<int, ZMailBox> item = it.Current;
 			ZMailBox mailItem = item.Value;
 
 			GameObject itemObj = GameObject.Instantiate( giftItemPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity ) as GameObject;

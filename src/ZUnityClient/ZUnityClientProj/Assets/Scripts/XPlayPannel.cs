@@ -166,8 +166,8 @@ public class XPlayPannel : MonoBehaviour
 	{
 		int totalItemPrice = 0;
 		int nMusicLevel = ZGameUtils.DifficultToMusicLevel(m_curMusic.musicData.level);
-		foreach(KeyValuePair<ITEM_ID, ZPlayItem> pair in ZPlayItem.GetEnumerator())
-		{
+		for(Dictionary<ITEM_ID, ZPlayItem>.Enumerator it = ZPlayItem.GetEnumerator(); it.MoveNext(); )
+		{ KeyValuePair<ITEM_ID, ZPlayItem> pair = it.Current;
 			if (pair.Value.itemID == ITEM_ID.BUYALL)		continue;
 			if (pair.Value.itemID == ITEM_ID.LIFECAPSULE && (nMusicLevel == 1 || nMusicLevel == 2))	continue;
 			if (pair.Value.itemID == ITEM_ID.REVIVE && nMusicLevel == 1)								continue;
@@ -266,8 +266,8 @@ public class XPlayPannel : MonoBehaviour
 		}
 		audio.PlayOneShot(buySound);
 		m_invenItem.Clear();
-		foreach(KeyValuePair<ITEM_ID, ZPlayItem> pair in ZPlayItem.GetEnumerator())
-		{
+		for(Dictionary<ITEM_ID, ZPlayItem>.Enumerator it = ZPlayItem.GetEnumerator(); it.MoveNext(); )
+		{ KeyValuePair<ITEM_ID, ZPlayItem> pair = it.Current;
 			if (pair.Value.itemID == ITEM_ID.BUYALL)	continue;
 			m_invenItem.Add(pair.Value.itemID);
 		}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using System.IO;
-using P31;
 using LitJson;
 
 
