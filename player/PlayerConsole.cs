@@ -63,7 +63,7 @@ public sealed class PlayerConsole
 		{
 			case "show":
 				if (w.Length == 1) foreach (GameObject root in PlayerLoop.RootObjects()) Show(root, root.name);
-				else Show(Target(w[1]), w[1].Trim('/'));
+				else Show(Target(line(w, 1)), line(w, 1).Trim('/'));
 				return true;
 			case "send":
 				if (w.Length < 3) return false;
@@ -71,9 +71,9 @@ public sealed class PlayerConsole
 				if (call.Length == 1) Target(w[1]).SendMessage(call[0]);
 				else Target(w[1]).SendMessage(call[0], Argument(call[1]));
 				return true;
-			case "tap": Target(w[1]).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return true;
-			case "press": Target(w[1]).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); return true;
-			case "release": Target(w[1]).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
+			case "tap": Target(line(w, 1)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return true;
+			case "press": Target(line(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); return true;
+			case "release": Target(line(w, 1)).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
 			case "set":
 				UIInput input = Target(w[1]).GetComponent<UIInput>();
 				input.text = rest ?? "";

@@ -8,7 +8,7 @@ public static class Scenes
 	public static void Register()
 	{
 		PlayerLoop.RegisterScene("Login", Login);
-		PlayerLoop.RegisterScene("Main", () => new GameObject("Main"));
+		PlayerLoop.RegisterScene("Main", Lobby);
 	}
 
 	#region wiring
@@ -50,6 +50,30 @@ public static class Scenes
 		go.SetActive(active);
 		return go;
 	}
+
+	// the scene held a reference to another object: the blank placeholder made for the field goes
+	static T Swap<T>(T placeholder, T value) where T : Object
+	{
+		Object.DestroyImmediate(placeholder is Component c ? c.gameObject : placeholder);
+		return value;
+	}
+
+	// a button that plays the tweens of its target forward or back
+	static void TweenButton(GameObject button, GameObject target, bool forward)
+	{
+		UIButtonTween tween = button.AddComponent<UIButtonTween>();
+		tween.tweenTarget = target;
+		tween.playDirection = forward ? UIButtonTween.Direction.Forward : UIButtonTween.Direction.Reverse;
+	}
+
+	static void Checkbox(GameObject box, GameObject receiver, string functionName, bool isChecked, Transform radioRoot = null)
+	{
+		UICheckbox check = box.AddComponent<UICheckbox>();
+		check.isChecked = isChecked;
+		check.eventReceiver = receiver;
+		check.functionName = functionName;
+		check.radioButtonRoot = radioRoot;
+	}
 	#endregion
 
 	static void Login()
@@ -82,5 +106,108 @@ public static class Scenes
 		credit.visualizerObj = manager.visualizerObj;
 		Activate(manager.creaditBtn, credit.gameObject);
 		Activate(manager.creaditBtn, manager.ScreenObject, false);
+	}
+
+	static void Lobby()
+	{
+		GameObject root = new GameObject("Main");
+		XMainManager manager = root.AddComponent<XMainManager>();
+		Tween<TweenVolume>(root, root, "OnTweenSound", 1f, false);
+		MessageBox(manager.msgboxObj);
+
+		// the Dots panel (its scripts join later): the phone-verify and add-friend prompts open it with a tween
+		// whose end the Dots manager receives
+		GameObject dots = Child(root, "Dots");
+		Tween<TweenPosition>(dots, dots, null, 0.3f, false);
+		UIButtonTween openDots = root.AddComponent<UIButtonTween>();
+		openDots.tweenTarget = dots;
+		openDots.eventReceiver = dots;
+		openDots.enabled = false;
+
+		// the top bar: currencies, the mail badge, the free-energy icons and timer
+		XMainTopInfo top = manager.topInfoObj;
+		top.labelRemainTime.transform.parent = top.chargeTimeObj.transform;
+		top.labelNewMail.transform.parent = top.newMailObj.transform;
+		for (int i = 0; i < top.objEnergy.Length; i++)
+			top.objEnergy[i] = Child(top.gameObject, "energy" + (i + 1), true).AddComponent<UISprite>();
+
+		// the main panel slides aside for the option panel (the tween's end hides the lists)
+		GameObject mainObj = Child(root, "mainPannel", true);
+		XMainPannel main = mainObj.AddComponent<XMainPannel>();
+		main.mainManager = Swap(main.mainManager, manager);
+		main.topInfoObj = Swap(main.topInfoObj, top.gameObject);
+		main.categoryPannel.SetActive(true);
+		main.listPannel.SetActive(true);
+		manager.musicList.transform.parent = main.listPannel.transform;
+		manager.musicList.SetActive(true);
+		Tween<TweenPosition>(mainObj, mainObj, "OnTweenComplete", 0.3f, false);
+		GameObject optionBtn = Child(mainObj, "optionBtn", true);
+		Button(optionBtn, mainObj, "OnOptionToggle");
+		TweenButton(optionBtn, mainObj, true);
+		foreach (string kind in new[] { "Crystal", "Gold", "Energy" })
+		{
+			GameObject buy = Child(top.gameObject, "buy" + kind + "Btn", true);
+			Button(buy, mainObj, "OnOptionShop" + kind);
+			TweenButton(buy, mainObj, true);
+		}
+
+		// the category highlight over the music list's category buttons
+		XMenuSelect menu = Child(main.categoryPannel, "menuSelect", true).AddComponent<XMenuSelect>();
+		menu.buttonHot = Swap(menu.buttonHot, Child(main.categoryPannel, "buttonHot", true));
+		menu.buttonNew = Swap(menu.buttonNew, Child(main.categoryPannel, "buttonNew", true));
+		menu.buttonAll = Swap(menu.buttonAll, Child(main.categoryPannel, "buttonAll", true));
+		menu.buttonArtist = Swap(menu.buttonArtist, Child(main.categoryPannel, "buttonArtist", true));
+		menu.buttonDifficult = Swap(menu.buttonDifficult, Child(main.categoryPannel, "buttonDifficult", true));
+		menu.buttonFavor = Swap(menu.buttonFavor, Child(main.categoryPannel, "buttonFavor", true));
+		menu.buttonRecommend = Swap(menu.buttonRecommend, Child(main.categoryPannel, "buttonRecommend", true));
+		foreach (string b in new[] { "Hot", "New", "All", "Artist", "Difficult", "Favor", "Recommend" })
+			Button(main.categoryPannel.transform.Find("button" + b).gameObject, menu.gameObject, "OnButton" + b);
+
+		// the tutorial: pages with left and right buttons; the first visit shows it with "don't show again"
+		XOptionTutorial tutorial = manager.totorialPanel.AddComponent<XOptionTutorial>();
+		tutorial.tutorialInfo = new GameObject[4];
+		for (int i = 0; i < tutorial.tutorialInfo.Length; i++) tutorial.tutorialInfo[i] = Child(manager.totorialPanel, "page" + (i + 1));
+		Button(tutorial.buttonLeft, manager.totorialPanel, "OnPrevPage");
+		Button(tutorial.buttonRight, manager.totorialPanel, "OnNextPage");
+		Checkbox(Child(manager.totorialPanel, "checkHelpNotice", true), root, "OnHelpNoticeCheckBox", false);
+		Activate(Child(manager.totorialPanel, "closeBtn", true), manager.totorialPanel, false);
+
+		// the option panel: its menu opens the shop (its script joins later) or the tutorial
+		XOptionPannel option = main.optionPannel.AddComponent<XOptionPannel>();
+		option.tutorialObj = Swap(option.tutorialObj, manager.totorialPanel);
+		Button(Child(option.contentsObj, "shopBtn", true), mainObj, "OnOptionShop");
+		Button(Child(option.contentsObj, "tutorialBtn", true), mainObj, "OnOptionTutorial");
+		GameObject closeBtn = Child(main.optionPannel, "closeBtn", true);
+		Button(closeBtn, mainObj, "OnOptionToggle");
+		TweenButton(closeBtn, mainObj, false);
+
+		// the daily attendance panel: one item per day of the attendance table
+		XAttendPanel attend = manager.attendPanel.AddComponent<XAttendPanel>();
+		attend.attendItems = new XAttendItem[7];
+		for (int i = 0; i < attend.attendItems.Length; i++)
+		{
+			attend.attendItems[i] = Child(manager.attendPanel, "attendItem" + (i + 1), true).AddComponent<XAttendItem>();
+			attend.attendItems[i].attendDay = i + 1;
+		}
+		Activate(Child(manager.attendPanel, "closeBtn", true), manager.attendPanel, false);
+
+		// the mailbox: notice and gift tabs, one row per notice or gift
+		XMailBoxPanel box = Child(root, "mailBoxPanel").AddComponent<XMailBoxPanel>();
+		box.mainTopInfo = Swap(box.mainTopInfo, top);
+		box.noticeTable.transform.parent = box.noticeObj.transform;
+		box.giftTable.transform.parent = box.giftObj.transform;
+		box.labelNoticeAlramCount.transform.parent = box.noticeAlramObj.transform;
+		box.labelGiftAlramCount.transform.parent = box.giftAlramObj.transform;
+		box.noticeObj.SetActive(true);
+		Checkbox(Child(box.gameObject, "checkNotice", true), box.gameObject, "OnCheckNotice", true, box.transform);
+		Checkbox(Child(box.gameObject, "checkGift", true), box.gameObject, "OnCheckGift", false, box.transform);
+		Activate(Child(top.gameObject, "mailBtn", true), box.gameObject);
+		Activate(Child(box.gameObject, "closeBtn", true), box.gameObject, false);
+		XMailboxNoticeItem notice = box.noticeItemPrefab.AddComponent<XMailboxNoticeItem>();
+		Button(Child(box.noticeItemPrefab, "openBtn", true), box.noticeItemPrefab, "OnButtonOpen");
+		Button(Child(notice.noticeObj, "closeBtn", true), box.noticeItemPrefab, "OnButtonClose");
+		notice.labelDesc.transform.parent = notice.noticeObj.transform;
+		box.giftItemPrefab.AddComponent<XMailboxGiftItem>();
+		Button(Child(box.giftItemPrefab, "getBtn", true), box.giftItemPrefab, "OnButtonGetItem");
 	}
 }

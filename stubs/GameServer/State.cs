@@ -14,6 +14,15 @@ namespace GameServer
 		public string Rank = "F";
 	}
 
+	/// <summary>A gift in a user's mailbox: type 1 attendance reward (outcome: the day), 2 recommender reward
+	/// (outcome: the level the sender reached).</summary>
+	public sealed class Mail
+	{
+		public int Id, Type, Outcome, ItemId, ItemCount;
+		public string SendName = "STUM";
+		public DateTime Expire;
+	}
+
 	public sealed class User
 	{
 		public const int Crystal = 1, Gold = 2, Energy = 3;
@@ -34,6 +43,10 @@ namespace GameServer
 		public readonly Dictionary<string, int> Skills = new Dictionary<string, int>();
 		public readonly List<int> Favorites = new List<int>();
 		public readonly Dictionary<int, Record> Records = new Dictionary<int, Record>();
+		public readonly Dictionary<int, Record> WeekRecords = new Dictionary<int, Record>();
+		public int AttendDay;
+		public DateTime AttendDate;
+		public readonly List<Mail> Mails = new List<Mail>();
 		public readonly byte[][] Photos = new byte[4][];
 		public int MainPhoto;
 
@@ -66,6 +79,7 @@ namespace GameServer
 		public readonly List<User> Users = new List<User>();
 		readonly Dictionary<string, int> m_Sessions = new Dictionary<string, int>();
 		public readonly JsonElement Tables;
+		public int LastMailId;
 
 		public State(string dataFolder)
 		{

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,7 @@ static class Game
 		ZGameApp.ClearSessionCookie();
 		ZGameApp.dataAssetBundle = null;
 		ZMusicDB.Clear();
+		typeof(XMainManager).GetField("s_weekRecordUpdateTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DateTime());
 	}
 
 	/// <summary>Starts the player as the start does: the scene table and the scene, run until idle.</summary>

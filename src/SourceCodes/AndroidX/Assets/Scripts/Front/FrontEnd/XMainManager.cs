@@ -251,7 +251,7 @@ public class XMainManager : MonoBehaviour {
 								int musicID = int.Parse(jsonData["weekrecords"][i][0].ToString());
 								int count = int.Parse(jsonData["weekrecords"][i][1].ToString());
 								int totalScore = int.Parse(jsonData["weekrecords"][i][2].ToString());
-								ZMusicDB.SetWeekMusicRecord(musicID, count, totalScore);
+								ZMusicDB.SetWeekMusicRecord(musicID, totalScore, count);
 							}
 						}
 
