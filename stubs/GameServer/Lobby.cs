@@ -10,7 +10,7 @@ namespace GameServer
 	public sealed partial class StumServer
 	{
 		const string DateFormat = "yyyy-MM-dd HH:mm:ss";
-		public static readonly TimeSpan MailKeep = TimeSpan.FromDays(7);
+		static readonly TimeSpan MailKeep = TimeSpan.FromDays(7);
 
 		[Path("/stum/weekrecord.php")]
 		Dictionary<string, object> WeekRecord(Call c)
