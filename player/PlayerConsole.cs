@@ -63,7 +63,7 @@ public sealed class PlayerConsole
 		{
 			case "show":
 				if (w.Length == 1) foreach (GameObject root in PlayerLoop.RootObjects()) Show(root, root.name);
-				else Show(Target(w[1]), w[1].Trim('/'));
+				else Show(Target(line(w, 1)), line(w, 1).Trim('/'));
 				return true;
 			case "send":
 				if (w.Length < 3) return false;
@@ -72,12 +72,12 @@ public sealed class PlayerConsole
 				else Target(w[1]).SendMessage(call[0], Argument(call[1]));
 				return true;
 			case "tap":
-				GameObject button = Target(w[1]);
-				if (Array.Exists(button.GetComponents<Collider>(), c => !c.enabled)) throw new InvalidOperationException(w[1] + " is disabled");
+				GameObject button = Target(line(w, 1));
+				if (Array.Exists(button.GetComponents<Collider>(), c => !c.enabled)) throw new InvalidOperationException(line(w, 1) + " is disabled");
 				button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return true;
-			case "press": Target(w[1]).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); return true;
-			case "release": Target(w[1]).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
+			case "press": Target(line(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); return true;
+			case "release": Target(line(w, 1)).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
 			case "set":
 				UIInput input = Target(w[1]).GetComponent<UIInput>();
 				if (!input.enabled) throw new InvalidOperationException(w[1] + " is disabled");

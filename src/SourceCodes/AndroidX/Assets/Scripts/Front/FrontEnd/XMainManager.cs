@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using System.IO;
-using P31;
 using LitJson;
 
 
@@ -252,7 +251,7 @@ public class XMainManager : MonoBehaviour {
 								int musicID = int.Parse(jsonData["weekrecords"][i][0].ToString());
 								int count = int.Parse(jsonData["weekrecords"][i][1].ToString());
 								int totalScore = int.Parse(jsonData["weekrecords"][i][2].ToString());
-								ZMusicDB.SetWeekMusicRecord(musicID, count, totalScore);
+								ZMusicDB.SetWeekMusicRecord(musicID, totalScore, count);
 							}
 						}
 
