@@ -1,6 +1,9 @@
 // The start's console: taps and typing as commands, one a line (see DESIGN.md, "The start"). After
-// each command it runs frames until no WWW is in flight and one second of game time has passed.
+// each command that acts on the UI it runs frames until no WWW is in flight and one second has passed;
+// show, press, release and wait take no more time than they say, since the play scene's notes are timed. Same-named
+// siblings (pooled notes) are told apart as NAME[i], the i-th of that name, as show prints them.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -9,6 +12,8 @@ using UnityEngine;
 public sealed class PlayerConsole
 {
 	readonly TextWriter m_Out;
+
+	static readonly string[] Timed = { "show", "press", "release", "wait" };
 
 	public PlayerConsole(TextWriter output) { m_Out = output; }
 
@@ -20,9 +25,22 @@ public sealed class PlayerConsole
 		{
 			if (root.name != parts[0]) continue;
 			if (parts.Length == 1) return root;
-			Transform t = root.transform.Find(parts[1]);
+			Transform t = root.transform;
+			foreach (string part in parts[1].Split('/'))
+				if (t != null) t = Child(t, part);
 			if (t != null) return t.gameObject;
 		}
+		return null;
+	}
+
+	// NAME, or NAME[i]: the i-th child of that name
+	static Transform Child(Transform parent, string part)
+	{
+		int at = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+		if (at < 0) return parent.Find(part);
+		int index = int.Parse(part.Substring(at + 1, part.Length - at - 2), CultureInfo.InvariantCulture);
+		foreach (Transform child in parent)
+			if (child.name == part.Substring(0, at) && index-- == 0) return child;
 		return null;
 	}
 
@@ -46,7 +64,7 @@ public sealed class PlayerConsole
 		{
 			m_Out.WriteLine("! " + e.Message);
 		}
-		PlayerLoop.RunUntilIdle();
+		if (Array.IndexOf(Timed, words[0]) < 0) PlayerLoop.RunUntilIdle();
 	}
 
 	GameObject Target(string path)
@@ -102,8 +120,23 @@ public sealed class PlayerConsole
 			else if (c is UIInput input) sb.Append("  input=\"").Append(input.text).Append('"');
 			else if (c is UICheckbox box) sb.Append("  checked=").Append(box.isChecked ? "true" : "false");
 			else if (c is UISlider slider) sb.Append("  slider=").Append(slider.sliderValue.ToString("0.##", CultureInfo.InvariantCulture));
+			else if (c is XNoteManager) sb.Append("  time=").Append(XNoteManager.currentTime.ToString("0.000", CultureInfo.InvariantCulture));
+			else if (c is XBaseNote note && note.isActive) sb.Append("  note=").Append(note.noteKey).Append(' ').Append(NoteTime(note.noteID));
 		}
 		m_Out.WriteLine(sb.ToString());
-		foreach (Transform child in go.transform) Show(child.gameObject, path + "/" + child.name);
+		Dictionary<string, int> count = new Dictionary<string, int>(), seen = new Dictionary<string, int>();
+		foreach (Transform child in go.transform) count[child.name] = count.GetValueOrDefault(child.name) + 1;
+		foreach (Transform child in go.transform)
+		{
+			int i = seen[child.name] = seen.GetValueOrDefault(child.name, -1) + 1;
+			Show(child.gameObject, path + "/" + child.name + (count[child.name] > 1 ? "[" + i + "]" : ""));
+		}
+	}
+
+	// a key note's time in the song, from its number in the chart
+	static string NoteTime(int noteID)
+	{
+		ZNoteData data = ZGameMusic.CurMusic.noteTrack.m_NoteList.Find(n => n.IsNote() && n.noteID == noteID);
+		return data.fPlayTime.ToString("0.000", CultureInfo.InvariantCulture);
 	}
 }

@@ -19,7 +19,7 @@ static class Program
 			Scenes.Register();
 			PlayerLoop.LoadScene("Login");
 			PlayerConsole console = new PlayerConsole(Console.Out);
-			console.Execute("wait 0");
+			PlayerLoop.RunUntilIdle();
 			string line;
 			while (!PlayerLoop.quitRequested && (line = Console.ReadLine()) != null)
 			{

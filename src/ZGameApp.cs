@@ -4,7 +4,7 @@ using UnityEngine;
 public static class ZGameApp
 {
 	#region build
-	public const bool bAdminMode = false;
+	public static bool bAdminMode = false;
 	public const bool bTestServer = false;
 
 	public static string GameID = "STUM";

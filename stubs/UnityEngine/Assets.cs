@@ -108,6 +108,11 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
+		internal TextAsset() { }
+
+		// a text the project held as an asset (given by a scene)
+		public TextAsset(string text) { bytes = Encoding.UTF8.GetBytes(text); }
+
 		public byte[] bytes { get; internal set; }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 	}
@@ -158,5 +163,10 @@ namespace UnityEngine
 		}
 
 		public void Unload(bool unloadAllLoadedObjects) { m_Entries.Clear(); }
+	}
+
+	public static class Resources
+	{
+		public static void UnloadUnusedAssets() { }
 	}
 }

@@ -135,6 +135,9 @@ namespace UnityEngine
 						f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
 					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 						f.SetValue(c, Activator.CreateInstance(t));
+					// a [Serializable] class of the game's own, which Unity always makes
+					else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly == c.GetType().Assembly)
+						f.SetValue(c, Activator.CreateInstance(t));
 				}
 			}
 			finally

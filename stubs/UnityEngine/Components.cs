@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.dll): built-in components. Nothing is drawn or played;
-// an AudioSource's time advances with game time while it plays.
+// an AudioSource's time advances with the player's clock times its pitch while it plays (Unity's audio
+// does not follow Time.timeScale; the code sets the pitch), a particle burst lasts one second of game time.
 namespace UnityEngine
 {
 	public sealed class AudioSource : Behaviour
@@ -8,6 +9,7 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
+		public AudioVelocityUpdateMode velocityUpdateMode;
 		bool m_Playing;
 		float m_StartTime, m_StartOffset;
 
@@ -16,13 +18,13 @@ namespace UnityEngine
 			get
 			{
 				if (!m_Playing) return m_StartOffset;
-				float t = m_StartOffset + (Time.time - m_StartTime) * pitch;
+				float t = m_StartOffset + (Time.realtimeSinceStartup - m_StartTime) * pitch;
 				return loop && clip != null && clip.length > 0f ? t % clip.length : t;
 			}
 			set
 			{
 				m_StartOffset = value;
-				m_StartTime = Time.time;
+				m_StartTime = Time.realtimeSinceStartup;
 			}
 		}
 
@@ -30,7 +32,7 @@ namespace UnityEngine
 
 		public void Play()
 		{
-			if (!m_Playing) m_StartTime = Time.time;
+			if (!m_Playing) m_StartTime = Time.realtimeSinceStartup;
 			m_Playing = true;
 		}
 
@@ -45,6 +47,24 @@ namespace UnityEngine
 			m_StartOffset = time;
 			m_Playing = false;
 		}
+	}
+
+	public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
+
+	public class ParticleSystem : Component
+	{
+		float m_StopTime = -1f;
+
+		public bool isStopped { get { return Time.time >= m_StopTime; } }
+		public void Play() { m_StopTime = Time.time + 1f; }
+		public void Stop() { m_StopTime = -1f; }
+		public void Clear() { }
+	}
+
+	public class TrailRenderer : Component
+	{
+		public float startWidth;
+		public float time;
 	}
 
 	public class Camera : Behaviour

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.dll): Debug, Application, math and value types.
+// Stand-in for the Unity engine (UnityEngine.dll): Debug, Application, math and value types, animation curves.
 using System;
 using System.Globalization;
 using System.IO;
@@ -259,5 +259,38 @@ namespace UnityEngine
 		public float xMax { get { return x + width; } }
 		public float yMax { get { return y + height; } }
 		public bool Contains(Vector2 p) { return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax; }
+	}
+
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent)
+		{
+			this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
+		}
+	}
+
+	// Hermite curve through the keys, held at the end values outside them, as Unity evaluates it
+	public class AnimationCurve
+	{
+		readonly Keyframe[] m_Keys;
+
+		public AnimationCurve(params Keyframe[] keys) { m_Keys = keys; }
+
+		public float Evaluate(float t)
+		{
+			if (m_Keys.Length == 0) return 0f;
+			if (t <= m_Keys[0].time) return m_Keys[0].value;
+			for (int i = 1; i < m_Keys.Length; i++)
+			{
+				Keyframe a = m_Keys[i - 1], b = m_Keys[i];
+				if (t > b.time) continue;
+				float dt = b.time - a.time, s = (t - a.time) / dt, s2 = s * s, s3 = s2 * s;
+				return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * a.outTangent * dt
+					+ (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * b.inTangent * dt;
+			}
+			return m_Keys[m_Keys.Length - 1].value;
+		}
 	}
 }

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine.dll): the device. A fixed screen, no sensors: the Back key
-// comes from the console (PlayerLoop.PressKey), the location service is not enabled by the user.
+// Stand-in for the Unity engine (UnityEngine.dll): the device. A fixed screen held landscape, no sensors
+// and no vibrator: the Back key comes from the console (PlayerLoop.PressKey), the location service is
+// not enabled by the user.
 namespace UnityEngine
 {
 	public enum KeyCode { None = 0, Escape = 27 }
@@ -14,6 +15,15 @@ namespace UnityEngine
 		public static LocationService location { get; } = new LocationService();
 
 		public static Vector3 acceleration { get { return Vector3.zero; } }
+
+		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
+	}
+
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+
+	public static class Handheld
+	{
+		public static void Vibrate() { }
 	}
 
 	public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
@@ -55,5 +65,5 @@ namespace UnityEngine
 		public static string deviceUniqueIdentifier { get { return "stum-player-device"; } }
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Color = 2, Depth = 3, Nothing = 4 }
 }

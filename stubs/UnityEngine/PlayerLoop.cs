@@ -130,23 +130,25 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs frames for that much game time.</summary>
+		// the player's clock: frames at 1/60 s, whatever Time.timeScale makes of game time (0 while paused)
+
+		/// <summary>Runs frames for that many seconds of the player's clock.</summary>
 		public static void Run(float seconds)
 		{
-			float end = Time.time + seconds;
-			while (Time.time < end - 0.0001f) Frame();
+			float end = Time.realtimeSinceStartup + seconds;
+			while (Time.realtimeSinceStartup < end - 0.0001f) Frame();
 		}
 
-		/// <summary>Runs frames until one second (or the given game time) has passed with no WWW started and no
-		/// Invoke waiting, within ten minutes of game time.</summary>
+		/// <summary>Runs frames until one second (or the given time) of the player's clock has passed with no WWW
+		/// started and no Invoke waiting, within ten minutes.</summary>
 		public static void RunUntilIdle(float seconds = 1f)
 		{
-			float idleFrom = Time.time, limit = Time.time + 600f;
-			while (Time.time < idleFrom + seconds - 0.0001f && Time.time < limit)
+			float idleFrom = Time.realtimeSinceStartup, limit = Time.realtimeSinceStartup + 600f;
+			while (Time.realtimeSinceStartup < idleFrom + seconds - 0.0001f && Time.realtimeSinceStartup < limit)
 			{
 				int started = WWW.s_Started;
 				Frame();
-				if (WWW.s_Started != started || s_Behaviours.Exists(b => b.m_Invokes.Exists(i => i.repeat <= 0f))) idleFrom = Time.time;
+				if (WWW.s_Started != started || s_Behaviours.Exists(b => b.m_Invokes.Exists(i => i.repeat <= 0f))) idleFrom = Time.realtimeSinceStartup;
 			}
 		}
 

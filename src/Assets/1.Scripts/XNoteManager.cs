@@ -570,7 +570,7 @@ public class XNoteManager : MonoBehaviour {
         playStatus.UpdateStatus(m_Score, NoteDecide.NONE);
     }
 
-	public NoteDecide OnDecideNote(XBaseNote note, KeyEvent keyEvent, float decideTime, float replayTime = 0f) {
+	public NoteDecide OnDecideNote(XBaseNote note, KeyEvent keyEvent, float decideTime = -1f, float replayTime = 0f) {
 		return OnDecideNote(note.noteID, note.notePos, note.noteKey, note.noteKind, keyEvent, decideTime, replayTime);
 	}
 

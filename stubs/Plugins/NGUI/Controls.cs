@@ -101,8 +101,30 @@ public class UISlider : MonoBehaviour
 
 public class UICamera : MonoBehaviour
 {
+	public enum ClickNotification { None, Always, BasedOnDelta }
+
+	public class MouseOrTouch
+	{
+		public ClickNotification clickNotification = ClickNotification.Always;
+	}
+
 	/// <summary>The camera whose events are being handled: the scene's UI camera.</summary>
 	public static UICamera current { get { return Object.FindObjectOfType<UICamera>(); } }
+
+	/// <summary>The touch whose event is being sent (the console's one finger).</summary>
+	public static MouseOrTouch currentTouch = new MouseOrTouch();
+}
+
+// the scenes have no UIRoot scaling: one pixel is one unit
+public class UIRoot : MonoBehaviour
+{
+	public static float GetPixelSizeAdjustment(GameObject go) { return 1f; }
+}
+
+public static class NGUITools
+{
+	/// <summary>Plays a UI sound: nothing is played here, and as NGUI without an audio listener it gives no source.</summary>
+	public static AudioSource PlaySound(AudioClip clip) { return null; }
 }
 
 public class UITable : MonoBehaviour
