@@ -1,7 +1,8 @@
 // The start's console: taps and typing as commands, one a line (see DESIGN.md, "The start"). After
 // each command that acts on the UI it runs frames until no WWW is in flight and one second has passed;
-// show, press, release and wait take no more time than they say, since the play scene's notes are timed. Same-named
-// siblings (pooled notes) are told apart as NAME[i], the i-th of that name, as show prints them.
+// show and the touches and waits of the play scene (press, release, drag X Y, wait) take no more time
+// than they say, since notes are timed. Same-named siblings (pooled notes) are told apart as NAME[i],
+// the i-th of that name, as show prints them; show gives a note's key and time and the play's time.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +14,7 @@ public sealed class PlayerConsole
 {
 	readonly TextWriter m_Out;
 
-	static readonly string[] Timed = { "show", "press", "release", "wait" };
+	static readonly string[] Timed = { "show", "press", "release", "drag", "wait" };
 
 	public PlayerConsole(TextWriter output) { m_Out = output; }
 
@@ -92,6 +93,12 @@ public sealed class PlayerConsole
 			case "tap": Target(w[1]).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver); return true;
 			case "press": Target(w[1]).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); return true;
 			case "release": Target(w[1]).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
+			case "drag":
+				string[] by = (rest ?? "").Split(' ');
+				if (by.Length != 2) return false;
+				Vector2 delta = new Vector2(float.Parse(by[0], CultureInfo.InvariantCulture), float.Parse(by[1], CultureInfo.InvariantCulture));
+				Target(w[1]).SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+				return true;
 			case "set":
 				UIInput input = Target(w[1]).GetComponent<UIInput>();
 				input.text = rest ?? "";

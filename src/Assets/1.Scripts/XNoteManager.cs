@@ -585,7 +585,7 @@ public class XNoteManager : MonoBehaviour {
 
         NoteDecide result;
 
-        if (ZGameMusic.CurMusic.isReplay) {
+        if (ZGameMusic.CurMusic.isReplay && keyEvent != KeyEvent.KEY_PASS) {
             result = CheckDecide(decideTime, replayTime, keyEvent);
         }
         else {

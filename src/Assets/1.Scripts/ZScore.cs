@@ -5,7 +5,7 @@ using UnityEngine;
 //   + ItemDecideBonus with LUCKYLINE); BAD is badTime, not widened, since a note passes by at badTime.
 // - Score: greatScore/coolScore/goodScore/badScore, nothing for MISS, times nStumTime while stum time runs.
 //   A hold tick adds addNoteScore; the combo bonus is comboBonusScore x combo.
-// - Combo: GREAT, COOL and GOOD carry it on, BAD and MISS break it.
+// - Combo: a hit (GREAT, COOL, GOOD, BAD) carries it on, MISS breaks it.
 // - HP starts at maxLife + lifeBonus. MISS takes 10, or one capsule while any is left (LIFECAPSULE gives 10);
 //   BAD takes 2. HP stays at 0 or more.
 // - Stum gauge, 0..stumChargeMax: a judgement adds stumChargeGreat..stumChargeMiss, a gain times
@@ -109,7 +109,7 @@ public class ZScore
 				break;
 		}
 
-		if (decide == NoteDecide.BAD || decide == NoteDecide.MISS) nCombo = 0;
+		if (decide == NoteDecide.MISS) nCombo = 0;
 		else if (++nCombo > nMaxCombo) nMaxCombo = nCombo;
 
 		nScore += bStumTime ? score * nStumTime : score;
