@@ -1,7 +1,7 @@
 // P1-P13: the Play scene from the start's scene table, the song set up as the play panel will do it
 // (XPlayPannel.StartGame), driven by console commands; then ZScore's rules and the judging branches.
 // The chart S101: rings at 0.11 s on keys 1 and 2, a long note on key 3 from 2.11 to 2.785 s, a slide
-// 4 -> 5 -> 6 from 4.11 (4.61, 5.085 s), rings at 8.11 and 9.61 s on keys 1 and 2; the song ends at 11 s.
+// 4 -> 5 -> 6 from 4.11 (4.61, 5.085 s), rings at 8.11 s on key 6 and 9.61 s on key 1; the song ends at 11 s.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,12 +9,6 @@ using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
-
-class Rounded : IEqualityComparer<(float, float, float)>
-{
-	public bool Equals((float, float, float) a, (float, float, float) b) { return Math.Abs(a.Item1 - b.Item1) + Math.Abs(a.Item2 - b.Item2) + Math.Abs(a.Item3 - b.Item3) < 0.01f; }
-	public int GetHashCode((float, float, float) a) { return 0; }
-}
 
 public class PlayTests : IDisposable
 {
@@ -36,6 +30,7 @@ public class PlayTests : IDisposable
 	{
 		ZGameApp.bAdminMode = false;
 		ZGameApp.bToolMode = false;
+		ZGameMusic.Reset();
 	}
 
 	// loads the scene and runs frames until the song starts (XNoteManager.currentTime 0)
@@ -270,7 +265,9 @@ public class PlayTests : IDisposable
 		Assert.Equal("GREAT : 4 COOL : 0 GOOD : 1 BAD : 0 MISS : 3 8 / 8 840", played);
 		XPlayLoadData load = new XPlayLoadData();
 		Assert.True(load.FromString(ZGameMusic.CurMusic.saveData.ToString()));
-		Assert.Equal((0.1f, 1.6f, 5.58f), (load.GetDownTime(1), load.GetStumTime()[0], load.GetItemTime((int)ITEM_ID.SHIELD)), new Rounded());
+		Assert.Equal(0.1f, load.GetDownTime(1), 2);
+		Assert.Equal(1.6f, load.GetStumTime()[0], 2);
+		Assert.Equal(5.58f, load.GetItemTime((int)ITEM_ID.SHIELD), 2);
 		Assert.Equal(6, load.GetAddScoreTime().Length);
 
 		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(load.musicID), load);
