@@ -130,25 +130,24 @@ namespace UnityEngine
 			}
 		}
 
-		// the player's clock: frames at 1/60 s, whatever Time.timeScale makes of game time (0 while paused)
+		// the player's clock counts frames of 1/60 s, whatever Time.timeScale makes of game time (0 while paused)
 
 		/// <summary>Runs frames for that many seconds of the player's clock.</summary>
 		public static void Run(float seconds)
 		{
-			float end = Time.realtimeSinceStartup + seconds;
-			while (Time.realtimeSinceStartup < end - 0.0001f) Frame();
+			for (int i = Mathf.RoundToInt(seconds / FrameTime); i > 0; i--) Frame();
 		}
 
 		/// <summary>Runs frames until one second (or the given time) of the player's clock has passed with no WWW
 		/// started and no Invoke waiting, within ten minutes.</summary>
 		public static void RunUntilIdle(float seconds = 1f)
 		{
-			float idleFrom = Time.realtimeSinceStartup, limit = Time.realtimeSinceStartup + 600f;
-			while (Time.realtimeSinceStartup < idleFrom + seconds - 0.0001f && Time.realtimeSinceStartup < limit)
+			int frames = Mathf.RoundToInt(seconds / FrameTime);
+			for (int idle = 0, limit = 36000; idle < frames && limit > 0; limit--)
 			{
 				int started = WWW.s_Started;
 				Frame();
-				if (WWW.s_Started != started || s_Behaviours.Exists(b => b.m_Invokes.Exists(i => i.repeat <= 0f))) idleFrom = Time.realtimeSinceStartup;
+				idle = WWW.s_Started != started || s_Behaviours.Exists(b => b.m_Invokes.Exists(i => i.repeat <= 0f)) ? 0 : idle + 1;
 			}
 		}
 
