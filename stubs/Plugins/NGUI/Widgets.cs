@@ -45,9 +45,3 @@ public class UITexture : UIWidget
 {
 	public Texture mainTexture;
 }
-
-public static class NGUITools
-{
-	/// <summary>Nothing is played.</summary>
-	public static void PlaySound(AudioClip clip) { }
-}
