@@ -351,5 +351,32 @@ public static class Scenes
 		control.uiTimeSlider.functionName = "OnTimeChange";
 		control.uiSpeedSlider.eventReceiver = control.gameObject;
 		control.uiSpeedSlider.functionName = "OnSpeedChange";
+		Result(root, manager);
+	}
+
+	// the result screen: its buttons, the count-up labels, and the pop-ups shown one by one
+	static void Result(GameObject root, XPlayManager manager)
+	{
+		XResult result = manager.objResult.AddComponent<XResult>();
+		result.gameManager = Swap(result.gameManager, root);
+		Button(result.replyBtn, root, "OnButtonRetry");
+		Button(result.menuBtn, root, "OnButtonExit");
+		Button(result.exitBtn, root, "OnButtonExit");
+		result.checkMyMusic.eventReceiver = result.gameObject;
+		result.checkMyMusic.functionName = "OnBookmarkCheck";
+		foreach (UILabel label in new[] { result.labelMyBest, result.labelStumBest, result.labelFriendBest })
+		{
+			XScoreCount count = label.gameObject.AddComponent<XScoreCount>();
+			count.labelScore = Swap(count.labelScore, label);
+		}
+		result.levelUpObj.AddComponent<XResultLevelUp>();
+		result.bestScoreObj.AddComponent<XResultBestScore>();
+		result.musicRankObj.AddComponent<XResultMusicRank>();
+		result.rankUpObj.AddComponent<XResultRankUp>();
+		foreach (GameObject popup in new[] { result.levelUpObj, result.bestScoreObj, result.musicRankObj, result.rankUpObj })
+		{
+			Tween<TweenScale>(popup, popup, "OnTweenComplete", 0.3f, false);
+			Button(Child(popup, "closeBtn", true), result.gameObject, "OnEventPopupClose");
+		}
 	}
 }

@@ -74,6 +74,8 @@ namespace GameServer
 		{
 			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime * (FreeSlots - FreeEnergy)).ToString("yyyy-MM-dd HH:mm:ss") : null; }
 		}
+		public readonly List<int> Friends = new List<int>();
+		public string PlayKey;
 	}
 
 	public sealed class State

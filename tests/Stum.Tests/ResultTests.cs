@@ -1,0 +1,85 @@
+// R1-R4: the result screen after a song played to its end: the result sent with the play key, the numbers
+// and the life-bonus count-up, the pop-ups, the energy refresh, the replay upload, favourite, retry and exit.
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class ResultTests : IDisposable
+{
+	const string R = "Play/objResult/";
+	User m_User;
+
+	public ResultTests()
+	{
+		Game.Start();
+		m_User = Game.Login("result" + Guid.NewGuid().ToString("N").Substring(0, 6));
+		Game.LoadCatalogue();
+	}
+
+	public void Dispose()
+	{
+		ZGameMusic.Reset();
+	}
+
+	// as the play request does: a play key, the song, then the Play scene until the song starts
+	static void Start(User user, int musicId)
+	{
+		user.PlayKey = ZGameNet.netPlayKey = Guid.NewGuid().ToString("N");
+		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(musicId));
+		Scenes.Register();
+		PlayerLoop.LoadScene("Play");
+		do PlayerLoop.Frame(); while (!Game.Shown("Play/objGamePlay") || XPlayManager.instance.IsInvoking("GameStart"));
+	}
+
+	[Fact]
+	public void Result_is_sent_and_shown_with_the_life_bonus_counted_into_the_score()
+	{
+		Start(m_User, 102);
+		Game.Play("wait 0.1", "press Play/noteManager/RingNotePrefab(Clone)[1]", "wait 11.5");
+		Assert.True(Game.Shown("Play/objResult"));
+		Assert.Equal("1", Game.Label(R + "labelMaxCombo"));
+		Assert.Equal("1", Game.Label(R + "labelGreat"));
+		Assert.Equal("7", Game.Label(R + "labelMiss"));
+		Assert.Equal("result_rankF", Game.Find(R + "spriteRank").GetComponent<UISprite>().spriteName);
+
+		Game.Play("wait 10");
+		GameServer.Record record = m_User.Records[102];
+		Assert.Equal(1, record.PlayCount);
+		Assert.Equal(100 + 30 * 10, record.Score);
+		Assert.Equal("400", Game.Label(R + "labelScore"));
+		Assert.Equal("0", Game.Label(R + "labelLifeBonus"));
+		Assert.Equal(400, ZMusicDB.FindMusicData(102).totalScore);
+		Assert.Equal((1, 400), (m_User.WeekRecords[102].PlayCount, m_User.WeekRecords[102].Score));
+		Assert.Equal("8", Game.Label(R + "labelGold"));
+		Assert.True(Game.Shown(R + "replyBtn") && Game.Shown(R + "menuBtn"));
+		Assert.Null(m_User.PlayKey);
+	}
+
+	[Fact]
+	public void Pop_ups_show_one_by_one_level_up_best_score_song_rank_and_rank_up_over_a_friend()
+	{
+		User friend = Game.Server.State.AddUser("friend" + Guid.NewGuid().ToString("N").Substring(0, 6), "pw1234", "Friend" + m_User.Uid);
+		friend.Records[102] = new GameServer.Record { Score = 300, Rank = "C" };
+		m_User.Friends.Add(friend.Uid);
+		m_User.Exp = 99.9f;
+		Start(m_User, 102);
+		Game.Play("wait 0.1", "press Play/noteManager/RingNotePrefab(Clone)[1]", "wait 21.5");
+
+		Assert.Equal(2, ZGameApp.Player.level);
+		Assert.Equal("LEVEL 2", Game.Label(R + "levelUpObj/labelLevel1"));
+		Assert.True(Game.Shown(R + "levelUpObj"));
+		Game.Play("tap " + R + "levelUpObj/closeBtn");
+		Assert.True(Game.Shown(R + "bestScoreObj"));
+		Assert.Equal("400", Game.Label(R + "bestScoreObj/labelScore1"));
+		Game.Play("tap " + R + "bestScoreObj/closeBtn");
+		int ahead = Game.Server.State.Users.Count(u => u.Records.TryGetValue(102, out GameServer.Record r) && (r.Score > 400 || r.Score == 400 && u.Uid < m_User.Uid));
+		Assert.Equal("[FF8800]\"" + (ahead + 1) + "위\"[FFFFFF]를 달성하셨습니다.", Game.Label(R + "musicRankObj/labelDesc"));
+		Game.Play("tap " + R + "musicRankObj/closeBtn");
+		Assert.True(Game.Shown(R + "rankUpObj"));
+		Assert.Equal(friend.Nickname, Game.Label(R + "rankUpObj/labelUserName2"));
+		Game.Play("tap " + R + "rankUpObj/closeBtn");
+		Assert.False(Game.Shown(R + "rankUpObj"));
+	}
+}
