@@ -282,5 +282,84 @@ public static class Scenes
 		notice.labelDesc.transform.parent = notice.noticeObj.transform;
 		box.giftItemPrefab.AddComponent<XMailboxGiftItem>();
 		Button(Child(box.giftItemPrefab, "getBtn", true), box.giftItemPrefab, "OnButtonGetItem");
+		Shop(root, manager, option);
+	}
+
+	// the shop in the option panel (tabs, items, the two purchase pop-ups with the pending-purchase check,
+	// coupons), the skill-point panel and the play panel of a song
+	static void Shop(GameObject root, XMainManager manager, XOptionPannel option)
+	{
+		GameObject storeObj = option.storeObj;
+		XOptionStore store = storeObj.AddComponent<XOptionStore>();
+		Notify(store.checkCrystal, storeObj, "OnButtonCrystal");
+		Notify(store.checkGold, storeObj, "OnButtonGold");
+		Notify(store.checkEnergy, storeObj, "OnButtonEnergy");
+		store.checkCrystal.radioButtonRoot = store.checkGold.radioButtonRoot = store.checkEnergy.radioButtonRoot = storeObj.transform;
+		Checkbox(Child(storeObj, "checkSkillPoint", true), storeObj, "OnButtonSkillPoint", false, storeObj.transform);
+		Checkbox(Child(storeObj, "checkCoupon", true), storeObj, "OnButtonCoupon", false, storeObj.transform);
+		store.shopItemPrefab.AddComponent<XShopItem>();
+		// a coupon is four boxes of four letters; pasting the whole code in one box spreads it
+		store.inputCoupon = new UIInput[4];
+		for (int i = 0; i < store.inputCoupon.Length; i++)
+			Submit(store.inputCoupon[i] = Child<UIInput>(store.couponObj, "inputCoupon" + i), storeObj, "OnCouponSubmit");
+		Button(Child(store.couponObj, "acceptBtn", true), storeObj, "OnCouponAccept");
+		store.recommendRegObj.GetComponent<XRecommendRegiste>();
+
+		GameObject purchase = store.purchasePublicObj;
+		purchase.AddComponent<XShopItemPurchase>();
+		Button(Child(purchase, "buyBtn", true), purchase, "OnButtonBuy");
+		Button(Child(purchase, "cancelBtn", true), purchase, "OnButtonCancel");
+		XShopItemGooglePurchase google = store.purchaseGoogleObj.AddComponent<XShopItemGooglePurchase>();
+		google.optionStore = Swap(google.optionStore, store);
+		Button(google.buyButton, google.gameObject, "OnButtonBuy");
+		Button(google.cancelButton, google.gameObject, "OnButtonCancel");
+		google.checkBilling.goodsInfo = Swap(google.checkBilling.goodsInfo, manager.topInfoObj.gameObject);
+		google.checkBilling.gameObject.SetActive(false);
+
+		// the skill points: a panel of the option menu like the shop and the tutorial
+		XStumPoint point = Child(option.gameObject, "stumPointObj").AddComponent<XStumPoint>();
+		point.inputWait = Swap(point.inputWait, manager.inputWait);
+		point.messageBox = Swap(point.messageBox, manager.msgboxObj.GetComponent<XMessageBox>());
+		GameObject skillBtn = Child(option.contentsObj, "skillBtn", true);
+		Activate(skillBtn, point.gameObject);
+		Activate(skillBtn, option.storeObj, false);
+		Activate(skillBtn, option.tutorialObj, false);
+		Activate(Child(point.gameObject, "closeBtn", true), point.gameObject, false);
+		Button(Child(point.gameObject, "resetBtn", true), point.gameObject, "OnSkillResetButton");
+		foreach (var (plus, skill) in new[] { (point.imgPlusGoldButton, "Gold"), (point.imgPlusExpButton, "Exp"), (point.imgPlusDecideButton, "Decide"),
+			(point.imgPlusLifeButton, "Life"), (point.imgPlusStumTimeButton, "StumTime"), (point.imgPlusStumChargeButton, "StumCharge") })
+			Button(plus.gameObject, point.gameObject, "OnPlus" + skill + "Button");
+
+		// the play panel: item buttons (one per play item and buy-all), the reserved items, the free-energy icons
+		GameObject playObj = manager.playPanel;
+		XPlayPannel play = playObj.GetComponent<XPlayPannel>();
+		play.managerObject = Swap(play.managerObject, root);
+		play.musicList = Swap(play.musicList, manager.musicList.GetComponent<XMusicList>());
+		Tween<TweenPosition>(playObj, playObj, "OnTweenOpenComplete", 0.3f, false);
+		play.energyEffect.AddComponent<XEnergyCost>();
+		Notify(play.favorBtn, playObj, "OnBookmarkCheck");
+		for (int i = 0; i < play.freeEnergy.Length; i++) play.freeEnergy[i] = Child(playObj, "freeEnergy" + (i + 1));
+		for (int i = 0; i < play.invenItem.Length; i++)
+		{
+			play.invenItem[i] = Child<XPlayInvenItem>(playObj, "invenItem" + (i + 1));
+			play.invenItem[i].playPannel = Swap(play.invenItem[i].playPannel, playObj);
+		}
+		foreach (ITEM_ID id in new[] { ITEM_ID.STUMSTARTER, ITEM_ID.STUMCHARGE, ITEM_ID.DOUBLESTUM, ITEM_ID.LUCKYLINE, ITEM_ID.LIFECAPSULE,
+			ITEM_ID.SHIELD, ITEM_ID.REVIVE, ITEM_ID.TIMEMACHINE, ITEM_ID.BUYALL })
+		{
+			XPlayShopItem item = Child<XPlayShopItem>(playObj, id.ToString());
+			item.itemID = id;
+			item.playPannel = Swap(item.playPannel, playObj);
+		}
+		play.defaultItemObject = Swap(play.defaultItemObject, playObj.transform.Find("STUMSTARTER").gameObject);
+		Button(Child(playObj, "buyBtn", true), playObj, "OnButtonBuy");
+		Button(Child(playObj, "startBtn", true), playObj, "OnButtonStart");
+		GameObject close = Child(playObj, "closeBtn", true);
+		Button(close, playObj, "OnButtonClose");
+		UIButtonTween closeTween = close.AddComponent<UIButtonTween>();
+		closeTween.tweenTarget = playObj;
+		closeTween.playDirection = UIButtonTween.Direction.Reverse;
+		closeTween.eventReceiver = root;
+		closeTween.callWhenFinished = "OnClosePlayPannel";
 	}
 }

@@ -30,4 +30,30 @@ public static class ZNativeSDK
 	{
 		EtceteraAndroid.cancelNotification(id);
 	}
+
+	// 구글 결제: 결과는 GoogleIABManager 이벤트로 온다
+	public static void StartBilling()
+	{
+		GoogleIAB.init();
+	}
+
+	public static void EndBilling()
+	{
+		GoogleIAB.unbindService();
+	}
+
+	public static void QueryInventory(string[] products)
+	{
+		GoogleIAB.queryInventory(products);
+	}
+
+	public static void PurchaseProduct(string productID)
+	{
+		GoogleIAB.purchaseProduct(productID);
+	}
+
+	public static void ConsumeProduct(string productID)
+	{
+		GoogleIAB.consumeProduct(productID);
+	}
 }

@@ -74,6 +74,10 @@ namespace GameServer
 		{
 			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime * (FreeSlots - FreeEnergy)).ToString("yyyy-MM-dd HH:mm:ss") : null; }
 		}
+
+		public readonly List<string> Coupons = new List<string>();
+		public int Recommander;
+		public string PlayKey;
 	}
 
 	public sealed class State
@@ -124,5 +128,8 @@ namespace GameServer
 				if (row[0].GetString() == skill && row[1].GetInt32() == level) return row[3].GetInt32();
 			return 0;
 		}
+
+		/// <summary>The Google order numbers already credited.</summary>
+		public readonly HashSet<string> Orders = new HashSet<string>();
 	}
 }

@@ -149,8 +149,8 @@ public class XReplayPannel : MonoBehaviour {
 	{
 		int ret = 0;
 		int diffLv = ZGameUtils.DifficultToMusicLevel(m_curMusic.musicData.level);
-		foreach(KeyValuePair<ITEM_ID, ZPlayItem> item in ZPlayItem.GetEnumerator())
-		{
+		for(Dictionary<ITEM_ID, ZPlayItem>.Enumerator it = ZPlayItem.GetEnumerator(); it.MoveNext(); )
+		{ KeyValuePair<ITEM_ID, ZPlayItem> item = it.Current;
 			if(item.Value.itemID == ITEM_ID.BUYALL)
 				continue;
 			if (item.Value.itemID == ITEM_ID.LIFECAPSULE && (diffLv == 1 || diffLv == 2))
@@ -257,8 +257,8 @@ public class XReplayPannel : MonoBehaviour {
 		{
 			XPlayManager.instance.PlaySound(XPlayManager.SND.BUY_ITEM);
 			m_invenItem.Clear();
-			foreach(KeyValuePair<ITEM_ID, ZPlayItem> item in ZPlayItem.GetEnumerator())
-			{
+			for(Dictionary<ITEM_ID, ZPlayItem>.Enumerator it = ZPlayItem.GetEnumerator(); it.MoveNext(); )
+			{ KeyValuePair<ITEM_ID, ZPlayItem> item = it.Current;
 				if(item.Value.itemID != ITEM_ID.BUYALL)
 					m_invenItem.Add(item.Value.itemID);
 			}

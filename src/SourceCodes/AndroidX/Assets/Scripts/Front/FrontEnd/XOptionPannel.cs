@@ -29,7 +29,7 @@ public class XOptionPannel : MonoBehaviour
 	// 상점이 열릴 탭 (1 크리스탈, 2 골드, 3 에너지): XOptionStore.OpenCategory
 	public void OpenStoreType(int type)
 	{
-		storeObj.SendMessage("OpenCategory", type, SendMessageOptions.DontRequireReceiver);
+		storeObj.GetComponent<XOptionStore>().OpenCategory(type);
 	}
 
 	public void OpenTutorial()
