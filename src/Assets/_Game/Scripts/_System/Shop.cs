@@ -50,6 +50,7 @@ public class XShopItemGooglePurchase : MonoBehaviour
         buyButton.SetActive(false);
         cancelButton.SetActive(false);
         XMainManager.instance.PushWait(gameObject, string.Empty);
+        m_nCurCrystal = ZGameApp.Player.crystal;
 
         checkBilling.recieveObj = gameObject;
         checkBilling.gameObject.SetActive(true);

@@ -1,0 +1,168 @@
+// S1-S5, M17: the shop, billing, coupons, the skill points and the play panel of the Main scene, from the
+// start's scene table, driven by console commands.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests
+{
+	public ShopTests()
+	{
+		Game.Start();
+	}
+
+	const string Box = "Main/msgboxObj";
+	const string Option = "Main/mainPannel/optionPannel";
+	const string Store = Option + "/storeObj";
+	const string Google = Store + "/purchaseGoogleObj";
+	const string Item = Store + "/itemGrid/shopItemPrefab(Clone)";
+
+	/// <summary>A fresh server user with a verified phone, set up, in the lobby with its first pop-ups closed.</summary>
+	static User Enter(string name, Action<User> setup = null)
+	{
+		User user = Game.Server.State.AddUser(name + Guid.NewGuid().ToString("N").Substring(0, 4), "pass1234", name);
+		user.PhoneVerified = true;
+		setup?.Invoke(user);
+		ZGameApp.UserID = user.Name;
+		ZGameApp.UserPW = "pass1234";
+		Game.Boot();
+		Game.Play("tap Login/touchBtn", "check Main/totorialPanel/checkHelpNotice true", "tap Main/totorialPanel/closeBtn", "tap Main/attendPanel/closeBtn");
+		return user;
+	}
+
+	/// <summary>Each listed shop item: count, price (won or crystals) and sale text.</summary>
+	static string[] Items()
+	{
+		return Game.Find(Store + "/itemGrid").transform.Cast<Transform>().Select(t => string.Join(" | ",
+			new[] { "labelCount", "labelPrice", "labelCost", "labelDesc" }.Select(l => t.Find(l).GetComponent<UILabel>())
+				.Where(l => l.enabled).Select(l => l.text))).ToArray();
+	}
+
+	[Fact]
+	public void Shop_shows_the_balances_and_per_tab_the_items_with_count_price_and_sale()
+	{
+		Enter("shop", u => { u.Items[User.Crystal] = 1234; u.Items[User.Energy] = 3; u.SkillPoint = 2; u.PaidSkillPoint = 12; });
+		Game.Play("tap Main/mainPannel/optionBtn", "tap " + Option + "/contentsObj/shopBtn");
+		Assert.Equal(new[] { "1,234", "1,000", "3", "2" }, new[] { "labelCrystal", "labelGold", "labelEnergy", "labelSkill" }.Select(l => Game.Label(Store + "/" + l)));
+		Assert.Equal(new[] { "x 10 | 1,100원 | ", "x 55 | 5,500원 | 5%\n+5 보너스" }, Items());
+
+		Game.Play("check " + Store + "/checkSkillPoint true");
+		Assert.Equal(new[] { "x 1 | 20 | " }, Items());
+		Assert.Equal("구입 가능 포인트 : [FFAA00]18", Game.Label(Store + "/labelPointDesc"));
+
+		// the top bar's gold button opens the gold tab
+		Game.Play("tap " + Option + "/closeBtn", "tap Main/topInfoObj/buyGoldBtn");
+		Assert.True(Game.Find(Store + "/checkGold").GetComponent<UICheckbox>().isChecked);
+		Assert.Equal(new[] { "x 1,000 | 10 | ", "x 5,500 | 50 | 500%\n+500 보너스" }, Items());
+		Assert.False(Game.Shown(Store + "/labelPointDesc"));
+	}
+
+	[Fact]
+	public void Buying_crystals_is_refused_unpaid_and_a_paid_order_is_validated_credited_and_consumed()
+	{
+		User user = Enter("crystal", u => u.Items[User.Crystal] = 5000);
+		Game.Play("tap Main/topInfoObj/buyCrystalBtn", "tap " + Item);
+		Assert.Equal("크리스탈 [0099FF]10개[FFFFFF]를 [FF8800]1,100원[FFFFFF] 에 구입하시겠습니까 ?", Game.Label(Google + "/labelDesc"));
+		Assert.Equal("5,000", Game.Label(Store + "/labelCrystal"));
+		Game.Play("tap " + Google + "/buyButton");
+		Assert.Equal("아이템 구입이 취소되었습니다.", Game.Label(Box + "/labelDesc"));
+		Assert.False(Game.Shown(Google));
+
+		Game.Play("tap " + Box + "/positiveButton", "tap " + Item);
+		GooglePurchase paid = GoogleIAB.pay("101");
+		Game.Play("tap " + Google + "/buyButton");
+		Assert.Equal("아이템 구입이 완료되었습니다.", Game.Label(Box + "/labelDesc"));
+		Assert.Equal(5010, user.Item(User.Crystal));
+		Assert.Contains(paid.orderId, Game.Server.State.Orders);
+		Assert.Empty(GoogleIAB.owned);
+		Assert.Equal("5,010", Game.Label(Store + "/labelCrystal"));
+		Assert.False(XMainManager.instance.inputWait.isWait);
+	}
+
+	[Fact]
+	public void Crystals_buy_gold_and_skill_points_and_too_few_crystals_or_the_cap_are_refused()
+	{
+		User user = Enter("goods", u => { u.Items[User.Crystal] = 35; u.PaidSkillPoint = 29; });
+		const string buy = Store + "/purchasePublicObj";
+		Game.Play("tap Main/topInfoObj/buyGoldBtn", "tap " + Item);
+		Assert.Equal("골드 [0099FF]1,000개[FFFFFF]를 크리스탈 [FF8800]10개[FFFFFF] 에 구입하시겠습니까 ?", Game.Label(buy + "/labelDesc"));
+		Game.Play("tap " + buy + "/buyBtn");
+		Assert.Equal("아이템 구입이 완료되었습니다.", Game.Label(Box + "/labelDesc"));
+		Assert.Equal((25, 2000), (user.Item(User.Crystal), user.Item(User.Gold)));
+		Game.Play("wait 3");
+		Assert.Equal(("25", "2,000"), (Game.Label(Store + "/labelCrystal"), Game.Label(Store + "/labelGold")));
+
+		Game.Play("check " + Store + "/checkSkillPoint true", "tap " + Item, "tap " + buy + "/buyBtn");
+		Assert.Equal((5, 1, 30), (user.Item(User.Crystal), user.SkillPoint, user.PaidSkillPoint));
+		Assert.Equal("1", Game.Label(Store + "/labelSkill"));
+		Assert.Equal("구입 가능 포인트 : [FFAA00]0", Game.Label(Store + "/labelPointDesc"));
+		Game.Play("tap " + Item);
+		Assert.Equal("스킬포인트는 총30개 까지만 구입가능합니다\n\n총구입 포인트 : 30\n구입가능 포인트 : 0", Game.Label(Box + "/labelDesc"));
+		Assert.False(Game.Shown(buy));
+
+		Game.Play("check " + Store + "/checkGold true", "tap " + Item, "tap " + buy + "/buyBtn");
+		Assert.Equal("크리스탈이 모자라 골드 구입이 취소되었습니다.", Game.Label(Box + "/labelDesc"));
+		Assert.Equal((5, 2000), (user.Item(User.Crystal), user.Item(User.Gold)));
+	}
+
+	const string Coupon = Store + "/couponObj";
+
+	static string UseCoupon(string code)
+	{
+		Game.Play("set " + Coupon + "/inputCoupon0 " + code, "tap " + Coupon + "/acceptBtn");
+		return Game.Label(Box + "/labelDesc");
+	}
+
+	[Fact]
+	public void A_coupon_adds_its_items_once_expired_or_unknown_ones_are_refused_and_a_STUM_code_opens_the_recommender()
+	{
+		User friend = Game.Server.State.AddUser("friend" + Guid.NewGuid().ToString("N").Substring(0, 4), "pass1234", "Friend");
+		User user = Enter("coupon");
+		Game.Play("tap Main/mainPannel/optionBtn", "tap " + Option + "/contentsObj/shopBtn", "check " + Store + "/checkCoupon true");
+		Assert.False(Game.Shown(Store + "/itemGrid"));
+		Assert.Equal("쿠폰이 등록되었습니다.\n\n크리스탈 : +5\n에너지드링크 : +2\n골드 : +500", UseCoupon("GIFT-2014-OPEN-0001"));
+		Assert.Equal((5, 2, 1500), (user.Item(User.Crystal), user.Item(User.Energy), user.Item(User.Gold)));
+		Game.Play("wait 3");
+		Assert.Equal(("5", "1,500"), (Game.Label(Store + "/labelCrystal"), Game.Label(Store + "/labelGold")));
+		Assert.Equal("", Game.Find(Coupon + "/inputCoupon0").GetComponent<UIInput>().text);
+
+		Assert.Equal("이미 등록된 번호입니다.", UseCoupon("GIFT2014OPEN0001"));
+		Assert.Equal("기간이 만료된 번호입니다.", UseCoupon("GIFT 2013 XMAS 0001"));
+		Assert.Equal("유효하지 않은 번호입니다.", UseCoupon("GIFT-0000-0000-0000"));
+		Assert.Equal(1500, user.Item(User.Gold));
+
+		Assert.Equal("자신이 발급한 추천인 쿠폰은 등록할 수 없습니다.", UseCoupon("STUM-" + user.Uid.ToString("D12").Insert(8, "-").Insert(4, "-")));
+		UseCoupon("STUM-" + friend.Uid.ToString("D12").Insert(8, "-").Insert(4, "-"));
+		Assert.Equal("[00BBFF]Friend[FFFFFF] 님이 발급한 게임초대 쿠폰입니다.", Game.Label(Store + "/recommendRegObj/labelDesc1"));
+	}
+
+	[Fact]
+	public void Raising_a_skill_spends_its_points_not_enough_is_refused_and_reset_returns_them_for_gold()
+	{
+		User user = Enter("skill", u => u.SkillPoint = 4);
+		const string point = Option + "/stumPointObj";
+		Game.Play("tap Main/mainPannel/optionBtn", "tap " + Option + "/contentsObj/skillBtn");
+		Assert.Equal("4 포인트", Game.Label(point + "/textStumPoint"));
+		Game.Play("tap " + point + "/imgPlusGoldButton", "tap " + point + "/imgPlusGoldButton");
+		Assert.Equal("1 포인트", Game.Label(point + "/textStumPoint"));
+		Assert.Equal("[B9FE00]10 [FFFFFF]%  ([B9FE00]2[FFFFFF]/5)", Game.Label(point + "/textGoldBonus"));
+		Assert.Equal("main_top_PlusButton2", Game.Find(point + "/imgPlusGoldButton").GetComponent<UISprite>().spriteName);
+		Assert.Equal("main_top_PlusButton", Game.Find(point + "/imgPlusExpButton").GetComponent<UISprite>().spriteName);
+		Assert.Equal((1, 2), (user.SkillPoint, user.Skills["GOLD_BONUS"]));
+
+		Game.Play("tap " + point + "/imgPlusGoldButton");
+		Assert.Equal("스킬포인트가 모자랍니다.\n필요포인트 : 3", Game.Label(Box + "/labelDesc"));
+		Assert.Equal(2, user.Skills["GOLD_BONUS"]);
+
+		Game.Play("tap " + point + "/resetBtn");
+		Assert.Equal("스킬을 초기화하시겠습니까?\n\n보유골드 : 1000\n필요골드 : 20", Game.Label(Box + "/labelDesc"));
+		Game.Play("tap " + Box + "/positiveButton");
+		Assert.Equal((4, 980), (user.SkillPoint, user.Item(User.Gold)));
+		Assert.Empty(user.Skills);
+		Assert.Equal("4 포인트", Game.Label(point + "/textStumPoint"));
+		Assert.Equal("[B9FE00]0 [FFFFFF]%  ([B9FE00]0[FFFFFF]/5)", Game.Label(point + "/textGoldBonus"));
+	}
+}
