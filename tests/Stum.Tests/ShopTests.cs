@@ -165,4 +165,138 @@ public class ShopTests
 		Assert.Equal("4 포인트", Game.Label(point + "/textStumPoint"));
 		Assert.Equal("[B9FE00]0 [FFFFFF]%  ([B9FE00]0[FFFFFF]/5)", Game.Label(point + "/textGoldBonus"));
 	}
+
+	const string Play = "Main/playPanel";
+
+	/// <summary>Opens the play panel of a song as its music row does (an empty Play scene if the table has none yet).</summary>
+	static void OpenPlayPanel(int musicID)
+	{
+		Dictionary<string, Action> scenes = (Dictionary<string, Action>)typeof(PlayerLoop).GetField("s_Scenes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		scenes.TryAdd("Play", () => { });
+		XMainManager.instance.OpenPlayPannel(ZMusicDB.FindMusicData(musicID));
+		Game.Play("wait 1");
+	}
+
+	static string[] Reserved()
+	{
+		return Enumerable.Range(1, 8).Select(i => Play + "/invenItem" + i).Where(Game.Shown).Select(p => Game.Find(p).GetComponent<UISprite>().spriteName).ToArray();
+	}
+
+	[Fact]
+	public void Play_panel_inspects_reserves_and_removes_items_stores_the_favourite_and_Start_loads_the_song()
+	{
+		User user = Enter("play", u => { u.FreeEnergy = 3; u.Items[User.Gold] = 3000; });
+		OpenPlayPanel(101);
+		Assert.Equal("Blue Sky (Remix)", Game.Label(Play + "/labelTitle"));
+		Assert.Equal("main_music_Level01", Game.Find(Play + "/spriteDifficult").GetComponent<UISprite>().spriteName);
+		Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(1, 5).Select(i => Game.Shown(Play + "/freeEnergy" + i)));
+		Assert.Equal(new[] { "icon_LifeCapsul", "icon_Revival" }, Reserved());
+		Assert.Equal("3,000", Game.Label(Play + "/labelMyGold"));
+		Assert.Equal(("스텀타임 스타터", "500"), (Game.Label(Play + "/labelItemName"), Game.Label(Play + "/labelItemPrice")));
+
+		Game.Play("tap " + Play + "/REVIVE");
+		Assert.Equal("0", Game.Label(Play + "/labelItemPrice"));
+		Assert.EndsWith("\n[FFEE00]BEGINNER 난이도 음악에서는 무료입니다.", Game.Label(Play + "/labelItemDesc"));
+		Game.Play("tap " + Play + "/SHIELD", "tap " + Play + "/buyBtn");
+		Assert.Equal(new[] { "icon_LifeCapsul", "icon_Revival", "icon_Shield" }, Reserved());
+		Assert.Equal("2,700", Game.Label(Play + "/labelMyGold"));
+		Game.Play("tap " + Play + "/invenItem3");
+		Assert.Equal(2, Reserved().Length);
+		Game.Play("tap " + Play + "/BUYALL", "tap " + Play + "/buyBtn");
+		Assert.Equal(8, Reserved().Length);
+		Assert.Equal("800", Game.Label(Play + "/labelMyGold"));
+
+		Game.Play("check " + Play + "/favorBtn true");
+		Assert.Contains(101, user.Favorites);
+		Assert.True(ZMusicDB.FindMusicData(101).isFavor);
+
+		// the answer comes before the next frame; the song starts 1.3 s later
+		Game.Find(Play + "/startBtn").SendMessage("OnClick");
+		PlayerLoop.Run(0.5f);
+		Assert.Equal((2, 800), (user.FreeEnergy, user.Item(User.Gold)));
+		Assert.False(Game.Shown(Play + "/freeEnergy3"));
+		Assert.True(Game.Shown(Play + "/energyEffect"));
+		Game.Play("wait 1");
+		Assert.Equal("Play", PlayerLoop.loadedLevelName);
+		Assert.Equal(101, ZGameMusic.CurMusic.musicData.musicID);
+		Assert.Equal(8, ZGameMusic.CurMusic.playItems.Count);
+		Assert.Equal(user.PlayKey, ZGameNet.netPlayKey);
+		Assert.Equal(2, ZGameApp.Player.freeEnergy);
+	}
+
+	static void Reenter()
+	{
+		PlayerLoop.LoadScene("Main");
+		PlayerLoop.RunUntilIdle();
+	}
+
+	[Fact]
+	public void Play_request_spends_free_energy_first_then_paid_charges_only_paid_items_and_needs_energy()
+	{
+		User user = Enter("energy", u => { u.FreeEnergy = 1; u.Items[User.Energy] = 1; });
+		ZMusicDB.FindMusicData(102).level = 2;
+		OpenPlayPanel(102);
+		Assert.Equal(new[] { "icon_LifeCapsul" }, Reserved());
+		Game.Play("tap " + Play + "/LIFECAPSULE");
+		Assert.Equal("0", Game.Label(Play + "/labelItemPrice"));
+		Assert.EndsWith("\n[FFEE00]EASY 난이도 음악에서는 무료입니다.", Game.Label(Play + "/labelItemDesc"));
+		Game.Play("tap " + Play + "/REVIVE", "tap " + Play + "/buyBtn");
+		Assert.Equal("500", Game.Label(Play + "/labelMyGold"));
+		Game.Find(Play + "/startBtn").SendMessage("OnClick");
+		PlayerLoop.Run(0.5f);
+		Assert.Equal((0, 1, 500), (user.FreeEnergy, user.Item(User.Energy), user.Item(User.Gold)));
+		Assert.False(Game.Shown(Play + "/freeEnergy1"));
+		Game.Play("wait 1");
+		Assert.Equal(new[] { ITEM_ID.LIFECAPSULE, ITEM_ID.REVIVE }, ZGameMusic.CurMusic.playItems);
+
+		Reenter();
+		OpenPlayPanel(103);
+		Assert.Empty(Reserved());
+		Game.Find(Play + "/startBtn").SendMessage("OnClick");
+		PlayerLoop.Run(0.5f);
+		Assert.Equal((0, 0), (user.FreeEnergy, user.Item(User.Energy)));
+		Assert.Equal("0", Game.Label(Play + "/labelMyEnergy"));
+		Game.Play("wait 1");
+
+		Reenter();
+		OpenPlayPanel(103);
+		Game.Play("tap " + Play + "/startBtn");
+		Assert.Equal("에너지 드링크가 부족하여 게임을 시작할 수 없습니다.", Game.Label(Box + "/labelDesc"));
+		Assert.Equal("Main", PlayerLoop.loadedLevelName);
+	}
+
+	[Fact]
+	public void A_paid_order_left_unconsumed_is_credited_when_the_shop_opens_and_an_order_already_credited_stays_pending()
+	{
+		User user = Enter("pending");
+		GoogleIAB.pay("102");
+		Game.Play("tap Main/topInfoObj/buyCrystalBtn", "tap " + Item, "wait 3");
+		Assert.Equal(55, user.Item(User.Crystal));
+		Assert.Empty(GoogleIAB.owned);
+		Assert.Equal("55", Game.Label(Store + "/labelCrystal"));
+		Assert.True(Game.Shown(Google + "/buyButton"));
+
+		GooglePurchase paid = GoogleIAB.pay("101");
+		Game.Server.State.Orders.Add(paid.orderId);
+		Game.Play("tap " + Google + "/buyButton");
+		Assert.Equal("아이템을 구입할 수 없습니다.", Game.Label(Box + "/labelDesc"));
+		Assert.Equal(55, user.Item(User.Crystal));
+		Assert.Equal(new[] { paid }, GoogleIAB.owned);
+		GoogleIAB.owned.Clear();
+	}
+
+	[Fact]
+	public void Coupons_used_up_or_needing_a_phone_empty_boxes_and_a_second_recommender_are_refused()
+	{
+		User other = Game.Server.State.AddUser("other" + Guid.NewGuid().ToString("N").Substring(0, 4), "pass1234", "Other");
+		other.Coupons.Add("GIFTONLY1USE0001");
+		Enter("rules", u => { u.PhoneVerified = false; u.Recommander = other.Uid; });
+		Game.Play("tap Main/mainPannel/optionBtn", "tap " + Option + "/contentsObj/shopBtn", "check " + Store + "/checkCoupon true");
+		Game.Play("tap " + Coupon + "/acceptBtn");
+		Assert.Equal("쿠번 번호를 입력해 주세요.", Game.Label(Box + "/labelDesc"));
+		Assert.Equal("사용횟수가 만료된 번호입니다.", UseCoupon("giftonly1use0001"));
+		Assert.Equal("휴대폰 번호인증 후에 사용하시기 바랍니다.", UseCoupon("GIFTPHONE0000001"));
+		Assert.StartsWith("추천인 등록을 위한 쿠폰입니다.", UseCoupon("STUM" + other.Uid.ToString("D12")));
+		Assert.False(Game.Shown(Store + "/recommendRegObj"));
+	}
 }

@@ -506,7 +506,7 @@ public class XPlayPannel : MonoBehaviour
 					}
 					    			
 					audio.PlayOneShot(startSound);
-					if (oldPaidEnergy > 0)
+					if (oldPaidEnergy > ZGameApp.Player.paidEnergy)
 					{
 						energyEffect.GetComponent<XEnergyCost>().InitPos(null);
 						// update energy
