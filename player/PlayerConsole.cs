@@ -90,6 +90,7 @@ public sealed class PlayerConsole
 				PlayerLoop.PressKey(KeyCode.Escape);
 				return true;
 			case "alert": EtceteraAndroid.answerAlert(line(w, 1)); return true;
+			case "photo": EtceteraAndroid.answerPhoto(line(w, 1)); return true;
 			case "wait": PlayerLoop.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return true;
 		}
 		return false;

@@ -1,6 +1,7 @@
 // The scene table: the least that the missing Unity scene files held. For each scene its root object and
 // manager component, the components that sit on placeholder objects, and the references and event
 // wiring (NGUI button messages, tween callbacks) that the code reads but never sets.
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class Scenes
@@ -282,5 +283,142 @@ public static class Scenes
 		notice.labelDesc.transform.parent = notice.noticeObj.transform;
 		box.giftItemPrefab.AddComponent<XMailboxGiftItem>();
 		Button(Child(box.giftItemPrefab, "getBtn", true), box.giftItemPrefab, "OnButtonGetItem");
+		Dots(root, dots, mainObj);
+	}
+
+	// a Dots page prefab: an inactive template under the Dots panel, with its back button
+	static T DotsPage<T>(GameObject dots, string name) where T : XDots
+	{
+		GameObject page = Child(dots, name);
+		Button(Child(page, "backBtn", true), page, "OnButtonBack");
+		return page.AddComponent<T>();
+	}
+
+	// buttons named after their functions: OnButtonGPSPolicy -> gpsPolicyBtn
+	static void DotsButtons(GameObject page, params string[] functions)
+	{
+		foreach (string f in functions)
+			Button(Child(page, Regex.Replace(f.Substring(8), "^[A-Z]+(?=[A-Z][a-z]|$)|^[A-Z]", m => m.Value.ToLower()) + "Btn", true), page, f);
+	}
+
+	// the Dots panel (portrait): its manager, the lobby's buttons that open it, the page prefabs and the photo editor
+	static void Dots(GameObject root, GameObject dots, GameObject mainPannel)
+	{
+		XDotsManager manager = dots.AddComponent<XDotsManager>();
+		manager.MainUIMgr = Swap(manager.MainUIMgr, mainPannel);
+		manager.HomePrefab.name = "Home";
+		manager.AddFriendPrefab.name = "AddFriend";
+		manager.ChangePhonePrefab.name = "ChangePhone";
+		Button(Child(dots, "homeBtn", true), dots, "OnButtonHome");
+		foreach (string open in new[] { "OnTweenOpen", "OnTweenOpenAccout" })
+		{
+			UIButtonTween button = Child(mainPannel, open == "OnTweenOpen" ? "dotsBtn" : "dotsAccountBtn", true).AddComponent<UIButtonTween>();
+			button.tweenTarget = dots;
+			button.eventReceiver = dots;
+			button.callWhenFinished = open;
+		}
+		Button(Child(mainPannel, "dotsAddFriendBtn", true), root, "OnDotsAddFriend");
+
+		// the photo crop editor: a 256 square with its corners, over the picture
+		XResizePhoto resize = manager.resizePhoto;
+		resize.transform.parent = manager.photoEditor.transform;
+		resize.tRect.localScale = new Vector3(256f, 256f, 1f);
+		XResizeRect rect = resize.tRect.gameObject.AddComponent<XResizeRect>();
+		rect.resizeMgr = Swap(rect.resizeMgr, resize);
+		Transform[] corners = { resize.tLeftTop, resize.tRightTop, resize.tLeftBottom, resize.tRightBottom };
+		for (int i = 0; i < 4; i++)
+		{
+			XResizePoint point = corners[i].gameObject.AddComponent<XResizePoint>();
+			point.domain = new Vector3(i % 2 == 0 ? -1f : 1f, i < 2 ? 1f : -1f, 0f);
+			corners[i].localPosition = point.domain * 128f;
+			point.resizeMgr = Swap(point.resizeMgr, resize);
+		}
+		Button(Child(manager.photoEditor, "saveBtn", true), resize.gameObject, "OnButtonSave");
+		Button(Child(manager.photoEditor, "cancelBtn", true), resize.gameObject, "OnButtonCancel");
+
+		// list items: a friend (photo, ID, status; a tap opens the profile), "all friends", "more"
+		GameObject friendItem = Child(dots, "FriendItem");
+		XDotsFriendItem item = friendItem.AddComponent<XDotsFriendItem>();
+		GameObject friendAll = Child(dots, "FriendAll");
+		friendAll.AddComponent<XDotsFriendAll>();
+		GameObject friendMore = Child(dots, "FriendMore");
+		friendMore.AddComponent<XDotsFriendMore>();
+
+		XDotsFriends friends = DotsPage<XDotsFriends>(dots, "Friends");
+		friends.friendItemPrefab = Swap(friends.friendItemPrefab, friendItem);
+		friends.friendMorePrefab = Swap(friends.friendMorePrefab, friendMore);
+
+		XDotsUser user = DotsPage<XDotsUser>(dots, "User");
+		item.UserPrefab = Swap(item.UserPrefab, user.gameObject);
+		user.FriendItemPrefab = Swap(user.FriendItemPrefab, friendItem);
+		user.FriendAllPrefab = Swap(user.FriendAllPrefab, friendAll);
+		user.FriendsPrefab = Swap(user.FriendsPrefab, friends.gameObject);
+		Button(user.buttonFriendAdd, user.gameObject, "OnButtonFriendAdd");
+		Button(user.buttonFriendRemove, user.gameObject, "OnButtonFriendRemove");
+
+		XDotsFindDotsID find = DotsPage<XDotsFindDotsID>(dots, "FindDotsID");
+		find.friendItemPrefab = Swap(find.friendItemPrefab, friendItem);
+		find.friendMorePrefab = Swap(find.friendMorePrefab, friendMore);
+		Submit(find.inputFindID, find.gameObject, "OnInputSubmit");
+		XDots addFriend = manager.AddFriendPrefab.AddComponent<XDots>();
+
+		// phone verification: the number, the code, the remaining time
+		XDotsPhoneVerify phone = manager.ChangePhonePrefab.AddComponent<XDotsPhoneVerify>();
+		Button(Child(manager.ChangePhonePrefab, "backBtn", true), manager.ChangePhonePrefab, "OnButtonBack");
+		for (int i = 0; i < phone.inputNum.Length; i++)
+			Submit(phone.inputNum[i] = Child<UIInput>(phone.contentsObj, "inputNum" + i), manager.ChangePhonePrefab, "OnInputNumSumit");
+		Button(phone.sendVerifyButton, manager.ChangePhonePrefab, "OnButtonSendVerify");
+		Button(phone.okVerifyButton.gameObject, manager.ChangePhonePrefab, "OnButtonOkVerify");
+
+		XDotsChangeEmail email = DotsPage<XDotsChangeEmail>(dots, "ChangeEmail");
+		Button(email.sendVerifyButton, email.gameObject, "OnButtonVerify");
+		DotsButtons(email.gameObject, "OnButtonChange");
+		XDotsContactUs contact = DotsPage<XDotsContactUs>(dots, "ContactUs");
+		DotsButtons(contact.gameObject, "OnButtonSend");
+
+		// the account page: info, name and gender, photo slots, sub-pages, password popup, sign-ins
+		XDotsAccount account = DotsPage<XDotsAccount>(dots, "Account");
+		Submit(account.inputFirstName, account.gameObject, "OnInputFirstNameSubmit");
+		Submit(account.inputLastName, account.gameObject, "OnInputLastNameSubmit");
+		Notify(account.checkMale, account.gameObject, "OnCheckChangeMan");
+		Notify(account.checkFemale, account.gameObject, "OnCheckChangeWoman");
+		account.checkMale.radioButtonRoot = account.checkFemale.radioButtonRoot = account.transform;
+		for (int i = 0; i < 4; i++)
+		{
+			account.texPhoto[i] = Child<UITexture>(account.gameObject, "photoSlot" + (i + 1));
+			XDotsPhotoUploadItem upload = account.texPhoto[i].gameObject.AddComponent<XDotsPhotoUploadItem>();
+			upload.photoSlot = i + 1;
+			upload.target = Swap(upload.target, account.gameObject);
+		}
+		account.ChangePhonePrefab = Swap(account.ChangePhonePrefab, manager.ChangePhonePrefab);
+		account.ChangeEmailPrefab = Swap(account.ChangeEmailPrefab, email.gameObject);
+		account.ContactUsPrefab = Swap(account.ContactUsPrefab, contact.gameObject);
+		account.DotsPolicyPrefab = Swap(account.DotsPolicyPrefab, DotsPage<XDotsPolicy>(dots, "DotsPolicy").gameObject);
+		account.GPSPolicyPrefab = Swap(account.GPSPolicyPrefab, DotsPage<XDotsPolicy>(dots, "GPSPolicy").gameObject);
+		account.PrivacyPolicyPrefab = Swap(account.PrivacyPolicyPrefab, DotsPage<XDotsPolicy>(dots, "PrivacyPolicy").gameObject);
+		account.UsingPolicyPrefab = Swap(account.UsingPolicyPrefab, DotsPage<XDotsPolicy>(dots, "UsingPolicy").gameObject);
+		DotsButtons(account.gameObject, "OnButtonChangePhone", "OnButtonChangeEmail", "OnButtonDotsPolicy", "OnButtonGPSPolicy", "OnButtonPrivacyPolicy",
+			"OnButtonUsingPolicy", "OnButtonContactUs", "OnButtonLogout", "OnButtonWithdraw", "OnButtonEmailResend", "OnButtonChoosePhoto",
+			"OnButtonTakePhoto", "OnButtonFacebook", "OnButtonTwitter");
+		GameObject password = Child(account.gameObject, "ChangePassword");
+		password.AddComponent<XDotsChangePassword>();
+		DotsButtons(password, "OnButtonOK");
+		Activate(Child(account.gameObject, "changePasswordBtn", true), password);
+
+		// home: my profile, first friends, photo slots, status message
+		XDotsHome home = manager.HomePrefab.AddComponent<XDotsHome>();
+		home.FriendItemPrefab = Swap(home.FriendItemPrefab, friendItem);
+		home.FriendAllPrefab = Swap(home.FriendAllPrefab, friendAll);
+		home.FriendsPrefab = Swap(home.FriendsPrefab, friends.gameObject);
+		home.AccountPrefab = Swap(home.AccountPrefab, account.gameObject);
+		home.AddFriendPrefab = Swap(home.AddFriendPrefab, addFriend.gameObject);
+		Submit(home.inputStatus, manager.HomePrefab, "OnStatusChange");
+		DotsButtons(manager.HomePrefab, "OnButtonOption", "OnButtonAddFriend");
+		for (int i = 0; i < 4; i++)
+		{
+			XDotsPhotoItem photo = Child<UITexture>(manager.HomePrefab, "photo" + (i + 1)).gameObject.AddComponent<XDotsPhotoItem>();
+			photo.photoSlot = i + 1;
+			photo.target = Swap(photo.target, manager.HomePrefab);
+		}
 	}
 }

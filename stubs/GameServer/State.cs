@@ -51,6 +51,9 @@ namespace GameServer
 		public readonly List<Mail> Mails = new List<Mail>();
 		public readonly byte[][] Photos = new byte[4][];
 		public int MainPhoto;
+		public string Gender, Status, FirstName, LastName;
+		public readonly List<int> Friends = new List<int>();
+		public readonly List<string> Inquiries = new List<string>();
 
 		public int Item(int id) { return Items.GetValueOrDefault(id); }
 

@@ -46,9 +46,20 @@ namespace UnityEngine
 			m_Pixels = new Color[width * height];
 		}
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { this.format = format; }
+
+		public TextureFormat format { get; private set; } = TextureFormat.ARGB32;
 
 		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
+
+		/// <summary>The block from (x, y), rows bottom-up.</summary>
+		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+		{
+			Color[] block = new Color[blockWidth * blockHeight];
+			for (int row = 0; row < blockHeight; row++)
+				System.Array.Copy(m_Pixels, (y + row) * width + x, block, row * blockWidth, blockWidth);
+			return block;
+		}
 
 		public void SetPixels(Color[] colors) { m_Pixels = (Color[])colors.Clone(); }
 

@@ -59,6 +59,9 @@ namespace UnityEngine
 
 		/// <summary>Draws nothing: the target texture keeps its blank pixels.</summary>
 		public void Render() { }
+
+		/// <summary>A ray into the screen from a point in pixels (world units are pixels here).</summary>
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(new Vector3(position.x, position.y, -1f), Vector3.forward); }
 	}
 
 	public class Collider : Component

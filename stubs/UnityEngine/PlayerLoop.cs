@@ -190,6 +190,8 @@ namespace UnityEngine
 		// the object's active-in-hierarchy state has turned to 'active': run the messages down the tree
 		internal static void ActivationChanged(GameObject go, bool active)
 		{
+			// the children it has now: one that an Awake here instantiates under it has had its own messages
+			Transform[] children = go.transform.m_Children.ToArray();
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				if (!(c is MonoBehaviour b) || b.m_Destroyed) continue;
@@ -200,7 +202,7 @@ namespace UnityEngine
 					b.StopAllCoroutines();
 				}
 			}
-			foreach (Transform child in go.transform.m_Children.ToArray())
+			foreach (Transform child in children)
 				if (child.gameObject.m_ActiveSelf) ActivationChanged(child.gameObject, active);
 		}
 

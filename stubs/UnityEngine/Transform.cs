@@ -110,6 +110,11 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
 
+		// positions are not turned by rotations here, so neither are directions
+		public Vector3 TransformDirection(Vector3 direction) { return direction; }
+
+		public Vector3 InverseTransformDirection(Vector3 direction) { return direction; }
+
 		public void Translate(Vector3 translation) { localPosition += translation; }
 
 		public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }

@@ -100,8 +100,23 @@ public class UISlider : MonoBehaviour
 
 public class UICamera : MonoBehaviour
 {
+	public enum ClickNotification { None, Always, BasedOnDelta }
+
+	/// <summary>A touch: its screen position and whether it still makes a click.</summary>
+	public class MouseOrTouch
+	{
+		public Vector2 pos;
+		public ClickNotification clickNotification = ClickNotification.Always;
+	}
+
 	/// <summary>The camera whose events are being handled: the scene's UI camera.</summary>
 	public static UICamera current { get { return Object.FindObjectOfType<UICamera>(); } }
+
+	public static Camera currentCamera { get { UICamera c = current; return c != null ? c.GetComponent<Camera>() : null; } }
+
+	/// <summary>The touch being handled and where it hit; the console's taps carry no position.</summary>
+	public static MouseOrTouch currentTouch = new MouseOrTouch();
+	public static RaycastHit lastHit;
 }
 
 public class UITable : MonoBehaviour

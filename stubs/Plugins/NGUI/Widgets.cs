@@ -2,6 +2,8 @@
 // Event targets that the scene may leave unset are [HideInInspector], so they get no placeholder.
 using UnityEngine;
 
+public class UIRoot : MonoBehaviour { }
+
 public class UIWidget : MonoBehaviour
 {
 	[SerializeField] Color mColor = Color.white;
