@@ -91,6 +91,10 @@ public sealed class PlayerConsole
 				return true;
 			case "alert": EtceteraAndroid.answerAlert(line(w, 1)); return true;
 			case "photo": EtceteraAndroid.answerPhoto(line(w, 1)); return true;
+			case "device":
+				if (w.Length < 3) return false;
+				AndroidJavaObject.answers[w[1]] = rest;
+				return true;
 			case "wait": PlayerLoop.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return true;
 		}
 		return false;

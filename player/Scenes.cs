@@ -360,7 +360,38 @@ public static class Scenes
 		find.friendItemPrefab = Swap(find.friendItemPrefab, friendItem);
 		find.friendMorePrefab = Swap(find.friendMorePrefab, friendMore);
 		Submit(find.inputFindID, find.gameObject, "OnInputSubmit");
-		XDots addFriend = manager.AddFriendPrefab.AddComponent<XDots>();
+
+		// the add-friend page: recommended users, the ways to find friends, the invitations and their pages
+		XDotsAddFriend addFriend = manager.AddFriendPrefab.AddComponent<XDotsAddFriend>();
+		Button(Child(manager.AddFriendPrefab, "backBtn", true), manager.AddFriendPrefab, "OnButtonBack");
+		addFriend.userPrefab = Swap(addFriend.userPrefab, user.gameObject);
+		addFriend.friendsPrefab = Swap(addFriend.friendsPrefab, friends.gameObject);
+		addFriend.findDotsIDPrefab = Swap(addFriend.findDotsIDPrefab, find.gameObject);
+		for (int i = 0; i < addFriend.recommendFriend.Length; i++)
+		{
+			addFriend.recommendFriend[i] = Child(manager.AddFriendPrefab, "recommend" + (i + 1));
+			addFriend.recommendFriend[i].AddComponent<UITexture>();
+			XDotsRecommendFriendPhoto recommend = addFriend.recommendFriend[i].AddComponent<XDotsRecommendFriendPhoto>();
+			recommend.receiveObject = Swap(recommend.receiveObject, manager.AddFriendPrefab);
+		}
+		DotsButtons(manager.AddFriendPrefab, "OnButtonRecommendMore", "OnButtonFindFacebook", "OnButtonFindContacts", "OnButtonFindDotsID",
+			"OnButtonFindRadar", "OnButtonFindFollow", "OnButtonInviteKakao", "OnButtonInviteFacebook", "OnButtonFacebookPosting",
+			"OnButtonTwitterPosting", "OnButtonInviteCopyURL", "OnButtonInviteContacts", "OnButtonInviteEmail");
+		XDotsInviteEmail inviteEmail = DotsPage<XDotsInviteEmail>(dots, "InviteEmail");
+		Button(Child(inviteEmail.gameObject, "sendEmailBtn", true), inviteEmail.gameObject, "OnButttonSendEmail");
+		addFriend.inviteEmailPrefab = Swap(addFriend.inviteEmailPrefab, inviteEmail.gameObject);
+		XDotsInvitePhoneFriends invitePhone = DotsPage<XDotsInvitePhoneFriends>(dots, "InvitePhone");
+		invitePhone.friendMorePrefab = Swap(invitePhone.friendMorePrefab, friendMore);
+		invitePhone.friendItemPrefab.name = "InvitePhoneItem";
+		invitePhone.friendItemPrefab.AddComponent<XDotsInvitePhoneFriendItem>();
+		DotsButtons(invitePhone.friendItemPrefab, "OnButtonInvite");
+		addFriend.invitePhonePrefab = Swap(addFriend.invitePhonePrefab, invitePhone.gameObject);
+		XDotsFacebookFriends inviteFacebook = DotsPage<XDotsFacebookFriends>(dots, "InviteFacebook");
+		inviteFacebook.friendMorePrefab = Swap(inviteFacebook.friendMorePrefab, friendMore);
+		inviteFacebook.inviteFriendItemPrefab.name = "InviteFacebookItem";
+		inviteFacebook.inviteFriendItemPrefab.AddComponent<XDotsFacebookFriendItem>();
+		DotsButtons(inviteFacebook.inviteFriendItemPrefab, "OnButtonInvite");
+		addFriend.inviteFacebookPrefab = Swap(addFriend.inviteFacebookPrefab, inviteFacebook.gameObject);
 
 		// phone verification: the number, the code, the remaining time
 		XDotsPhoneVerify phone = manager.ChangePhonePrefab.AddComponent<XDotsPhoneVerify>();

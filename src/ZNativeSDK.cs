@@ -1,4 +1,6 @@
 // 안드로이드 플러그인 연결
+using UnityEngine;
+
 public static class ZNativeSDK
 {
 	public static void InitSDK()
@@ -68,6 +70,17 @@ public static class ZNativeSDK
 		FacebookAndroid.logout();
 	}
 
+	public static bool FacebookHasAccessToken()
+	{
+		return !string.IsNullOrEmpty(Facebook.instance.accessToken);
+	}
+
+	// 친구 목록 (설치 여부, 점수 포함)
+	public static void FacebookFriends(System.Action<string, object> completionHandler)
+	{
+		Facebook.instance.getFriends(completionHandler);
+	}
+
 	// 트위터
 	public static void TwitterInit()
 	{
@@ -87,5 +100,17 @@ public static class ZNativeSDK
 	public static void TwitterLogout()
 	{
 		TwitterAndroid.logout();
+	}
+
+	// 문자 보내기: 플러그인이 SMS 작성 화면을 연다
+	public static void SMSComposer(string message, string phoneNumber)
+	{
+		using (AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject obj_Activity = cls_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+		using (AndroidJavaClass cls_StumUnityPlugin = new AndroidJavaClass("com.alremex.stumplugin.StumUnityPluginActivity"))
+		using (AndroidJavaObject obj_StumUnityPlugin = cls_StumUnityPlugin.CallStatic<AndroidJavaObject>("instance"))
+		{
+			obj_StumUnityPlugin.Call("ShowSMSComposer", obj_Activity, phoneNumber, message);
+		}
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the STUM game server: the Dots social pages (profiles, friends, account, photo slots).
+// Stand-in for the STUM game server: the Dots social pages (profiles, friends, account, photo slots, finding
+// and inviting friends).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -149,6 +150,60 @@ namespace GameServer
 		{
 			int slot = Slot(c);
 			return Ok("src", c.User.Photos[slot] != null ? PhotoUrl(c.User, slot) : "0");
+		}
+	
+		bool Stranger(Call c, User u) { return u != c.User && !c.User.Friends.Contains(u.Uid); }
+
+		/// <summary>Up to 20 users who are not my friends: my friends' friends first, then the newest.</summary>
+		[Path("/dots/friend_find_recommend.php")]
+		Dictionary<string, object> FindRecommend(Call c)
+		{
+			IEnumerable<User> friendsOfFriends = c.User.Friends.Select(State.FindUser).Where(f => f != null).SelectMany(f => f.Friends).Select(State.FindUser);
+			return Ok("friend", friendsOfFriends.Concat(Enumerable.Reverse(State.Users)).Where(u => u != null && Stranger(c, u))
+				.Distinct().Take(20).Select(u => u.Uid).ToArray());
+		}
+
+		/// <summary>[index, uid] of the users whose phone is a listed number ({"data":[{"index","number"}]}).</summary>
+		[Path("/dots/friend_find_phone.php")]
+		Dictionary<string, object> FindPhone(Call c)
+		{
+			List<object> found = new List<object>();
+			foreach (JsonElement contact in JsonDocument.Parse(c.Get("phonelist")).RootElement.GetProperty("data").EnumerateArray())
+				foreach (User u in State.Users.Where(u => u.Phone.Length > 0 && u.Phone.Replace("-", "") == contact.GetProperty("number").GetString()))
+					found.Add(new object[] { int.Parse(contact.GetProperty("index").GetString()), u.Uid });
+			return Ok("friend", found);
+		}
+
+		/// <summary>The users within 5 km of my last stored position (none while it is unknown).</summary>
+		[Path("/dots/friend_find_position.php")]
+		Dictionary<string, object> FindPosition(Call c)
+		{
+			User me = c.User;
+			Func<User, bool> known = u => u.Latitude != 0f || u.Longitude != 0f;
+			Func<User, double> km = u => 111.2 * Math.Sqrt(Math.Pow(u.Latitude - me.Latitude, 2) + Math.Pow((u.Longitude - me.Longitude) * Math.Cos(me.Latitude * Math.PI / 180), 2));
+			return Ok("friend", known(me) ? State.Users.Where(u => u != me && known(u) && km(u) <= 5).Select(u => u.Uid).ToArray() : new int[0]);
+		}
+
+		/// <summary>The users who added me.</summary>
+		[Path("/dots/follower.php")]
+		Dictionary<string, object> Follower(Call c)
+		{
+			return Ok("friend", State.Users.Where(u => u.Friends.Contains(c.User.Uid)).Select(u => u.Uid).ToArray());
+		}
+
+		/// <summary>The user's recommender code: STUM and the uid in 12 digits.</summary>
+		[Path("/stum/recommander_publish.php")]
+		Dictionary<string, object> RecommanderPublish(Call c)
+		{
+			return Ok("recommander", "STUM" + c.User.Uid.ToString("D12"));
+		}
+
+		/// <summary>The stand-in sends no mail: the invitation prints on the console.</summary>
+		[Path("/dots/invite_email.php")]
+		Dictionary<string, object> InviteEmail(Call c)
+		{
+			Console.WriteLine("[mail to " + c.Get("email") + "] " + c.Get("recv") + " 님, " + c.Get("from") + " 님이 STUM 으로 초대합니다.");
+			return Ok();
 		}
 	}
 }

@@ -1,5 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine.dll): the device. A fixed screen, no sensors: the Back key
-// comes from the console (PlayerLoop.PressKey), the location service is not enabled by the user.
+// comes from the console (PlayerLoop.PressKey), the location service is not enabled by the user. The
+// device's Java side answers from a table of named answers (the console's `device NAME VALUE`).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
 namespace UnityEngine
 {
 	public enum KeyCode { None = 0, Escape = 27 }
@@ -56,4 +61,42 @@ namespace UnityEngine
 	}
 
 	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+	/// <summary>An object of the device's Java side. A call is answered from the table of named answers, by the
+	/// call's name (the game plugin's contacts and Kakao calls by the short names "contacts" and "kakao"); an
+	/// unset answer is the type's default, and a call for a Java object gives that object. A call for nothing prints.</summary>
+	public class AndroidJavaObject : IDisposable
+	{
+		public static readonly Dictionary<string, string> answers = new Dictionary<string, string>();
+		static readonly Dictionary<string, string> s_Names = new Dictionary<string, string> { { "GetContactsPhoneData", "contacts" }, { "isAvailableIntent", "kakao" } };
+		readonly string m_Name;
+
+		public AndroidJavaObject(string className, params object[] args) { m_Name = className; }
+
+		public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
+
+		public void Call(string methodName, params object[] args)
+		{
+			Console.WriteLine("[device] " + methodName + "(" + string.Join(", ", args) + ")");
+		}
+
+		public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(methodName); }
+
+		public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
+
+		static T Answer<T>(string name)
+		{
+			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(name);
+			return answers.TryGetValue(s_Names.GetValueOrDefault(name, name), out string value) ? (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture) : default(T);
+		}
+
+		public override string ToString() { return m_Name; }
+
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
 }

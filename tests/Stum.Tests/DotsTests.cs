@@ -13,6 +13,8 @@ public class DotsTests
 		Game.Start();
 		FacebookAndroid.logout();
 		TwitterAndroid.logout();
+		Facebook.instance.accessToken = null;
+		AndroidJavaObject.answers.Clear();
 	}
 
 	const string Dots = "Main/Dots", Home = Dots + "/Home(Clone)", Account = Dots + "/Account(Clone)";
@@ -297,19 +299,98 @@ public class DotsTests
 	}
 
 	[Fact]
-	public void D8_find_by_nickname_lists_the_matches_but_me_and_my_friends()
+	public void D8_finds_recommended_users_by_nickname_contacts_nearby_and_followers_but_not_me_or_my_friends()
 	{
-		string word = "z" + Guid.NewGuid().ToString("N").Substring(0, 4);
-		User friend = NewUser("f"), stranger = NewUser("s");
+		string word = "z" + Guid.NewGuid().ToString("N").Substring(0, 4), number = "010" + new System.Random().Next(10000000, 99999999);
+		User friend = NewUser("f"), stranger = NewUser("s"), near = NewUser("n"), follower = NewUser("w");
+		User[] theirs = { NewUser("g"), NewUser("g"), NewUser("g"), NewUser("g"), NewUser("g") };
+		Befriend(friend, theirs);
+		theirs[0].Photos[0] = Jpeg(Color.red, 8);
 		friend.Nickname = word + "Friend";
 		stranger.Nickname = "The" + word.ToUpper();
-		User me = Enter("finder", u => { u.Nickname = word + "Me"; Befriend(u, friend); });
-		const string Find = Dots + "/FindDotsID(Clone)";
-		Game.Play("tap Main/mainPannel/dotsBtn");
-		XDotsManager.GetInstance().AddDots(Game.Find(Dots + "/FindDotsID"));
-		Game.Play("set " + Find + "/inputFindID " + word);
+		stranger.Phone = number.Substring(0, 3) + "-" + number.Substring(3, 4) + "-" + number.Substring(7);
+		near.Latitude = 37.51f;
+		near.Longitude = 127.01f;
+		User me = Enter("finder", u => { u.Nickname = word + "Me"; u.Latitude = 37.5f; u.Longitude = 127f; Befriend(u, friend); });
+		Befriend(follower, me);
+		Befriend(friend, me);
+		const string Add = Dots + "/AddFriend(Clone)", List = Dots + "/Friends(Clone)", Find = Dots + "/FindDotsID(Clone)";
+		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn");
+		Assert.True(Game.Shown(Add + "/recommend4"));
+		Assert.Equal(8, Game.Find(Add + "/recommend1").GetComponent<UITexture>().mainTexture.width);
+		Game.Play("tap " + Add + "/recommend1");
+		Assert.Equal(theirs[0].Nickname, Game.Label(Dots + "/User(Clone)/labelUserID"));
+		Game.Play("key escape", "tap " + Add + "/recommendMoreBtn");
+		Assert.Equal("STUM 추천 유저", Game.Label(List + "/labelTitle"));
+		Assert.Equal(theirs[0].Nickname, Game.Label(List + "/friendGrid/FriendItem(Clone)/labelUserID"));
+
+		Game.Play("key escape", "tap " + Add + "/findDotsIDBtn", "set " + Find + "/inputFindID " + word);
 		Assert.Equal(1, Items(Find + "/friendGrid"));
 		Assert.Equal(stranger.Nickname, Game.Label(Find + "/friendGrid/FriendItem(Clone)/labelUserID"));
+
+		Game.Play("key escape", "device contacts {\"data\":[{\"name\":\"Kim\",\"number\":\"" + number + "\"},{\"name\":\"Lee\",\"number\":\"01000000000\"}]}",
+			"tap " + Add + "/findContactsBtn");
+		Assert.Equal("연락처에 있는 유저", Game.Label(List + "/labelTitle"));
+		Assert.Equal(1, Items(List + "/friendGrid"));
+		Assert.Equal("Kim " + number, Game.Label(List + "/friendGrid/FriendItem(Clone)/labelStatus"));
+
+		Game.Play("key escape", "tap " + Add + "/findRadarBtn");
+		Assert.Equal(1, Items(List + "/friendGrid"));
+		Assert.Equal(near.Nickname, Game.Label(List + "/friendGrid/FriendItem(Clone)/labelUserID"));
+		Game.Play("key escape", "tap " + Add + "/findFollowBtn");
+		Assert.Equal(1, Items(List + "/friendGrid"));
+		Assert.Equal(follower.Nickname, Game.Label(List + "/friendGrid/FriendItem(Clone)/labelUserID"));
+	}
+
+	[Fact]
+	public void D8_facebook_friends_are_refused_without_a_sign_in_and_listed_when_they_play()
+	{
+		User player = NewUser("fbuser");
+		Enter("fbme");
+		const string Add = Dots + "/AddFriend(Clone)", List = Dots + "/Friends(Clone)";
+		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn", "tap " + Add + "/findFacebookBtn");
+		Assert.Equal("[STUM] 개인정보 수정화면에서 페이스북에 로그인해 주세요", Alert());
+
+		object score = new { score = player.Uid, application = new { id = ZGameApp.FacebookAppID } };
+		FacebookAndroid.signIn(new { data = new object[] {
+			new { id = "100", name = "Fb Kim", installed = true, scores = new { data = new[] { score } } },
+			new { id = "101", name = "Fb Lee" } } });
+		Game.Play("tap " + Add + "/findFacebookBtn");
+		Assert.Equal("STUM을 즐기는 페이스북 친구들", Game.Label(List + "/labelTitle"));
+		Assert.Equal(1, Items(List + "/friendGrid"));
+		Assert.Equal("Fb Kim", Game.Label(List + "/friendGrid/FriendItem(Clone)/labelStatus"));
+	}
+
+	[Fact]
+	public void D9_invitations_kakao_facebook_twitter_url_sms_and_email()
+	{
+		User me = Enter("invite");
+		const string Add = Dots + "/AddFriend(Clone)", Email = Dots + "/InviteEmail(Clone)";
+		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn", "tap " + Add + "/inviteKakaoBtn");
+		Assert.Equal("[STUM] 카카오톡앱을 찾을 수 없습니다.", Alert());
+		string code = "STUM-" + me.Uid.ToString("D12").Insert(8, "-").Insert(4, "-");
+		Assert.Contains("[device] openKakaoLink(currentActivity, " + ZGameURL.StumDownURL, Printed("device kakao true", "tap " + Add + "/inviteKakaoBtn"));
+		Assert.Contains(code, Printed("tap " + Add + "/inviteKakaoBtn"));
+
+		foreach (string button in new[] { "inviteFacebookBtn", "facebookPostingBtn", "twitterPostingBtn" })
+		{
+			Game.Play("tap " + Add + "/" + button);
+			Assert.EndsWith("에 로그인해 주세요", Alert());
+		}
+		Game.Play("tap " + Add + "/inviteCopyURLBtn");
+		Assert.Equal(ZGameURL.StumDownURL, NGUITools.clipboard);
+
+		Game.Play("device contacts {\"data\":[{\"name\":\"Kim\",\"number\":\"010-1111-2222\"}]}", "tap " + Add + "/inviteContactsBtn");
+		Assert.Equal("Kim", Game.Label(Dots + "/InvitePhone(Clone)/friendGrid/InvitePhoneItem(Clone)/labelName"));
+		Assert.Contains("[device] ShowSMSComposer(currentActivity, 010-1111-2222, STUM 으로 당신을 초대합니다.",
+			Printed("tap " + Dots + "/InvitePhone(Clone)/friendGrid/InvitePhoneItem(Clone)/inviteBtn"));
+
+		Game.Play("key escape", "tap " + Add + "/inviteEmailBtn", "set " + Email + "/inputFrom Gil", "set " + Email + "/inputRecv Kim",
+			"set " + Email + "/inputEmail kim@", "tap " + Email + "/sendEmailBtn");
+		Assert.Equal("[STUM] 유효한 이메일주소가 아닙니다.\n다시 확인해 주세요.", Alert());
+		Assert.Contains("[mail to kim@example.com]", Printed("set " + Email + "/inputEmail kim@example.com", "tap " + Email + "/sendEmailBtn"));
+		Assert.Equal("[STUM] 이메일을 통해 초대메시지를 보냈습니다", Alert());
+		Assert.Equal("", Game.Find(Email + "/inputEmail").GetComponent<UIInput>().text);
 	}
 
 	[Fact]
@@ -377,5 +458,24 @@ public class DotsTests
 		Assert.Equal(4, Items(List + "/friendGrid"));
 		Assert.Equal(pal.Nickname, Game.Label(List + "/friendGrid/FriendItem(Clone)/labelUserID"));
 		Assert.False(Game.Shown(List + "/friendGrid/FriendItem(Clone)"));
+	}
+
+	[Fact]
+	public void Posts_go_out_only_signed_in_and_confirmed_and_missing_contacts_are_reported()
+	{
+		User me = Enter("poster");
+		const string Add = Dots + "/AddFriend(Clone)";
+		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn", "tap " + Add + "/findContactsBtn");
+		Assert.Equal("[STUM] 연락처 정보를 가져올 수 없습니다.", Alert());
+
+		TwitterAndroid.signIn("gil");
+		FacebookAndroid.signIn(new { data = new object[0] });
+		Game.Play("tap " + Add + "/twitterPostingBtn");
+		Assert.Equal(new[] { "확인", "취소" }, EtceteraAndroid.openAlert);
+		Assert.DoesNotContain("[twitter]", Printed("alert 취소"));
+		Game.Play("tap " + Add + "/twitterPostingBtn");
+		Assert.Contains("[twitter] posted: 블록버스터 리듬액션 게임 STUM 으로 당신을 초대합니다.", Printed("alert 확인"));
+		Assert.Equal("[STUM] 트위터에 포스팅되었습니다.", Alert());
+		Assert.Contains("[facebook stream.publish]", Printed("tap " + Add + "/facebookPostingBtn"));
 	}
 }

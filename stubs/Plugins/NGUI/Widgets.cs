@@ -50,6 +50,9 @@ public class UITexture : UIWidget
 
 public static class NGUITools
 {
+	/// <summary>The device's clipboard, kept in memory.</summary>
+	public static string clipboard { get; set; }
+
 	/// <summary>Nothing is played.</summary>
 	public static void PlaySound(AudioClip clip) { }
 }

@@ -1,6 +1,8 @@
 // Stand-in for Prime31's Facebook and Twitter plugins (the sign-in services): a sign-in is refused (the
-// failure events are raised) and nothing is posted; what they would show prints to the console.
+// failure events are raised) and nothing is posted; what they would show prints to the console. Only a
+// test's own call (signIn, not the plugins') signs in, with the friends it gives.
 using System;
+using System.Collections.Generic;
 
 namespace Prime31
 {
@@ -11,6 +13,11 @@ namespace Prime31
 		public P31Error(string message) { this.message = message; }
 
 		public override string ToString() { return message; }
+	}
+
+	public static class Utils
+	{
+		public static void logObject(object obj) { UnityEngine.Debug.Log(Json.jsonEncode(obj)); }
 	}
 }
 
@@ -25,6 +32,15 @@ public static class FacebookManager
 public static class FacebookAndroid
 {
 	static bool s_SessionValid;
+	internal static object s_Friends;
+
+	/// <summary>A test's sign-in, ended as a real one: the session opens; friends is the Graph API's answer to me/friends.</summary>
+	public static void signIn(object friends)
+	{
+		s_SessionValid = true;
+		s_Friends = friends;
+		FacebookManager.sessionOpenedEvent?.Invoke();
+	}
 
 	public static void init() { }
 
@@ -39,16 +55,32 @@ public static class FacebookAndroid
 	}
 
 	public static void logout() { s_SessionValid = false; }
+
+	public static string getAccessToken() { return s_SessionValid ? "stand-in-token" : null; }
+
+	public static void showDialog(string dialogType, Dictionary<string, string> parameters)
+	{
+		if (!s_SessionValid) Console.WriteLine("[facebook] " + dialogType + " refused: not signed in");
+		else Console.WriteLine("[facebook " + dialogType + "] " + string.Join(", ", parameters));
+	}
 }
 
-/// <summary>The Graph API calls; without a session they get no token and post nothing.</summary>
+/// <summary>The Graph API calls; without a session they get no token and no friends, and post nothing.</summary>
 public class Facebook
 {
 	public static Facebook instance { get; } = new Facebook();
 
+	public string accessToken;
+
 	public void getAppAccessToken(string appId, string appSecret, Action<string> completionHandler)
 	{
-		completionHandler(null);
+		completionHandler(FacebookAndroid.getAccessToken());
+	}
+
+	public void getFriends(Action<string, object> completionHandler)
+	{
+		if (FacebookAndroid.isSessionValid()) completionHandler(null, FacebookAndroid.s_Friends);
+		else completionHandler("not signed in to Facebook", null);
 	}
 
 	public void postScore(int score, Action<bool> completionHandler)
@@ -67,6 +99,13 @@ public static class TwitterAndroid
 {
 	static bool s_LoggedIn;
 
+	/// <summary>A test's sign-in, ended as a real one.</summary>
+	public static void signIn(string username)
+	{
+		s_LoggedIn = true;
+		TwitterManager.loginSucceededEvent?.Invoke(username);
+	}
+
 	public static void init(string consumerKey, string consumerSecret) { }
 
 	public static bool isLoggedIn() { return s_LoggedIn; }
@@ -78,4 +117,9 @@ public static class TwitterAndroid
 	}
 
 	public static void logout() { s_LoggedIn = false; }
+
+	public static void postStatusUpdate(string status)
+	{
+		Console.WriteLine(s_LoggedIn ? "[twitter] posted: " + status : "[twitter] post refused: not signed in");
+	}
 }
