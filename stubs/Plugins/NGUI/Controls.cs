@@ -102,16 +102,21 @@ public class UICamera : MonoBehaviour
 {
 	public enum ClickNotification { None, Always, BasedOnDelta }
 
+	/// <summary>A touch: its screen position and whether it still makes a click.</summary>
 	public class MouseOrTouch
 	{
+		public Vector2 pos;
 		public ClickNotification clickNotification = ClickNotification.Always;
 	}
 
 	/// <summary>The camera whose events are being handled: the scene's UI camera.</summary>
 	public static UICamera current { get { return Object.FindObjectOfType<UICamera>(); } }
 
-	/// <summary>The touch whose event is being sent (the console's one finger).</summary>
+	public static Camera currentCamera { get { UICamera c = current; return c != null ? c.GetComponent<Camera>() : null; } }
+
+	/// <summary>The touch being handled and where it hit; the console's taps carry no position.</summary>
 	public static MouseOrTouch currentTouch = new MouseOrTouch();
+	public static RaycastHit lastHit;
 }
 
 // the scenes have no UIRoot scaling: one pixel is one unit
@@ -122,6 +127,9 @@ public class UIRoot : MonoBehaviour
 
 public static class NGUITools
 {
+	/// <summary>The device's clipboard, kept in memory.</summary>
+	public static string clipboard { get; set; }
+
 	/// <summary>Plays a UI sound: nothing is played here, and as NGUI without an audio listener it gives no source.</summary>
 	public static AudioSource PlaySound(AudioClip clip) { return null; }
 }
