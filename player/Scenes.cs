@@ -282,5 +282,95 @@ public static class Scenes
 		notice.labelDesc.transform.parent = notice.noticeObj.transform;
 		box.giftItemPrefab.AddComponent<XMailboxGiftItem>();
 		Button(Child(box.giftItemPrefab, "getBtn", true), box.giftItemPrefab, "OnButtonGetItem");
+
+		MusicList(root, manager, main, menu);
+	}
+
+	// an open button that shows the close button and hides itself, and back
+	static void OpenClose(GameObject open, GameObject close, GameObject target, string openFunction, string closeFunction)
+	{
+		open.SetActive(true);
+		Button(open, target, openFunction);
+		Activate(open, close);
+		Activate(open, open, false);
+		Button(close, target, closeFunction);
+		Activate(close, open);
+		Activate(close, close, false);
+	}
+
+	// the music list: the category buttons, search, the rows made from prefabs (songs; artist, level,
+	// recommendation and favourite groups that open their songs), paging past the bottom, the song cards
+	// drawn off-screen, the artist info, the song's ranking panel and the play panel that a row opens
+	static void MusicList(GameObject root, XMainManager manager, XMainPannel main, XMenuSelect menu)
+	{
+		GameObject listObj = manager.musicList;
+		XMusicList list = listObj.AddComponent<XMusicList>();
+		list.menuSelect = Swap(list.menuSelect, menu);
+		foreach (var (menuButton, function) in new[] { ("Hot", "Hot"), ("New", "New"), ("All", "Total"), ("Artist", "Artist"),
+			("Difficult", "Level"), ("Favor", "Favorite"), ("Recommend", "Recommend") })
+			Button(main.categoryPannel.transform.Find("button" + menuButton).gameObject, listObj, "OnButton" + function);
+
+		// the table of rows is also the draggable panel (the stand-in's bounds are its children's)
+		listObj.AddComponent<UIPanel>().clipRange = new Vector4(0f, -250f, 760f, 600f);
+		list.dragPanel = Swap(list.dragPanel, listObj.AddComponent<UIDraggablePanel>());
+		list.dragPanel.verticalScrollBar = Swap(list.dragPanel.verticalScrollBar, list.scrollBar);
+		list.scrollBar.transform.parent = main.listPannel.transform;
+		list.searchObj.transform.parent = main.listPannel.transform;
+		list.inputSearch.transform.parent = list.searchObj.transform;
+		Submit(list.inputSearch, listObj, "OnSearchMusic");
+		Button(Child(list.searchObj, "clearBtn", true), listObj, "OnSearchClear");
+		Button(Child(main.listPannel, "topBtn", true), listObj, "OnButtonTop");
+		list.listMoreObj.AddComponent<XListMore>();
+
+		// a ranking row (top 3 of a song, rankings): user info and replay buttons
+		GameObject rankUser = Child(root, "rankUserPrefab");
+		XMusicRankUser user = rankUser.AddComponent<XMusicRankUser>();
+		user.replayButton.SetActive(true);
+		Button(user.infoButton, rankUser, "OnButtonUserInfo");
+		Button(user.replayButton, rankUser, "OnButtonReplay");
+
+		// a song row: tap opens the play panel; its ranking opens with total and friend tabs; detail
+		GameObject row = list.musicItemPrefab;
+		XMusicItem item = row.AddComponent<XMusicItem>();
+		item.mainPanel = Swap(item.mainPanel, (UIPanel)null);
+		item.infoTexture.mainTexture = null;
+		item.rankUserPrefab = Swap(item.rankUserPrefab, rankUser);
+		OpenClose(item.openButton, item.closeButton, row, "OpenRanking", "CloseRanking");
+		Notify(item.checkTotal, row, "OnTotalCheckActive");
+		Notify(item.checkFriend, row, "OnFriendCheckActive");
+		item.checkTotal.radioButtonRoot = item.checkFriend.radioButtonRoot = row.transform;
+		Button(Child(row, "detailBtn", true), row, "OnButtonDetail");
+
+		// the groups open their songs, made from the same song row
+		XArtistItem artist = list.artistItemPrefab.AddComponent<XArtistItem>();
+		artist.musicItemPrefab = Swap(artist.musicItemPrefab, row);
+		OpenClose(artist.openButton, artist.closeButton, list.artistItemPrefab, "OpenMusic", "CloseMusic");
+		XLevelItem level = list.levelItemPrefab.AddComponent<XLevelItem>();
+		level.musicItemPrefab = Swap(level.musicItemPrefab, row);
+		OpenClose(level.openButton, level.closeButton, list.levelItemPrefab, "OpenMusic", "CloseMusic");
+		XRecommnedItem recommend = list.recommItemPrefab.AddComponent<XRecommnedItem>();
+		recommend.musicItemPrefab = Swap(recommend.musicItemPrefab, row);
+		OpenClose(recommend.openButton, recommend.closeButton, list.recommItemPrefab, "OpenMusic", "CloseMusic");
+		XFavorItem favor = list.favorItemPrefab.AddComponent<XFavorItem>();
+		favor.musicItemPrefab = Swap(favor.musicItemPrefab, row);
+		OpenClose(favor.openButton, favor.closeButton, list.favorItemPrefab, "OpenMusic", "CloseMusic");
+		Button(favor.listMoreObj, list.favorItemPrefab, "OnButtonMore");
+		XFriendItem friend = favor.friendItemPrefab.AddComponent<XFriendItem>();
+		friend.musicItemPrefab = Swap(friend.musicItemPrefab, row);
+		OpenClose(friend.openButton, friend.closeButton, favor.friendItemPrefab, "OpenMusic", "CloseMusic");
+
+		// the card renderer: one set of card widgets that a camera draws into each row's texture
+		XMusicInfoRender render = Child(root, "musicInfoRender", true).AddComponent<XMusicInfoRender>();
+		for (int i = 0; i < render.imageRank.Length; i++) render.imageRank[i] = Child<UISprite>(render.gameObject, "imageRank" + "PSABCDF"[i]);
+
+		manager.artistInfoObj.AddComponent<XArtistInfo>();
+		Activate(Child(manager.artistInfoObj, "closeBtn", true), manager.artistInfoObj, false);
+		manager.musicRankPanel.AddComponent<XMusicRankInfo>();
+
+		// the play panel (its own jobs come with the shop): a row opens it with the song
+		XPlayPannel play = manager.playPanel.AddComponent<XPlayPannel>();
+		play.musicList = Swap(play.musicList, list);
+		for (int i = 0; i < play.freeEnergy.Length; i++) play.freeEnergy[i] = Child(manager.playPanel, "freeEnergy" + (i + 1));
+		for (int i = 0; i < play.invenItem.Length; i++) play.invenItem[i] = Child<XPlayInvenItem>(manager.playPanel, "invenItem" + (i + 1));
 	}
 }

@@ -12,6 +12,7 @@ namespace GameServer
 	{
 		public int Score, PlayCount;
 		public string Rank = "F";
+		public int Combo;
 	}
 
 	/// <summary>A gift in a user's mailbox: type 1 attendance reward (outcome: the day), 2 recommender reward
@@ -51,6 +52,7 @@ namespace GameServer
 		public readonly List<Mail> Mails = new List<Mail>();
 		public readonly byte[][] Photos = new byte[4][];
 		public int MainPhoto;
+		public readonly List<int> Friends = new List<int>();
 
 		public int Item(int id) { return Items.GetValueOrDefault(id); }
 
@@ -124,5 +126,8 @@ namespace GameServer
 				if (row[0].GetString() == skill && row[1].GetInt32() == level) return row[3].GetInt32();
 			return 0;
 		}
+
+		/// <summary>The last update of the rankings: Monday 00:00 of this week; the next is a week later.</summary>
+		public DateTime RankingUpdate = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
 	}
 }

@@ -85,16 +85,16 @@ public class XMusicList : MonoBehaviour
 				StartCoroutine("UpdateList", false);
 				break;
 			case SortType.FAVOR:
-				StartCoroutine("UpdateFavoriteList");
+				StartCoroutine("UpdateFavoriteList", false);
 				break;
 			case SortType.ARTIST:
-				StartCoroutine("UpdateArtistList");
+				StartCoroutine("UpdateArtistList", false);
 				break;
 			case SortType.LEVEL:
 				StartCoroutine("UpdateLevelList");
 				break;
 			case SortType.RECOMMEND:
-				StartCoroutine("UpdateRecommendList");
+				StartCoroutine("UpdateRecommendList", false);
 				break;
 			}
 		}
