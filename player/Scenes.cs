@@ -326,6 +326,7 @@ public static class Scenes
 		GameObject rankUser = Child(root, "rankUserPrefab");
 		XMusicRankUser user = rankUser.AddComponent<XMusicRankUser>();
 		user.replayButton.SetActive(true);
+		user.labelNew.enabled = user.spriteUpdown.enabled = user.labelUpdown.enabled = false;
 		Button(user.infoButton, rankUser, "OnButtonUserInfo");
 		Button(user.replayButton, rankUser, "OnButtonReplay");
 
@@ -365,12 +366,67 @@ public static class Scenes
 
 		manager.artistInfoObj.AddComponent<XArtistInfo>();
 		Activate(Child(manager.artistInfoObj, "closeBtn", true), manager.artistInfoObj, false);
-		manager.musicRankPanel.AddComponent<XMusicRankInfo>();
 
 		// the play panel (its own jobs come with the shop): a row opens it with the song
 		XPlayPannel play = manager.playPanel.AddComponent<XPlayPannel>();
 		play.musicList = Swap(play.musicList, list);
 		for (int i = 0; i < play.freeEnergy.Length; i++) play.freeEnergy[i] = Child(manager.playPanel, "freeEnergy" + (i + 1));
 		for (int i = 0; i < play.invenItem.Length; i++) play.invenItem[i] = Child<XPlayInvenItem>(manager.playPanel, "invenItem" + (i + 1));
+
+		Rankings(root, manager, main, rankUser);
+	}
+
+	// the overall ranking (total and friend tabs) that the main panel opens, a song's ranking panel, the
+	// user profile, the replay prompt, and the recommender registration that a coupon opens; their rows
+	// are ranking rows
+	static void Rankings(GameObject root, XMainManager manager, XMainPannel main, GameObject rankUser)
+	{
+		GameObject rankObj = Child(root, "rankPanel");
+		XRankList ranks = rankObj.AddComponent<XRankList>();
+		ranks.rankItemPrefab = Swap(ranks.rankItemPrefab, rankUser);
+		Activate(Child(main.gameObject, "rankBtn", true), rankObj);
+		Activate(Child(rankObj, "closeBtn", true), rankObj, false);
+		GameObject tabs = Child(rankObj, "tabs", true);
+		Checkbox(Child(tabs, "tabTotal", true), rankObj, "OnTabTotalRanking", false, tabs.transform);
+		Checkbox(Child(tabs, "tabFriend", true), rankObj, "OnTabFriendRanking", false, tabs.transform);
+		Button(ranks.prevMoreObj, rankObj, "OnButtonPrev");
+		Button(ranks.nextMoreObj, rankObj, "OnButtonNext");
+		Button(ranks.myRankButton, rankObj, "OnButtonMyRankingTotal");
+		Button(Child(rankObj, "firstBtn", true), rankObj, "OnButtonFirst");
+		Button(Child(rankObj, "topBtn", true), rankObj, "OnButtonTop");
+
+		GameObject songObj = manager.musicRankPanel;
+		XMusicRankInfo song = songObj.AddComponent<XMusicRankInfo>();
+		song.rankItemPrefab = Swap(song.rankItemPrefab, rankUser);
+		song.prevMoreObj.transform.parent = song.musicGrid.transform;
+		song.nextMoreObj.transform.parent = song.musicGrid.transform;
+		song.nextButton.transform.parent = song.nextMoreObj.transform;
+		song.nextButton.SetActive(true);
+		Button(song.prevMoreObj, songObj, "OnButtonPrev");
+		Button(song.nextButton, songObj, "OnButtonNext");
+		Notify(song.checkTotal, songObj, "OnTabTotalRanking");
+		Notify(song.checkFriend, songObj, "OnTabFriendRanking");
+		song.checkTotal.radioButtonRoot = song.checkFriend.radioButtonRoot = songObj.transform;
+		foreach (Component best in new Component[] { song.labelBestName, song.labelBestScore, song.labelBestCombo, song.spriteBestRank, song.texBestPhoto })
+			best.transform.parent = song.bestRankObj.transform;
+		Button(Child(song.bestRankObj, "infoBtn", true), songObj, "OnButtonBestUserInfo");
+		Button(Child(songObj, "firstBtn", true), songObj, "OnButtonFirst");
+		Button(Child(songObj, "topBtn", true), songObj, "OnButtonTop");
+		Activate(Child(songObj, "closeBtn", true), songObj, false);
+
+		XUserInfo info = manager.userPanel.AddComponent<XUserInfo>();
+		Button(info.friendButton, manager.userPanel, "OnButtonAddFriend");
+		Button(Child(manager.userPanel, "closeBtn", true), root, "OnCloseUserPannel");
+
+		manager.replayPanel.AddComponent<XReplayPopup>();
+		Button(Child(manager.replayPanel, "okBtn", true), manager.replayPanel, "OnButtonReplay");
+		Activate(Child(manager.replayPanel, "cancelBtn", true), manager.replayPanel, false);
+
+		GameObject register = Child(root, "recommendRegObj");
+		register.AddComponent<XRecommendRegiste>();
+		Button(Child(register, "okBtn", true), register, "OnButtonOK");
+		GameObject cancel = Child(register, "cancelBtn", true);
+		Button(cancel, register, "OnButtonCancel");
+		Activate(cancel, register, false);
 	}
 }

@@ -69,7 +69,8 @@ namespace GameServer
 			try
 			{
 				string path = ctx.Request.Url.AbsolutePath;
-				byte[] body = path.EndsWith(".php") ? HandlePhp(ctx) : path.StartsWith(PhotoPath) ? ReadPhoto(Path.GetFileNameWithoutExtension(path)) : ReadAsset(Path.GetFileName(path));
+				byte[] body = path.EndsWith(".php") ? HandlePhp(ctx) : path.StartsWith(PhotoPath) ? ReadPhoto(Path.GetFileNameWithoutExtension(path))
+					: path.StartsWith(ReplayPath) ? ReadReplay(Path.GetFileNameWithoutExtension(path)) : ReadAsset(Path.GetFileName(path));
 				if (body == null) ctx.Response.StatusCode = 404;
 				else ctx.Response.OutputStream.Write(body, 0, body.Length);
 			}

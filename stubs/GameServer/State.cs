@@ -53,6 +53,18 @@ namespace GameServer
 		public readonly byte[][] Photos = new byte[4][];
 		public int MainPhoto;
 		public readonly List<int> Friends = new List<int>();
+		// the rank and total score at the last ranking update (0: not ranked then)
+		public int LastRank, LastScore;
+		// of all plays: great, cool, good, bad, miss notes; plays ranked P, S, A, B, C, D, F
+		public readonly int[] Judgements = new int[5];
+		public readonly int[] RankCounts = new int[7];
+		// the replay (the client's XPlaySaveData text) of the best play of a song
+		public readonly Dictionary<int, string> Replays = new Dictionary<int, string>();
+		public int Recommender;
+
+		public string RecommendCode { get { return "STUM" + Uid.ToString("D12"); } }
+
+		public long TotalScore { get { return Records.Values.Sum(r => (long)r.Score); } }
 
 		public int Item(int id) { return Items.GetValueOrDefault(id); }
 

@@ -12,6 +12,12 @@ public class MusicTests
 {
 	public MusicTests()
 	{
+		Fresh();
+	}
+
+	/// <summary>A fresh start with no server users and the list's and rankings' first categories.</summary>
+	internal static void Fresh()
+	{
 		Game.Start();
 		Game.Server.State.Users.Clear();
 		FieldInfo sort = typeof(XMusicList).GetField("s_sortType", BindingFlags.NonPublic | BindingFlags.Static);
