@@ -291,6 +291,7 @@ public static class Scenes
 		notice.labelDesc.transform.parent = notice.noticeObj.transform;
 		box.giftItemPrefab.AddComponent<XMailboxGiftItem>();
 		Button(Child(box.giftItemPrefab, "getBtn", true), box.giftItemPrefab, "OnButtonGetItem");
+		MusicList(root, manager, main, menu);
 		Shop(root, manager, option);
 		Dots(root, dots, mainObj);
 	}
@@ -313,7 +314,7 @@ public static class Scenes
 		for (int i = 0; i < store.inputCoupon.Length; i++)
 			Submit(store.inputCoupon[i] = Child<UIInput>(store.couponObj, "inputCoupon" + i), storeObj, "OnCouponSubmit");
 		Button(Child(store.couponObj, "acceptBtn", true), storeObj, "OnCouponAccept");
-		store.recommendRegObj.GetComponent<XRecommendRegiste>();
+		store.recommendRegObj = Swap(store.recommendRegObj, root.transform.Find("recommendRegObj").gameObject);
 
 		GameObject purchase = store.purchasePublicObj;
 		purchase.AddComponent<XShopItemPurchase>();
@@ -599,5 +600,143 @@ public static class Scenes
 			photo.photoSlot = i + 1;
 			photo.target = Swap(photo.target, manager.HomePrefab);
 		}
+	}
+
+	// an open button that shows the close button and hides itself, and back
+	static void OpenClose(GameObject open, GameObject close, GameObject target, string openFunction, string closeFunction)
+	{
+		open.SetActive(true);
+		Button(open, target, openFunction);
+		Activate(open, close);
+		Activate(open, open, false);
+		Button(close, target, closeFunction);
+		Activate(close, open);
+		Activate(close, close, false);
+	}
+
+	// the music list: the category buttons, search, the rows made from prefabs (songs; artist, level,
+	// recommendation and favourite groups that open their songs), paging past the bottom, the song cards
+	// drawn off-screen, the artist info, the song's ranking panel and the play panel that a row opens
+	static void MusicList(GameObject root, XMainManager manager, XMainPannel main, XMenuSelect menu)
+	{
+		GameObject listObj = manager.musicList;
+		XMusicList list = listObj.AddComponent<XMusicList>();
+		list.menuSelect = Swap(list.menuSelect, menu);
+		foreach (var (menuButton, function) in new[] { ("Hot", "Hot"), ("New", "New"), ("All", "Total"), ("Artist", "Artist"),
+			("Difficult", "Level"), ("Favor", "Favorite"), ("Recommend", "Recommend") })
+			Button(main.categoryPannel.transform.Find("button" + menuButton).gameObject, listObj, "OnButton" + function);
+
+		// the table of rows is also the draggable panel (the stand-in's bounds are its children's)
+		listObj.AddComponent<UIPanel>().clipRange = new Vector4(0f, -250f, 760f, 600f);
+		list.dragPanel = Swap(list.dragPanel, listObj.AddComponent<UIDraggablePanel>());
+		list.dragPanel.verticalScrollBar = Swap(list.dragPanel.verticalScrollBar, list.scrollBar);
+		list.scrollBar.transform.parent = main.listPannel.transform;
+		list.searchObj.transform.parent = main.listPannel.transform;
+		list.inputSearch.transform.parent = list.searchObj.transform;
+		Submit(list.inputSearch, listObj, "OnSearchMusic");
+		Button(Child(list.searchObj, "clearBtn", true), listObj, "OnSearchClear");
+		Button(Child(main.listPannel, "topBtn", true), listObj, "OnButtonTop");
+		list.listMoreObj.AddComponent<XListMore>();
+
+		// a ranking row (top 3 of a song, rankings): user info and replay buttons
+		GameObject rankUser = Child(root, "rankUserPrefab");
+		XMusicRankUser user = rankUser.AddComponent<XMusicRankUser>();
+		user.replayButton.SetActive(true);
+		user.labelNew.enabled = user.spriteUpdown.enabled = user.labelUpdown.enabled = false;
+		Button(user.infoButton, rankUser, "OnButtonUserInfo");
+		Button(user.replayButton, rankUser, "OnButtonReplay");
+
+		// a song row: tap opens the play panel; its ranking opens with total and friend tabs; detail
+		GameObject row = list.musicItemPrefab;
+		XMusicItem item = row.AddComponent<XMusicItem>();
+		item.mainPanel = Swap(item.mainPanel, (UIPanel)null);
+		item.infoTexture.mainTexture = null;
+		item.rankUserPrefab = Swap(item.rankUserPrefab, rankUser);
+		OpenClose(item.openButton, item.closeButton, row, "OpenRanking", "CloseRanking");
+		Notify(item.checkTotal, row, "OnTotalCheckActive");
+		Notify(item.checkFriend, row, "OnFriendCheckActive");
+		item.checkTotal.radioButtonRoot = item.checkFriend.radioButtonRoot = row.transform;
+		Button(Child(row, "detailBtn", true), row, "OnButtonDetail");
+
+		// the groups open their songs, made from the same song row
+		XArtistItem artist = list.artistItemPrefab.AddComponent<XArtistItem>();
+		artist.musicItemPrefab = Swap(artist.musicItemPrefab, row);
+		OpenClose(artist.openButton, artist.closeButton, list.artistItemPrefab, "OpenMusic", "CloseMusic");
+		XLevelItem level = list.levelItemPrefab.AddComponent<XLevelItem>();
+		level.musicItemPrefab = Swap(level.musicItemPrefab, row);
+		OpenClose(level.openButton, level.closeButton, list.levelItemPrefab, "OpenMusic", "CloseMusic");
+		XRecommnedItem recommend = list.recommItemPrefab.AddComponent<XRecommnedItem>();
+		recommend.musicItemPrefab = Swap(recommend.musicItemPrefab, row);
+		OpenClose(recommend.openButton, recommend.closeButton, list.recommItemPrefab, "OpenMusic", "CloseMusic");
+		XFavorItem favor = list.favorItemPrefab.AddComponent<XFavorItem>();
+		favor.musicItemPrefab = Swap(favor.musicItemPrefab, row);
+		OpenClose(favor.openButton, favor.closeButton, list.favorItemPrefab, "OpenMusic", "CloseMusic");
+		Button(favor.listMoreObj, list.favorItemPrefab, "OnButtonMore");
+		XFriendItem friend = favor.friendItemPrefab.AddComponent<XFriendItem>();
+		friend.musicItemPrefab = Swap(friend.musicItemPrefab, row);
+		OpenClose(friend.openButton, friend.closeButton, favor.friendItemPrefab, "OpenMusic", "CloseMusic");
+
+		// the card renderer: one set of card widgets that a camera draws into each row's texture
+		XMusicInfoRender render = Child(root, "musicInfoRender", true).AddComponent<XMusicInfoRender>();
+		for (int i = 0; i < render.imageRank.Length; i++) render.imageRank[i] = Child<UISprite>(render.gameObject, "imageRank" + "PSABCDF"[i]);
+
+		manager.artistInfoObj.AddComponent<XArtistInfo>();
+		Activate(Child(manager.artistInfoObj, "closeBtn", true), manager.artistInfoObj, false);
+
+		Rankings(root, manager, main, rankUser);
+	}
+
+	// the overall ranking (total and friend tabs) that the main panel opens, a song's ranking panel, the
+	// user profile, the replay prompt, and the recommender registration that a coupon opens; their rows
+	// are ranking rows
+	static void Rankings(GameObject root, XMainManager manager, XMainPannel main, GameObject rankUser)
+	{
+		GameObject rankObj = Child(root, "rankPanel");
+		XRankList ranks = rankObj.AddComponent<XRankList>();
+		ranks.rankItemPrefab = Swap(ranks.rankItemPrefab, rankUser);
+		Activate(Child(main.gameObject, "rankBtn", true), rankObj);
+		Activate(Child(rankObj, "closeBtn", true), rankObj, false);
+		GameObject tabs = Child(rankObj, "tabs", true);
+		Checkbox(Child(tabs, "tabTotal", true), rankObj, "OnTabTotalRanking", false, tabs.transform);
+		Checkbox(Child(tabs, "tabFriend", true), rankObj, "OnTabFriendRanking", false, tabs.transform);
+		Button(ranks.prevMoreObj, rankObj, "OnButtonPrev");
+		Button(ranks.nextMoreObj, rankObj, "OnButtonNext");
+		Button(ranks.myRankButton, rankObj, "OnButtonMyRankingTotal");
+		Button(Child(rankObj, "firstBtn", true), rankObj, "OnButtonFirst");
+		Button(Child(rankObj, "topBtn", true), rankObj, "OnButtonTop");
+
+		GameObject songObj = manager.musicRankPanel;
+		XMusicRankInfo song = songObj.AddComponent<XMusicRankInfo>();
+		song.rankItemPrefab = Swap(song.rankItemPrefab, rankUser);
+		song.prevMoreObj.transform.parent = song.musicGrid.transform;
+		song.nextMoreObj.transform.parent = song.musicGrid.transform;
+		song.nextButton.transform.parent = song.nextMoreObj.transform;
+		song.nextButton.SetActive(true);
+		Button(song.prevMoreObj, songObj, "OnButtonPrev");
+		Button(song.nextButton, songObj, "OnButtonNext");
+		Notify(song.checkTotal, songObj, "OnTabTotalRanking");
+		Notify(song.checkFriend, songObj, "OnTabFriendRanking");
+		song.checkTotal.radioButtonRoot = song.checkFriend.radioButtonRoot = songObj.transform;
+		foreach (Component best in new Component[] { song.labelBestName, song.labelBestScore, song.labelBestCombo, song.spriteBestRank, song.texBestPhoto })
+			best.transform.parent = song.bestRankObj.transform;
+		Button(Child(song.bestRankObj, "infoBtn", true), songObj, "OnButtonBestUserInfo");
+		Button(Child(songObj, "firstBtn", true), songObj, "OnButtonFirst");
+		Button(Child(songObj, "topBtn", true), songObj, "OnButtonTop");
+		Activate(Child(songObj, "closeBtn", true), songObj, false);
+
+		XUserInfo info = manager.userPanel.AddComponent<XUserInfo>();
+		Button(info.friendButton, manager.userPanel, "OnButtonAddFriend");
+		Button(Child(manager.userPanel, "closeBtn", true), root, "OnCloseUserPannel");
+
+		manager.replayPanel.AddComponent<XReplayPopup>();
+		Button(Child(manager.replayPanel, "okBtn", true), manager.replayPanel, "OnButtonReplay");
+		Activate(Child(manager.replayPanel, "cancelBtn", true), manager.replayPanel, false);
+
+		GameObject register = Child(root, "recommendRegObj");
+		register.AddComponent<XRecommendRegiste>();
+		Button(Child(register, "okBtn", true), register, "OnButtonOK");
+		GameObject cancel = Child(register, "cancelBtn", true);
+		Button(cancel, register, "OnButtonCancel");
+		Activate(cancel, register, false);
 	}
 }

@@ -195,7 +195,7 @@ namespace GameServer
 		[Path("/stum/recommander_publish.php")]
 		Dictionary<string, object> RecommanderPublish(Call c)
 		{
-			return Ok("recommander", "STUM" + c.User.Uid.ToString("D12"));
+			return Ok("recommander", c.User.RecommendCode);
 		}
 
 		/// <summary>The stand-in sends no mail: the invitation prints on the console.</summary>

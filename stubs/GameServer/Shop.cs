@@ -74,16 +74,13 @@ namespace GameServer
 			return Ok("use", 0, "items", ItemList(u));
 		}
 
-		/// <summary>A user's recommender code: STUM and the uid in 12 digits (shown as XXXX-XXXX-XXXX-XXXX).</summary>
-		static string RecommanderKey(User u) { return "STUM" + u.Uid.ToString("D12"); }
-
 		/// <summary>status 0 with the code's owner, 1 the user has a recommender, 2 the user's own code, 3 no such code.</summary>
 		[Path("/stum/recommander_request.php")]
 		Dictionary<string, object> RecommanderRequest(Call c)
 		{
 			User u = c.User;
-			User owner = State.Users.Find(x => RecommanderKey(x) == c.Get("key"));
-			int status = owner == null ? 3 : owner == u ? 2 : u.Recommander != 0 ? 1 : 0;
+			User owner = State.Users.Find(x => x.RecommendCode == c.Get("key"));
+			int status = owner == null ? 3 : owner == u ? 2 : u.Recommender != 0 ? 1 : 0;
 			return status == 0 ? Ok("status", 0, "recommander", new object[] { owner.Uid, owner.Nickname }) : Ok("status", status);
 		}
 

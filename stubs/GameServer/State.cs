@@ -12,6 +12,7 @@ namespace GameServer
 	{
 		public int Score, PlayCount;
 		public string Rank = "F";
+		public int Combo;
 	}
 
 	/// <summary>A gift in a user's mailbox: type 1 attendance reward (outcome: the day), 2 recommender reward
@@ -54,6 +55,18 @@ namespace GameServer
 		public string Gender, Status, FirstName, LastName;
 		public readonly List<int> Friends = new List<int>();
 		public readonly List<string> Inquiries = new List<string>();
+		// the rank and total score at the last ranking update (0: not ranked then)
+		public int LastRank, LastScore;
+		// of all plays: great, cool, good, bad, miss notes; plays ranked P, S, A, B, C, D, F
+		public readonly int[] Judgements = new int[5];
+		public readonly int[] RankCounts = new int[7];
+		// the replay (the client's XPlaySaveData text) of the best play of a song
+		public readonly Dictionary<int, string> Replays = new Dictionary<int, string>();
+		public int Recommender;
+
+		public string RecommendCode { get { return "STUM" + Uid.ToString("D12"); } }
+
+		public long TotalScore { get { return Records.Values.Sum(r => (long)r.Score); } }
 
 		public int Item(int id) { return Items.GetValueOrDefault(id); }
 
@@ -79,7 +92,6 @@ namespace GameServer
 		}
 
 		public readonly List<string> Coupons = new List<string>();
-		public int Recommander;
 		public string PlayKey;
 	}
 
@@ -134,5 +146,7 @@ namespace GameServer
 
 		/// <summary>The Google order numbers already credited.</summary>
 		public readonly HashSet<string> Orders = new HashSet<string>();
+		/// <summary>The last update of the rankings: Monday 00:00 of this week; the next is a week later.</summary>
+		public DateTime RankingUpdate = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
 	}
 }

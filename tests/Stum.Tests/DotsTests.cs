@@ -309,9 +309,9 @@ public class DotsTests
 		friend.Nickname = word + "Friend";
 		stranger.Nickname = "The" + word.ToUpper();
 		stranger.Phone = number.Substring(0, 3) + "-" + number.Substring(3, 4) + "-" + number.Substring(7);
-		near.Latitude = 37.51f;
-		near.Longitude = 127.01f;
-		User me = Enter("finder", u => { u.Nickname = word + "Me"; u.Latitude = 37.5f; u.Longitude = 127f; Befriend(u, friend); });
+		near.Latitude = 35.11f;
+		near.Longitude = 129.01f;
+		User me = Enter("finder", u => { u.Nickname = word + "Me"; u.Latitude = 35.1f; u.Longitude = 129f; Befriend(u, friend); });
 		Befriend(follower, me);
 		Befriend(friend, me);
 		const string Add = Dots + "/AddFriend(Clone)", List = Dots + "/Friends(Clone)", Find = Dots + "/FindDotsID(Clone)";

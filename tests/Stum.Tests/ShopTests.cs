@@ -136,7 +136,7 @@ public class ShopTests
 
 		Assert.Equal("자신이 발급한 추천인 쿠폰은 등록할 수 없습니다.", UseCoupon("STUM-" + user.Uid.ToString("D12").Insert(8, "-").Insert(4, "-")));
 		UseCoupon("STUM-" + friend.Uid.ToString("D12").Insert(8, "-").Insert(4, "-"));
-		Assert.Equal("[00BBFF]Friend[FFFFFF] 님이 발급한 게임초대 쿠폰입니다.", Game.Label(Store + "/recommendRegObj/labelDesc1"));
+		Assert.Equal("[00BBFF]Friend[FFFFFF] 님이 발급한 게임초대 쿠폰입니다.", Game.Label("Main/recommendRegObj/labelDesc1"));
 	}
 
 	[Fact]
@@ -290,7 +290,7 @@ public class ShopTests
 	{
 		User other = Game.Server.State.AddUser("other" + Guid.NewGuid().ToString("N").Substring(0, 4), "pass1234", "Other");
 		other.Coupons.Add("GIFTONLY1USE0001");
-		Enter("rules", u => { u.PhoneVerified = false; u.Recommander = other.Uid; });
+		Enter("rules", u => { u.PhoneVerified = false; u.Recommender = other.Uid; });
 		Game.Play("tap Main/mainPannel/optionBtn", "tap " + Option + "/contentsObj/shopBtn", "check " + Store + "/checkCoupon true");
 		Game.Play("tap " + Coupon + "/acceptBtn");
 		Assert.Equal("쿠번 번호를 입력해 주세요.", Game.Label(Box + "/labelDesc"));
