@@ -32,6 +32,10 @@ namespace GameServer
 			record.PlayCount++;
 			if (total > record.Score) record.Score = total;
 			if (Ranks.IndexOf(rank) < Ranks.IndexOf(record.Rank)) record.Rank = rank;
+			record.Combo = Math.Max(record.Combo, c.Int("combo"));
+			string[] judged = { "great", "cool", "good", "bad", "miss" };
+			for (int i = 0; i < judged.Length; i++) u.Judgements[i] += c.Int(judged[i]);
+			u.RankCounts[Ranks.IndexOf(rank)]++;
 			Record week = u.WeekRecords.TryGetValue(musicId, out Record w) ? w : u.WeekRecords[musicId] = new Record();
 			week.PlayCount++;
 			if (total > week.Score) week.Score = total;
@@ -53,8 +57,16 @@ namespace GameServer
 			return Ok("score", new[] { life },
 				"gain", new[] { exp, gold, points },
 				"user", new object[] { u.Level, ranking.IndexOf(u) + 1, (float)Math.Round(u.Exp, 2), u.FreeEnergy, u.NextCharge, u.FullCharge },
-				"friends", friends.Select(f => (object)new object[] { f.Records[musicId].Score, 0, f.Records[musicId].Rank, f.Uid, f.Nickname }).ToArray(),
+				"friends", friends.Select(f => (object)new object[] { f.Records[musicId].Score, f.Records[musicId].Combo, f.Records[musicId].Rank, f.Uid, f.Nickname }).ToArray(),
 				"top", new object[] { ranking.Count > 0 ? ranking[0].Records[musicId].Score : null, friends.Count > 0 ? friends[0].Records[musicId].Score : null });
+		}
+
+		/// <summary>Stores the replay of the user's play of the song; /stum/replay.php then serves it.</summary>
+		[Path("/stum/replay_add.php")]
+		Dictionary<string, object> ReplayAdd(Call c)
+		{
+			c.User.Replays[c.Int("musicid")] = c.Get("replay");
+			return Ok();
 		}
 	}
 }

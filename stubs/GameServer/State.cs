@@ -12,6 +12,7 @@ namespace GameServer
 	{
 		public int Score, PlayCount;
 		public string Rank = "F";
+		public int Combo;
 	}
 
 	/// <summary>A gift in a user's mailbox: type 1 attendance reward (outcome: the day), 2 recommender reward
@@ -51,6 +52,21 @@ namespace GameServer
 		public readonly List<Mail> Mails = new List<Mail>();
 		public readonly byte[][] Photos = new byte[4][];
 		public int MainPhoto;
+		public string Gender, Status, FirstName, LastName;
+		public readonly List<int> Friends = new List<int>();
+		public readonly List<string> Inquiries = new List<string>();
+		// the rank and total score at the last ranking update (0: not ranked then)
+		public int LastRank, LastScore;
+		// of all plays: great, cool, good, bad, miss notes; plays ranked P, S, A, B, C, D, F
+		public readonly int[] Judgements = new int[5];
+		public readonly int[] RankCounts = new int[7];
+		// the replay (the client's XPlaySaveData text) of the best play of a song
+		public readonly Dictionary<int, string> Replays = new Dictionary<int, string>();
+		public int Recommender;
+
+		public string RecommendCode { get { return "STUM" + Uid.ToString("D12"); } }
+
+		public long TotalScore { get { return Records.Values.Sum(r => (long)r.Score); } }
 
 		public int Item(int id) { return Items.GetValueOrDefault(id); }
 
@@ -74,7 +90,8 @@ namespace GameServer
 		{
 			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime * (FreeSlots - FreeEnergy)).ToString("yyyy-MM-dd HH:mm:ss") : null; }
 		}
-		public readonly List<int> Friends = new List<int>();
+
+		public readonly List<string> Coupons = new List<string>();
 		public string PlayKey;
 	}
 
@@ -126,5 +143,10 @@ namespace GameServer
 				if (row[0].GetString() == skill && row[1].GetInt32() == level) return row[3].GetInt32();
 			return 0;
 		}
+
+		/// <summary>The Google order numbers already credited.</summary>
+		public readonly HashSet<string> Orders = new HashSet<string>();
+		/// <summary>The last update of the rankings: Monday 00:00 of this week; the next is a week later.</summary>
+		public DateTime RankingUpdate = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
 	}
 }

@@ -82,4 +82,55 @@ public class ResultTests : IDisposable
 		Game.Play("tap " + R + "rankUpObj/closeBtn");
 		Assert.False(Game.Shown(R + "rankUpObj"));
 	}
+
+	[Fact]
+	public void Energy_is_refreshed_and_a_top_three_play_uploads_its_replay_whose_result_shows_its_numbers()
+	{
+		m_User.PhoneVerified = true;
+		m_User.FreeEnergy = 3;
+		ZGameApp.Player.freeEnergy = 5;
+		Start(m_User, 103);
+		Game.Play("wait 0.1", "press Play/noteManager/RingNotePrefab(Clone)[1]", "wait 21.5");
+		Assert.Equal(3, ZGameApp.Player.freeEnergy);
+		XPlayLoadData load = new XPlayLoadData();
+		Assert.True(load.FromString(m_User.Replays[103]));
+		Assert.Equal((100, 400), (load.gameScore, load.totalScore));
+
+		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(103), load);
+		int plays = m_User.Records[103].PlayCount;
+		Scenes.Register();
+		PlayerLoop.LoadScene("Play");
+		Game.Play("wait 25");
+		Assert.Equal("400", Game.Label(R + "labelScore"));
+		Assert.Equal("1", Game.Label(R + "labelGreat"));
+		Assert.True(Game.Shown(R + "exitBtn"));
+		Assert.False(Game.Shown(R + "replyBtn"));
+		Assert.Equal(plays, m_User.Records[103].PlayCount);
+		Game.Play("tap " + R + "exitBtn");
+		Assert.Equal("Main", PlayerLoop.loadedLevelName);
+	}
+
+	[Fact]
+	public void Favourite_is_stored_retry_plays_the_song_again_and_the_menu_goes_back_to_the_lobby()
+	{
+		Start(m_User, 101);
+		Game.Play("wait 21.5", "check " + R + "checkMyMusic true");
+		Assert.Contains(101, m_User.Favorites);
+		Assert.True(ZMusicDB.FindMusicData(101).isFavor);
+
+		int energy = m_User.FreeEnergy;
+		Game.Play("tap " + R + "replyBtn");
+		Assert.True(Game.Shown("Play/objReplayPannel"));
+		Assert.Equal(ZMusicDB.FindMusicData(101).title, Game.Label("Play/objReplayPannel/labelTitle"));
+		Game.Play("tap Play/objReplayPannel/startBtn", "wait 2");
+		Assert.Equal(energy - 1, m_User.FreeEnergy);
+		Assert.NotNull(m_User.PlayKey);
+		Assert.True(Game.Shown("Play/objGamePlay"));
+		Assert.False(Game.Shown("Play/objResult"));
+
+		Game.Play("wait 21.5");
+		Assert.Equal(2, m_User.Records[101].PlayCount);
+		Game.Play("tap " + R + "menuBtn");
+		Assert.Equal("Main", PlayerLoop.loadedLevelName);
+	}
 }
