@@ -1,5 +1,6 @@
 // The start's console: taps and typing as commands, one a line (see DESIGN.md, "The start"). After
-// each command that acts on the UI it runs frames until no WWW is in flight and one second has passed;
+// each command that acts on the UI it runs frames until no WWW is in flight and one second has passed,
+// or until a song has run its first frame;
 // show and the touches and waits of the play scene (press, release, drag X Y, wait) take no more time
 // than they say, since notes are timed. Same-named siblings (pooled notes) are told apart as NAME[i],
 // the i-th of that name, as show prints them; show gives a note's key and time and the play's time.
@@ -65,7 +66,15 @@ public sealed class PlayerConsole
 		{
 			m_Out.WriteLine("! " + e.Message);
 		}
-		if (Array.IndexOf(Timed, words[0]) < 0) PlayerLoop.RunUntilIdle();
+		if (Array.IndexOf(Timed, words[0]) < 0) PlayerLoop.RunUntilIdle(1f, SongStarted());
+	}
+
+	// a song's notes are timed from its start: the settle ends with the song's first frame, after GameStart
+	static Func<bool> SongStarted()
+	{
+		bool waiting = false;
+		return () => XPlayManager.instance != null && (waiting |= XPlayManager.instance.IsInvoking("GameStart"))
+			&& !XPlayManager.instance.IsInvoking("GameStart") && XNoteManager.currentTime > 0f;
 	}
 
 	GameObject Target(string path)

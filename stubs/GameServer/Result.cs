@@ -31,6 +31,7 @@ namespace GameServer
 			Record record = u.Records.TryGetValue(musicId, out Record r) ? r : u.Records[musicId] = new Record();
 			record.PlayCount++;
 			if (total > record.Score) record.Score = total;
+			u.BestPlay = total == record.Score;
 			if (Ranks.IndexOf(rank) < Ranks.IndexOf(record.Rank)) record.Rank = rank;
 			record.Combo = Math.Max(record.Combo, c.Int("combo"));
 			string[] judged = { "great", "cool", "good", "bad", "miss" };
@@ -61,11 +62,11 @@ namespace GameServer
 				"top", new object[] { ranking.Count > 0 ? ranking[0].Records[musicId].Score : null, friends.Count > 0 ? friends[0].Records[musicId].Score : null });
 		}
 
-		/// <summary>Stores the replay of the user's play of the song; /stum/replay.php then serves it.</summary>
+		/// <summary>Stores the replay of the user's best play of the song; /stum/replay.php then serves it.</summary>
 		[Path("/stum/replay_add.php")]
 		Dictionary<string, object> ReplayAdd(Call c)
 		{
-			c.User.Replays[c.Int("musicid")] = c.Get("replay");
+			if (c.User.BestPlay) c.User.Replays[c.Int("musicid")] = c.Get("replay");
 			return Ok();
 		}
 	}

@@ -93,6 +93,8 @@ namespace GameServer
 
 		public readonly List<string> Coupons = new List<string>();
 		public string PlayKey;
+		// the last result was the best of its song: the replay that follows it is kept
+		public bool BestPlay;
 	}
 
 	public sealed class State

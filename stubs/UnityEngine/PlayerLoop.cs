@@ -139,11 +139,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>Runs frames until one second (or the given time) of the player's clock has passed with no WWW
-		/// started and no Invoke waiting, within ten minutes.</summary>
-		public static void RunUntilIdle(float seconds = 1f)
+		/// started and no Invoke waiting, within ten minutes, or until the given check holds.</summary>
+		public static void RunUntilIdle(float seconds = 1f, Func<bool> until = null)
 		{
 			int frames = Mathf.RoundToInt(seconds / FrameTime);
-			for (int idle = 0, limit = 36000; idle < frames && limit > 0; limit--)
+			for (int idle = 0, limit = 36000; idle < frames && limit > 0 && (until == null || !until()); limit--)
 			{
 				int started = WWW.s_Started;
 				Frame();

@@ -84,7 +84,7 @@ public class ResultTests : IDisposable
 	}
 
 	[Fact]
-	public void Energy_is_refreshed_and_a_top_three_play_uploads_its_replay_whose_result_shows_its_numbers()
+	public void Energy_is_refreshed_and_a_top_three_play_uploads_its_replay_a_worse_play_keeps_and_whose_result_shows_its_numbers()
 	{
 		m_User.PhoneVerified = true;
 		m_User.FreeEnergy = 3;
@@ -95,6 +95,10 @@ public class ResultTests : IDisposable
 		XPlayLoadData load = new XPlayLoadData();
 		Assert.True(load.FromString(m_User.Replays[103]));
 		Assert.Equal((100, 400), (load.gameScore, load.totalScore));
+		string best = m_User.Replays[103];
+		Start(m_User, 103);
+		Game.Play("wait 21.5");
+		Assert.Equal(best, m_User.Replays[103]);
 
 		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(103), load);
 		int plays = m_User.Records[103].PlayCount;
@@ -122,7 +126,9 @@ public class ResultTests : IDisposable
 		Game.Play("tap " + R + "replyBtn");
 		Assert.True(Game.Shown("Play/objReplayPannel"));
 		Assert.Equal(ZMusicDB.FindMusicData(101).title, Game.Label("Play/objReplayPannel/labelTitle"));
-		Game.Play("tap Play/objReplayPannel/startBtn", "wait 2");
+		Game.Play("tap Play/objReplayPannel/startBtn");
+		Assert.Equal(PlayerLoop.FrameTime, XNoteManager.currentTime, 4);
+		Game.Play("wait 2");
 		Assert.Equal(energy - 1, m_User.FreeEnergy);
 		Assert.NotNull(m_User.PlayKey);
 		Assert.True(Game.Shown("Play/objGamePlay"));
