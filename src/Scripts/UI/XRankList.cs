@@ -500,7 +500,7 @@ public class XRankList : MonoBehaviour
 					GetComponent< UIGrid >().Reposition();
 				}
 
-				if( myPos > 0 )
+				if( myPos >= 0 )
 				{
 					myRankButton.SetActive( true );
 					if( myPos <= 3 )
