@@ -95,12 +95,16 @@ public sealed class PlayerConsole
 				if (Array.Exists(button.GetComponents<Collider>(), c => !c.enabled)) throw new InvalidOperationException(line(w, 1) + " is disabled");
 				button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return true;
-			case "press": Target(line(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); return true;
+			case "press":
+				UICamera.currentTouch.pos = Vector2.zero; // a touch starts where it hits (UICamera.lastHit)
+				Target(line(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				return true;
 			case "release": Target(line(w, 1)).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
 			case "drag":
 				string[] by = (rest ?? "").Split(' ');
 				if (by.Length != 2) return false;
 				Vector2 delta = new Vector2(float.Parse(by[0], CultureInfo.InvariantCulture), float.Parse(by[1], CultureInfo.InvariantCulture));
+				UICamera.currentTouch.pos += delta;
 				Target(w[1]).SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 				return true;
 			case "set":

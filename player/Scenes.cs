@@ -508,7 +508,8 @@ public static class Scenes
 		}
 		Button(Child(mainPannel, "dotsAddFriendBtn", true), root, "OnDotsAddFriend");
 
-		// the photo crop editor: a 256 square with its corners, over the picture
+		// the photo crop editor: a 256 square with its corners, over the picture; the panel's UI camera takes its drags
+		Child<UICamera>(manager.uiRoot.gameObject, "uiCamera");
 		XResizePhoto resize = manager.resizePhoto;
 		resize.transform.parent = manager.photoEditor.transform;
 		resize.tRect.localScale = new Vector3(256f, 256f, 1f);

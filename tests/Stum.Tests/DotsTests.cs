@@ -429,6 +429,26 @@ public class DotsTests
 	}
 
 	[Fact]
+	public void The_crop_square_moves_with_its_drag_and_shrinks_with_a_corner_drag()
+	{
+		User me = Enter("crop");
+		// 600 x 400, red only in a band right of the middle: the centred square lies outside it
+		Texture2D picture = new Texture2D(600, 400);
+		Color[] pixels = new Color[600 * 400];
+		for (int i = 0; i < pixels.Length; i++) pixels[i] = i % 600 >= 375 && i % 600 < 525 ? Color.red : Color.white;
+		picture.SetPixels(pixels);
+		string file = Path.Combine(Application.persistentDataPath, "band.png");
+		File.WriteAllBytes(file, picture.EncodeToPNG());
+		const string Rect = Dots + "/photoEditor/resizePhoto/tRect", Corner = Dots + "/photoEditor/resizePhoto/tRightTop";
+		Game.Play("tap Main/mainPannel/dotsAccountBtn", "tap " + Account + "/photoSlot1", "tap " + Account + "/choosePhotoBtn", "photo " + file,
+			"press " + Rect, "drag " + Rect + " 200 0", "release " + Rect, "press " + Corner, "drag " + Corner + " -100 -100", "release " + Corner,
+			"tap " + Dots + "/photoEditor/saveBtn");
+		Texture2D stored = new Texture2D(1, 1);
+		Assert.True(stored.LoadImage(me.Photos[0]));
+		Assert.All(new[] { stored.GetPixel(0, 0), stored.GetPixel(127, 0), stored.GetPixel(0, 127), stored.GetPixel(127, 127) }, c => Assert.True(c.r > 0.9f && c.g < 0.1f));
+	}
+
+	[Fact]
 	public void Refused_or_incomplete_changes_keep_what_is_stored()
 	{
 		User me = Enter("refuse", u => u.FirstName = "Gil");

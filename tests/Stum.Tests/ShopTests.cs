@@ -47,7 +47,7 @@ public class ShopTests
 		Enter("shop", u => { u.Items[User.Crystal] = 1234; u.Items[User.Energy] = 3; u.SkillPoint = 2; u.PaidSkillPoint = 12; });
 		Game.Play("tap Main/mainPannel/optionBtn", "tap " + Option + "/contentsObj/shopBtn");
 		Assert.Equal(new[] { "1,234", "1,000", "3", "2" }, new[] { "labelCrystal", "labelGold", "labelEnergy", "labelSkill" }.Select(l => Game.Label(Store + "/" + l)));
-		Assert.Equal(new[] { "x 10 | 1,100원 | ", "x 55 | 5,500원 | 5%\n+5 보너스" }, Items());
+		Assert.Equal(new[] { "x 10 | 1,100원 | ", "x 55 | 5,500원 | 10%\n+5 보너스" }, Items());
 
 		Game.Play("check " + Store + "/checkSkillPoint true");
 		Assert.Equal(new[] { "x 1 | 20 | " }, Items());
@@ -56,7 +56,7 @@ public class ShopTests
 		// the top bar's gold button opens the gold tab
 		Game.Play("tap " + Option + "/closeBtn", "tap Main/topInfoObj/buyGoldBtn");
 		Assert.True(Game.Find(Store + "/checkGold").GetComponent<UICheckbox>().isChecked);
-		Assert.Equal(new[] { "x 1,000 | 10 | ", "x 5,500 | 50 | 500%\n+500 보너스" }, Items());
+		Assert.Equal(new[] { "x 1,000 | 10 | ", "x 5,500 | 50 | 10%\n+500 보너스" }, Items());
 		Assert.False(Game.Shown(Store + "/labelPointDesc"));
 	}
 
