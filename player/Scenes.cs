@@ -96,15 +96,14 @@ public static class Scenes
 	{
 		UICheckbox check = box.AddComponent<UICheckbox>();
 		check.isChecked = isChecked;
-		check.eventReceiver = receiver;
-		check.functionName = functionName;
+		Notify(check, receiver, functionName);
 		check.radioButtonRoot = radioRoot;
 	}
 
 	// fills an array field the scene sized: NAME0, NAME1, ... under the parent
 	static void Fill<T>(T[] array, GameObject parent, string name) where T : Component
 	{
-		for (int i = 0; i < array.Length; i++) array[i] = Child(parent, name + i, true).AddComponent<T>();
+		for (int i = 0; i < array.Length; i++) array[i] = Child<T>(parent, name + i);
 	}
 	#endregion
 
@@ -158,7 +157,7 @@ public static class Scenes
 
 		// verify panel after registering: the phone code, then the email; its end leads to touch-to-start
 		XRegistrationPhone phone = manager.verifyObject.AddComponent<XRegistrationPhone>();
-		for (int i = 0; i < phone.inputNum.Length; i++) phone.inputNum[i] = Child<UIInput>(manager.verifyObject, "inputNum" + i);
+		Fill(phone.inputNum, manager.verifyObject, "inputNum");
 		XRegistrationEmail email = manager.verifyObject.AddComponent<XRegistrationEmail>();
 		Submit(email.inputNewEmail, manager.verifyObject, "OnSubmitEmail");
 		Button(phone.nextButton.gameObject, root, "OnButtonVerifyComplete");
@@ -423,8 +422,7 @@ public static class Scenes
 		Fill(status.spCapsuleItem, status.gameObject, "spCapsuleItem");
 		Button(status.spActiveItem[0].gameObject, status.gameObject, "OnClickTimeMachine");
 		Button(status.spActiveItem[1].gameObject, status.gameObject, "OnClickShield");
-		status.checkBoxScreenLock.eventReceiver = status.gameObject;
-		status.checkBoxScreenLock.functionName = "OnScreenLockCheck";
+		Notify(status.checkBoxScreenLock, status.gameObject, "OnScreenLockCheck");
 		status.screenLockTween = Tween<TweenAlpha>(status.checkBoxScreenLock.gameObject, status.gameObject, "OnScreenLockTweenComplete", 3f, false);
 		Tween<TweenPosition>(status.musicInfo.gameObject, status.musicInfo.gameObject, "OnTweenComplete", 3f, false);
 		Tween<TweenScale>(status.comboBonus.labelText1.gameObject, status.comboBonus.gameObject, "HideCombo", 1f, false);
@@ -437,10 +435,8 @@ public static class Scenes
 		XPlayControl control = manager.objToolController.AddComponent<XPlayControl>();
 		control.noteManager = Swap(control.noteManager, notes);
 		Button(control.uiPlayButton.gameObject, control.gameObject, "OnPlayButton");
-		control.uiTimeSlider.eventReceiver = control.gameObject;
-		control.uiTimeSlider.functionName = "OnTimeChange";
-		control.uiSpeedSlider.eventReceiver = control.gameObject;
-		control.uiSpeedSlider.functionName = "OnSpeedChange";
+		Notify(control.uiTimeSlider, control.gameObject, "OnTimeChange");
+		Notify(control.uiSpeedSlider, control.gameObject, "OnSpeedChange");
 		Result(root, manager);
 	}
 
@@ -457,8 +453,7 @@ public static class Scenes
 		Button(result.replyBtn, root, "OnButtonRetry");
 		Button(result.menuBtn, root, "OnButtonExit");
 		Button(result.exitBtn, root, "OnButtonExit");
-		result.checkMyMusic.eventReceiver = result.gameObject;
-		result.checkMyMusic.functionName = "OnBookmarkCheck";
+		Notify(result.checkMyMusic, result.gameObject, "OnBookmarkCheck");
 		foreach (UILabel label in new[] { result.labelMyBest, result.labelStumBest, result.labelFriendBest })
 		{
 			XScoreCount count = label.gameObject.AddComponent<XScoreCount>();

@@ -79,7 +79,7 @@ namespace GameServer
 			DateTime now = DateTime.Now;
 			u.PhoneRequests.RemoveAll(t => now - t >= TimeSpan.FromDays(1));
 			if (u.PhoneRequests.Count >= 3)
-				return Ok("user", new object[] { phone, u.PhoneRequests[0].AddDays(1).ToString("yyyy-MM-dd HH:mm:ss") });
+				return Ok("user", new object[] { phone, u.PhoneRequests[0].AddDays(1).ToString(DateFormat) });
 			u.PhoneRequests.Add(now);
 			u.PendingPhone = phone;
 			u.PhoneCode = m_Random.Next(100000, 1000000).ToString();
@@ -144,7 +144,10 @@ namespace GameServer
 		// photos are served under the live server's host, which WWW_HOSTS sends here
 		const string PhotoPath = "/dots/photo/";
 
-		static string PhotoUrl(User u, int slot) { return "http://game-server.example:39520" + PhotoPath + u.Uid + "_" + slot + ".jpg"; }
+		// the live server's base (ZGameURL.ServerURL): the client reaches stored files there, as WWW_HOSTS sends it here
+		const string LiveServer = "http://game-server.example:39520";
+
+		static string PhotoUrl(User u, int slot) { return LiveServer + PhotoPath + u.Uid + "_" + slot + ".jpg"; }
 
 		byte[] ReadPhoto(string name)
 		{

@@ -9,7 +9,7 @@ namespace GameServer
 {
 	public sealed partial class StumServer
 	{
-		const string DateFormat = "yyyy-MM-dd HH:mm:ss";
+		internal const string DateFormat = "yyyy-MM-dd HH:mm:ss";
 		static readonly TimeSpan MailKeep = TimeSpan.FromDays(7);
 
 		[Path("/stum/weekrecord.php")]

@@ -21,6 +21,13 @@ namespace GameServer
 			return new object[] { rank, r.Score, r.Combo, r.Rank, u.Uid, u.Nickname };
 		}
 
+		/// <summary>A player's score of a song, as the friends' lists give it: score, combo, rank letter, uid, name.</summary>
+		static object[] SongScore(User u, int music)
+		{
+			Record r = u.Records[music];
+			return new object[] { r.Score, r.Combo, r.Rank, u.Uid, u.Nickname };
+		}
+
 		/// <summary>The songs played this week, most plays (of all users) first.</summary>
 		[Path("/stum/popular_music.php")]
 		Dictionary<string, object> PopularMusic(Call c)
@@ -43,7 +50,7 @@ namespace GameServer
 		{
 			int music = c.Int("musicid");
 			return Ok("ranking", Players(music).Where(u => u == c.User || c.User.Friends.Contains(u.Uid))
-				.Select(u => (object)new object[] { u.Records[music].Score, u.Records[music].Combo, u.Records[music].Rank, u.Uid, u.Nickname }).ToArray());
+				.Select(u => (object)SongScore(u, music)).ToArray());
 		}
 
 		/// <summary>The favourite songs of the listed friends that have some: uid, name, status, song ids.</summary>

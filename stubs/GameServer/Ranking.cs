@@ -114,7 +114,7 @@ namespace GameServer
 			int cost = State.Table("itemtable").EnumerateArray().First(r => r[1].GetString() == "REPLAY")[3].GetInt32();
 			if (c.User.Item(User.Gold) < cost) return Answer(3, "msg", "not enough gold");
 			c.User.Items[User.Gold] -= cost;
-			return Ok("src", "http://game-server.example:39520" + ReplayPath + owner.Uid + "_" + music + ".txt", "items", ItemList(c.User));
+			return Ok("src", LiveServer + ReplayPath + owner.Uid + "_" + music + ".txt", "items", ItemList(c.User));
 		}
 
 		/// <summary>Registers the code's owner as the user's recommender, once, with the reward: status 0; 1 one

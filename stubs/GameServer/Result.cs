@@ -13,12 +13,6 @@ namespace GameServer
 		const int LifePoint = 10, ExpPerLevel = 1000;
 		const string Ranks = "PSABCDF";
 
-		/// <summary>The song's players ordered by their best total score.</summary>
-		List<User> SongRanking(int musicId)
-		{
-			return State.Users.Where(u => u.Records.ContainsKey(musicId)).OrderByDescending(u => u.Records[musicId].Score).ToList();
-		}
-
 		[Path("/stum/saveresult.php")]
 		Dictionary<string, object> SaveResult(Call c)
 		{
@@ -53,12 +47,12 @@ namespace GameServer
 			}
 			u.SkillPoint += points;
 
-			List<User> ranking = SongRanking(musicId);
+			List<User> ranking = Players(musicId).ToList();
 			List<User> friends = ranking.Where(f => u.Friends.Contains(f.Uid)).ToList();
 			return Ok("score", new[] { life },
 				"gain", new[] { exp, gold, points },
 				"user", new object[] { u.Level, ranking.IndexOf(u) + 1, (float)Math.Round(u.Exp, 2), u.FreeEnergy, u.NextCharge, u.FullCharge },
-				"friends", friends.Select(f => (object)new object[] { f.Records[musicId].Score, f.Records[musicId].Combo, f.Records[musicId].Rank, f.Uid, f.Nickname }).ToArray(),
+				"friends", friends.Select(f => (object)SongScore(f, musicId)).ToArray(),
 				"top", new object[] { ranking.Count > 0 ? ranking[0].Records[musicId].Score : null, friends.Count > 0 ? friends[0].Records[musicId].Score : null });
 		}
 

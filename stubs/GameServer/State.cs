@@ -83,12 +83,12 @@ namespace GameServer
 
 		public string NextCharge
 		{
-			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime).ToString("yyyy-MM-dd HH:mm:ss") : null; }
+			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime).ToString(StumServer.DateFormat) : null; }
 		}
 
 		public string FullCharge
 		{
-			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime * (FreeSlots - FreeEnergy)).ToString("yyyy-MM-dd HH:mm:ss") : null; }
+			get { return PhoneVerified && FreeEnergy < FreeSlots ? (ChargeFrom + ChargeTime * (FreeSlots - FreeEnergy)).ToString(StumServer.DateFormat) : null; }
 		}
 
 		public readonly List<string> Coupons = new List<string>();

@@ -96,24 +96,24 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal SKBitmap ToBitmap()
+		// rows top-down for the encoder; a JPEG keeps no alpha, so its pixels are made opaque
+		internal byte[] Encode(SKEncodedImageFormat format, int quality)
 		{
-			SKBitmap bmp = new SKBitmap(width, height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
-			for (int y = 0; y < height; y++)
-				for (int x = 0; x < width; x++)
-				{
-					Color32 c = m_Pixels[y * width + x];
-					bmp.SetPixel(x, height - 1 - y, new SKColor(c.r, c.g, c.b, c.a));
-				}
-			return bmp;
+			bool opaque = format == SKEncodedImageFormat.Jpeg;
+			using (SKBitmap bmp = new SKBitmap(width, height, SKColorType.Rgba8888, SKAlphaType.Unpremul))
+			{
+				for (int y = 0; y < height; y++)
+					for (int x = 0; x < width; x++)
+					{
+						Color32 c = m_Pixels[y * width + x];
+						bmp.SetPixel(x, height - 1 - y, new SKColor(c.r, c.g, c.b, opaque ? (byte)255 : c.a));
+					}
+				using (SKImage img = SKImage.FromBitmap(bmp))
+					return img.Encode(format, quality).ToArray();
+			}
 		}
 
-		public byte[] EncodeToPNG()
-		{
-			using (SKBitmap bmp = ToBitmap())
-			using (SKImage img = SKImage.FromBitmap(bmp))
-				return img.Encode(SKEncodedImageFormat.Png, 100).ToArray();
-		}
+		public byte[] EncodeToPNG() { return Encode(SKEncodedImageFormat.Png, 100); }
 	}
 
 	public sealed class AudioClip : Object
