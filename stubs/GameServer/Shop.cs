@@ -99,7 +99,7 @@ namespace GameServer
 			return Ok();
 		}
 
-		/// <summary>Spends one energy, free first, and the gold of the items (itemlist {"item":[{"id":"1001"}]});
+		/// <summary>Spends one energy, paid first, and the gold of the items (itemlist {"item":[{"id":"1001"}]});
 		/// answers the energy, a new play key and the items.</summary>
 		[Path("/stum/play.php")]
 		Dictionary<string, object> Play(Call c)
@@ -114,8 +114,8 @@ namespace GameServer
 			u.Recharge(DateTime.Now);
 			if (u.FreeEnergy + u.Item(User.Energy) == 0) return Answer(3, "msg", "no energy");
 			if (u.Item(User.Gold) < price) return Answer(3, "msg", "not enough gold");
-			if (u.FreeEnergy > 0) u.FreeEnergy--;
-			else u.Items[User.Energy]--;
+			if (u.Item(User.Energy) > 0) u.Items[User.Energy]--;
+			else u.FreeEnergy--;
 			u.Items[User.Gold] -= price;
 			u.PlayKey = Guid.NewGuid().ToString("N");
 			return Ok("user", new object[] { u.FreeEnergy, u.NextCharge, u.FullCharge, u.PlayKey }, "items", ItemList(u));

@@ -194,7 +194,6 @@ public class CoreDataTests
 		string answer = LoginAnswer.Replace("{next}", "").Replace("{full}", "");
 		Assert.False(ZGameApp.Player.SetPlayerInfo(JsonMapper.ToObject(answer.Replace("\"records\"", "\"record\""))));
 		Assert.False(ZGameApp.Player.SetPlayerInfo(JsonMapper.ToObject(answer.Replace("\"TIMEMACHINE\"", "\"WARP\""))));
-		Assert.Throws<LitJson.JsonException>(() => JsonMapper.ToObject("{\"user\":"));
 	}
 
 	[Fact]

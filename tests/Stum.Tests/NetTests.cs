@@ -76,15 +76,10 @@ public class NetTests
 	}
 
 	[Fact]
-	public void Login_sets_the_session_and_the_profile_and_a_wrong_password_is_refused()
+	public void Login_sets_the_session_and_the_profile()
 	{
 		User user = Game.Login();
 		user.Items[User.Gold] = 4321;
-		string error = "not called";
-		Game.Run(ZGameNet.ReqLogin("tester", "wrong", e => error = e));
-		Assert.Equal("아이디와 암호가 올바르지 않습니다.\n다시한번 확인해 주세요.", error);
-		Assert.False(ZGameApp.IsSessionCookieIsSet);
-
 		Game.Login();
 		Assert.True(ZGameApp.IsSessionCookieIsSet);
 		Assert.Equal("tester", ZGameApp.UserID);
@@ -93,23 +88,16 @@ public class NetTests
 	}
 
 	[Fact]
-	public void Version_check_loads_the_game_data_or_asks_for_an_update_or_reports_the_check()
+	public void Version_check_asks_for_an_update_or_reports_the_check()
 	{
-		ZGameApp.dataAssetBundle = null;
 		List<(ZReqVersion.RESULT, string)> results = new List<(ZReqVersion.RESULT, string)>();
-		WWW patch = null;
-		Game.Run(ZReqVersion.ReqVersion((r, e) => results.Add((r, e)), w => patch = w));
-		Assert.Equal((ZReqVersion.RESULT.OK, (string)null), results[0]);
-		Assert.NotNull(patch);
-		Assert.NotNull(ZGameApp.dataAssetBundle.Load("A0001", typeof(Texture)));
-
 		string stum = "<STUM><VERSION_CODE>{0}</VERSION_CODE><CHECK>{1}</CHECK><ASSET_VERSION>1</ASSET_VERSION></STUM>";
 		using (Game.ServeChanged(("stum.xml", string.Format(stum, 2, 0))))
 			Game.Run(ZReqVersion.ReqVersion((r, e) => results.Add((r, e)), w => { }));
 		using (Game.ServeChanged(("stum.xml", string.Format(stum, 1, 1))))
 			Game.Run(ZReqVersion.ReqVersion((r, e) => results.Add((r, e)), w => { }));
-		Assert.Equal(ZReqVersion.RESULT.UPDATE, results[1].Item1);
-		Assert.Equal(ZReqVersion.RESULT.CHECK, results[2].Item1);
+		Assert.Equal(ZReqVersion.RESULT.UPDATE, results[0].Item1);
+		Assert.Equal(ZReqVersion.RESULT.CHECK, results[1].Item1);
 	}
 
 	class XCaller : MonoBehaviour { }

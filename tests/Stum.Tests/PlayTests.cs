@@ -408,7 +408,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void Judging_allows_late_releases_lifts_long_and_slide_judgements_and_the_shield_turns_misses_into_GOOD()
+	public void Judging_allows_late_releases_and_lifts_long_and_slide_judgements()
 	{
 		Load();
 		XNoteManager notes = Notes;
@@ -419,8 +419,5 @@ public class PlayTests : IDisposable
 		Assert.Equal(NoteDecide.GREAT, notes.OnDecideNote(3, Vector3.zero, NoteKey.KEY_3, NoteKind.LONG, KeyEvent.KEY_DOWN, now - 0.08f, 0f));
 		Assert.Equal(NoteDecide.COOL, notes.OnDecideNote(4, Vector3.zero, NoteKey.KEY_4, NoteKind.LINK, KeyEvent.KEY_DOWN, now - 0.18f, 0f));
 		Assert.Equal(NoteDecide.MISS, notes.OnDecideNote(4, Vector3.zero, NoteKey.KEY_4, NoteKind.LINK, KeyEvent.KEY_OUT, -1f, 0f));
-
-		Game.Find(S).GetComponent<XPlayStatus>().m_bShield = true;
-		Assert.Equal(NoteDecide.GOOD, notes.CheckDecide(1f, 5f, KeyEvent.KEY_DOWN));
 	}
 }

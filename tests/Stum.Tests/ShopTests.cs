@@ -231,7 +231,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void Play_request_spends_free_energy_first_then_paid_charges_only_paid_items_and_needs_energy()
+	public void Play_request_spends_paid_energy_first_then_free_charges_only_paid_items_and_needs_energy()
 	{
 		User user = Enter("energy", u => { u.FreeEnergy = 1; u.Items[User.Energy] = 1; });
 		ZMusicDB.FindMusicData(102).level = 2;
@@ -244,8 +244,9 @@ public class ShopTests
 		Assert.Equal("500", Game.Label(Play + "/labelMyGold"));
 		Game.Find(Play + "/startBtn").SendMessage("OnClick");
 		PlayerLoop.Run(0.5f);
-		Assert.Equal((0, 1, 500), (user.FreeEnergy, user.Item(User.Energy), user.Item(User.Gold)));
-		Assert.False(Game.Shown(Play + "/freeEnergy1"));
+		Assert.Equal((1, 0, 500), (user.FreeEnergy, user.Item(User.Energy), user.Item(User.Gold)));
+		Assert.Equal("0", Game.Label(Play + "/labelMyEnergy"));
+		Assert.True(Game.Shown(Play + "/freeEnergy1"));
 		Game.Play("wait 1");
 		Assert.Equal(new[] { ITEM_ID.LIFECAPSULE, ITEM_ID.REVIVE }, ZGameMusic.CurMusic.playItems);
 
@@ -255,7 +256,7 @@ public class ShopTests
 		Game.Find(Play + "/startBtn").SendMessage("OnClick");
 		PlayerLoop.Run(0.5f);
 		Assert.Equal((0, 0), (user.FreeEnergy, user.Item(User.Energy)));
-		Assert.Equal("0", Game.Label(Play + "/labelMyEnergy"));
+		Assert.False(Game.Shown(Play + "/freeEnergy1"));
 		Game.Play("wait 1");
 
 		Reenter();

@@ -432,7 +432,7 @@ public class XReplayPannel : MonoBehaviour {
 				}
 
 				XPlayManager.instance.PlaySound(XPlayManager.SND.GAME_START);
-				if(paidEnergy > ZGameApp.Player.paidEnergy)
+				if(paidEnergy > 0)
 				{
 					energyEffect.GetComponent<XEnergyCost>().InitPos(null);
 					labelMyEnergy.text = string.Format("{0}", ZGameApp.Player.paidEnergy);

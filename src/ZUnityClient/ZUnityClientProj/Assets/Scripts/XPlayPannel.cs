@@ -506,7 +506,7 @@ public class XPlayPannel : MonoBehaviour
 					}
 					    			
 					audio.PlayOneShot(startSound);
-					if (oldPaidEnergy > ZGameApp.Player.paidEnergy)
+					if (oldPaidEnergy > 0)
 					{
 						energyEffect.GetComponent<XEnergyCost>().InitPos(null);
 						// update energy
