@@ -729,7 +729,12 @@ public static class Scenes
 	{
 		GameObject rankObj = Child(root, "rankPanel");
 		XRankList ranks = rankObj.AddComponent<XRankList>();
-		ranks.rankItemPrefab = Swap(ranks.rankItemPrefab, rankUser);
+		// its rows are not per song: no replay button
+		GameObject rankRow = Object.Instantiate(rankUser);
+		rankRow.transform.parent = root.transform;
+		rankRow.SetActive(false);
+		rankRow.GetComponent<XMusicRankUser>().replayButton.SetActive(false);
+		ranks.rankItemPrefab = Swap(ranks.rankItemPrefab, rankRow);
 		Activate(Child(main.gameObject, "rankBtn", true), rankObj);
 		Activate(Child(rankObj, "closeBtn", true), rankObj, false);
 		GameObject tabs = Child(rankObj, "tabs", true);

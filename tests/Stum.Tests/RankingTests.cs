@@ -91,6 +91,7 @@ public class RankingTests
 			Assert.Equal(("PLAYER0", "10,000  [FFAA44](+1,000)", "result_arrowUp", "2"), (Game.Label(First + "/textName"), Game.Label(First + "/textData"),
 				Game.Find(First + "/spriteUpdown").GetComponent<UISprite>().spriteName, Game.Label(First + "/labelUpdown")));
 			Assert.True(Game.Find(Ranks + "/rank 0000000002/labelNew").GetComponent<UILabel>().enabled);
+			Assert.False(Game.Shown(First + "/replayButton"));
 			Assert.False(Game.Shown(Ranks + "/rank 0000000000"));
 
 			Game.Play("tap " + Ranks + "/rank 9999999999");
@@ -121,14 +122,17 @@ public class RankingTests
 	}
 
 	[Fact]
-	public void A_songs_ranking_shows_its_best_player_five_pages_at_most_and_the_friends()
+	public void A_songs_ranking_shows_its_best_player_with_photo_five_pages_at_most_and_the_friends_replays()
 	{
 		User[] players = Enumerable.Range(1, 105).Select(i => Other("songfan" + i, 101, i * 10, i, "B")).ToArray();
-		Enter("songview", u => u.Friends.AddRange(new[] { players[0].Uid, players[9].Uid }));
+		players[104].Photos[0] = new Texture2D(8, 8).EncodeToPNG();
+		User me = Enter("songview", u => u.Friends.AddRange(new[] { players[0].Uid, players[9].Uid }));
+		players[9].Replays[101] = new ZGameMusic(ZMusicDB.FindMusicData(101)).saveData.ToString();
 		Game.Play("tap Main/mainPannel/categoryPannel/buttonAll", "tap " + List + "/MusicItem 0000/detailBtn");
 		Assert.Equal(("Blue Sky ", "SONGFAN105", "1,050", "105"), (Game.Label(Song + "/labelTitle"), Game.Label(Song + "/bestRankObj/labelBestName"),
 			Game.Label(Song + "/bestRankObj/labelBestScore"), Game.Label(Song + "/bestRankObj/labelBestCombo")));
 		Assert.Equal("main_music_RankB", Game.Find(Song + "/bestRankObj/spriteBestRank").GetComponent<UISprite>().spriteName);
+		Assert.Equal(8, Game.Find(Song).GetComponent<XMusicRankInfo>().texBestPhoto.mainTexture.width);
 		Assert.Equal(20, Labels(Song + "/musicGrid", "textName").Length);
 		Assert.Equal(("SONGFAN105", "1,050"), (Labels(Song + "/musicGrid", "textName")[0], Labels(Song + "/musicGrid", "textData")[0]));
 
@@ -141,6 +145,9 @@ public class RankingTests
 
 		Game.Play("tap " + Song + "/checkFriend");
 		Assert.Equal(new[] { "SONGFAN10", "SONGFAN1" }, Labels(Song + "/musicGrid", "textName"));
+		PlayerLoop.RegisterScene("Play", () => { });
+		Game.Play("tap " + Song + "/musicGrid/rank 0000000001/replayButton", "tap Main/replayPanel/okBtn");
+		Assert.Equal(("Play", 101, 900), (PlayerLoop.loadedLevelName, ZGameMusic.CurMusic.musicData.musicID, me.Item(User.Gold)));
 	}
 
 	[Fact]

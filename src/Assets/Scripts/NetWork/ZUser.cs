@@ -9,22 +9,16 @@ public class ZUser
 
 	static Dictionary<int, ZUser> s_userDic = new Dictionary<int, ZUser>();
 
+	// the cache entry of any user, made empty on first use: no photo yet means "ask the server"
 	public static ZUser FindUser(int uid)
 	{
-		if (s_userDic.ContainsKey(uid))
-			return s_userDic[uid];
-		return null;
+		if (!s_userDic.ContainsKey(uid))
+			s_userDic.Add(uid, new ZUser { uid = uid });
+		return s_userDic[uid];
 	}
 
 	public static void SetUserPhoto(int uid, Texture photo)
 	{
-		ZUser user = FindUser(uid);
-		if (user == null)
-		{
-			user = new ZUser();
-			user.uid = uid;
-			s_userDic.Add(uid, user);
-		}
-		user.photoTexture = photo;
+		FindUser(uid).photoTexture = photo;
 	}
 }

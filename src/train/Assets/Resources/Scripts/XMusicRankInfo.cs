@@ -526,7 +526,7 @@ public class XMusicRankInfo : MonoBehaviour {
                     item.transform.parent = musicGrid.transform;
                     item.transform.localPosition = Vector3.zero;
                     item.transform.localScale = Vector3.one;
-                    item.GetComponent<XMusicRankUser>().InitUserData(0, 
+                    item.GetComponent<XMusicRankUser>().InitUserData(m_musicID, 
                                                                     rd.uid, 
                                                                     rd.ranking, 
                                                                     rd.username, 
