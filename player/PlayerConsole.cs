@@ -117,6 +117,11 @@ public sealed class PlayerConsole
 				Target(w[1]).SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 				return true;
 			case "set":
+				if (Target(w[1]).GetComponents<UISlider>() is [UISlider slider])
+				{
+					slider.sliderValue = float.Parse(rest, CultureInfo.InvariantCulture);
+					return true;
+				}
 				UIInput input = Target(w[1]).GetComponent<UIInput>();
 				if (!input.enabled) throw new InvalidOperationException(w[1] + " is disabled");
 				input.text = rest ?? "";

@@ -163,11 +163,11 @@ public static class Scenes
 		Button(phone.nextButton.gameObject, root, "OnButtonVerifyComplete");
 		Activate(phone.nextButton.gameObject, manager.verifyObject, false);
 
-		// the option panels over the visualizer
+		// the option panels over the visualizer; each shows its own picture of it (its visObject placeholder),
+		// and leaves the login screen's visualizer and music as they were
 		GlowEffect glow = manager.mainCamera.gameObject.AddComponent<GlowEffect>();
 		GameObject visual = Child(root, "VisualizerOption");
 		XOptionVisualizer options = visual.AddComponent<XOptionVisualizer>();
-		options.visObject = manager.visualizerObj;
 		options.glowEffect = glow;
 		options.mainCamera = manager.mainCamera;
 		Notify(options.sliderBright, visual, "OnBrightnessChange");
@@ -181,12 +181,18 @@ public static class Scenes
 			Notify(options.checkBox[i], visual, "OnActiveEx" + (i + 1));
 		}
 		Activate(Child(manager.ScreenObject, "optionBtn", true), visual);
+		foreach (string name in new[] { "Save", "Cancel", "Reset" })
+		{
+			GameObject button = Child(visual, name.ToLowerInvariant() + "Btn", true);
+			Button(button, visual, "On" + name + "Button");
+			if (name != "Reset") Activate(button, visual, false);
+		}
 		XOptionCredit optionCredit = Child(root, "OptionCredit").AddComponent<XOptionCredit>();
-		optionCredit.visObject = manager.visualizerObj;
 		optionCredit.visManager = manager.visualizerObj;
 		optionCredit.glowEffect = glow;
 		optionCredit.imgBlend = options.imgBlend;
 		Activate(Child(visual, "creditBtn", true), optionCredit.gameObject);
+		Activate(Child(optionCredit.gameObject, "closeBtn", true), optionCredit.gameObject, false);
 	}
 
 	static void Lobby()

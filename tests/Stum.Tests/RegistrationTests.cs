@@ -106,12 +106,11 @@ public class RegistrationTests
 	}
 
 	[Fact]
-	public void Visualizer_options_change_preset_reset_cancel_and_keep_the_values()
+	public void Visualizer_options_change_preset_reset_cancel_save_and_open_the_credits_over_the_visualizer()
 	{
 		const string Vis = "Login/VisualizerOption";
-		Game.Play("tap Login/ScreenObject/optionBtn");
-		Slide("sliderGlow", 1f);
-		Slide("sliderBlur", 0f);
+		float before = ZGameApp.vis_brightness;
+		Game.Play("tap Login/ScreenObject/optionBtn", "set " + Vis + "/sliderGlow 1", "set " + Vis + "/sliderBlur 0");
 		Assert.Equal(3f, ZGameApp.vis_glow);
 		Assert.Equal(0, ZGameApp.vis_blur);
 		Assert.Equal(3f, Game.Find("Login/mainCamera").GetComponent<GlowEffect>().glowIntensity);
@@ -119,25 +118,29 @@ public class RegistrationTests
 		Assert.Equal(Mathf.Lerp(0, 3, 0.57f), ZGameApp.vis_glow);
 		Assert.Equal(0.6f, ZGameApp.vis_brightness);
 		Assert.True(Game.Find(Vis + "/checkEx2").GetComponent<UICheckbox>().isChecked);
-		Slide("sliderBright", 0f);
+		Game.Play("set " + Vis + "/sliderBright 0");
 		Assert.Equal("꺼짐", Game.Label(Vis + "/labelBright"));
 		Assert.False(Game.Find(Vis + "/checkEx2").GetComponent<UICheckbox>().isChecked);
-		Game.Play("send " + Vis + " OnResetButton");
-		Assert.Equal(0.62f, ZGameApp.vis_brightness);
+		Game.Play("tap " + Vis + "/resetBtn");
 		Assert.Equal(0.62f, PlayerPrefs.GetFloat("vis_brightness"));
-		Game.Play("send " + Vis + " OnCancelButton");
-		Assert.Equal(1f, ZGameApp.vis_brightness);
-		Assert.Equal(1f, PlayerPrefs.GetFloat("vis_brightness"));
+		Game.Play("tap " + Vis + "/cancelBtn");
+		Assert.Equal(before, PlayerPrefs.GetFloat("vis_brightness"));
+		Assert.False(Game.Shown(Vis));
+		Assert.True(Game.Shown("Login/visualizerObj"));
+
+		Game.Play("tap Login/ScreenObject/optionBtn", "set " + Vis + "/sliderBright 0.4", "tap " + Vis + "/saveBtn");
+		Assert.False(Game.Shown(Vis));
+		Assert.True(Game.Shown("Login/visualizerObj"));
+		Game.Boot();
+		Game.Play("tap Login/ScreenObject/optionBtn");
+		Assert.Equal(0.4f, Game.Find(Vis + "/sliderBright").GetComponent<UISlider>().sliderValue);
 
 		AudioSource music = Game.Find("Login/visualizerObj").audio;
-		Game.Play("tap Login/ScreenObject/optionBtn", "tap " + Vis + "/creditBtn");
+		Game.Play("tap " + Vis + "/creditBtn");
 		Assert.Equal("creditSound", music.clip.name);
-		Game.Find("Login/OptionCredit").SetActive(false);
+		Game.Play("tap Login/OptionCredit/closeBtn");
+		Assert.False(Game.Shown("Login/OptionCredit"));
 		Assert.NotEqual("creditSound", music.clip?.name);
-	}
-
-	static void Slide(string slider, float value)
-	{
-		Game.Find("Login/VisualizerOption/" + slider).GetComponent<UISlider>().sliderValue = value;
+		Assert.True(Game.Shown("Login/visualizerObj") && Game.Shown(Vis + "/visObject"));
 	}
 }
