@@ -158,6 +158,7 @@ public static class ZGameApp
 	public static void ReconnectGame()
 	{
 		ClearSessionCookie();
+		ZReconnect.Instance.ClearRequest();
 		LoadLoginScene();
 	}
 

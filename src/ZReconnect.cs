@@ -72,6 +72,12 @@ public class ZReconnect : MonoBehaviour
 		m_reqList.Remove(req);
 	}
 
+	// 처음부터 다시 접속할 때 이전 씬의 요청은 버린다
+	public void ClearRequest()
+	{
+		m_reqList.Clear();
+	}
+
 	// 저장된 아이디로 다시 로그인한 뒤 요청을 다시 보낸다
 	public void ServerReconnect(string url, Dictionary<string, string> parameters, Action<int, JsonData> onComplete)
 	{

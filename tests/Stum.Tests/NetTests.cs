@@ -54,25 +54,26 @@ public class NetTests
 	}
 
 	[Fact]
-	public void Server_that_does_not_answer_ends_in_the_network_lost_alert()
+	public void Server_that_does_not_answer_ends_in_the_network_lost_alert_and_the_restart_drops_what_was_queued()
 	{
 		Game.Login();
 		Environment.SetEnvironmentVariable("WWW_HOSTS", "game-server.example=http://127.0.0.1:1");
-		int result = -2;
-		try
-		{
-			Game.Run(ZGameNet.ReqServer(ZGameURL.LogoutURL, new Dictionary<string, string>(), (r, d) => result = r));
-		}
-		finally
-		{
-			Game.Start();
-		}
+		int result = -2, queued = -2;
+		MonoBehaviour caller = new GameObject("caller").AddComponent<XCaller>();
+		caller.StartCoroutine(ZGameNet.ReqServer(ZGameURL.LogoutURL, new Dictionary<string, string>(), (r, d) => result = r));
+		caller.StartCoroutine(ZGameNet.ReqServer(ZGameURL.LogoutURL, new Dictionary<string, string>(), (r, d) => queued = r));
+		for (int i = 0; i < 600 && EtceteraAndroid.openAlert == null; i++) PlayerLoop.Frame();
+		Environment.SetEnvironmentVariable("WWW_HOSTS", Game.Server.HostsSetting);
 		Assert.Equal(-1, result);
 		Assert.NotNull(EtceteraAndroid.openAlert);
 		EtceteraAndroid.answerAlert(EtceteraAndroid.openAlert[0]);
 		PlayerLoop.Frame();
 		Assert.Equal("Login", PlayerLoop.loadedLevelName);
 		Assert.False(ZGameApp.IsSessionCookieIsSet);
+
+		Game.Login();
+		PlayerLoop.RunUntilIdle();
+		Assert.Equal(-2, queued);
 	}
 
 	[Fact]
