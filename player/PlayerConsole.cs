@@ -84,6 +84,14 @@ public sealed class PlayerConsole
 		return go;
 	}
 
+	// a touch reaches only an object whose colliders are on
+	GameObject Touched(string path)
+	{
+		GameObject go = Target(path);
+		if (Array.Exists(go.GetComponents<Collider>(), c => !c.enabled)) throw new InvalidOperationException(path + " is disabled");
+		return go;
+	}
+
 	bool Run(string[] w)
 	{
 		string rest = w.Length > 2 ? w[2] : null;
@@ -100,21 +108,19 @@ public sealed class PlayerConsole
 				else Target(w[1]).SendMessage(call[0], Argument(call[1]));
 				return true;
 			case "tap":
-				GameObject button = Target(line(w, 1));
-				if (Array.Exists(button.GetComponents<Collider>(), c => !c.enabled)) throw new InvalidOperationException(line(w, 1) + " is disabled");
-				button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Touched(line(w, 1)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return true;
 			case "press":
 				UICamera.currentTouch.pos = Vector2.zero; // a touch starts where it hits (UICamera.lastHit)
-				Target(line(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				Touched(line(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 				return true;
-			case "release": Target(line(w, 1)).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
+			case "release": Touched(line(w, 1)).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
 			case "drag":
 				string[] by = (rest ?? "").Split(' ');
 				if (by.Length != 2) return false;
 				Vector2 delta = new Vector2(float.Parse(by[0], CultureInfo.InvariantCulture), float.Parse(by[1], CultureInfo.InvariantCulture));
 				UICamera.currentTouch.pos += delta;
-				Target(w[1]).SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+				Touched(w[1]).SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 				return true;
 			case "set":
 				UIInput input = Target(w[1]).GetComponent<UIInput>();

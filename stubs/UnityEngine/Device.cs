@@ -1,7 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.dll): the device. A fixed screen held landscape, no sensors
-// and no vibrator: the Back key comes from the console (PlayerLoop.PressKey), the location service is
-// not enabled by the user. The device's Java side answers from a table of named answers (the console's
-// `device NAME VALUE`).
+// Stand-in for the Unity engine (UnityEngine.dll): the device. A fixed screen held landscape, no vibrator:
+// the Back key comes from the console (PlayerLoop.PressKey). The device's Java side, its acceleration
+// ("X Y Z") and its location ("LAT LON"; the location service is not enabled by the user while unset)
+// answer from a table of named answers (the console's `device NAME VALUE`).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,7 +19,16 @@ namespace UnityEngine
 
 		public static LocationService location { get; } = new LocationService();
 
-		public static Vector3 acceleration { get { return Vector3.zero; } }
+		public static Vector3 acceleration { get { float[] v = Answer("acceleration", 3); return new Vector3(v[0], v[1], v[2]); } }
+
+		// an answer of the device's table as numbers, zeros while unset
+		internal static float[] Answer(string name, int count)
+		{
+			string[] words = AndroidJavaObject.answers.GetValueOrDefault(name, "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			float[] v = new float[count];
+			for (int i = 0; i < count && i < words.Length; i++) v[i] = float.Parse(words[i], CultureInfo.InvariantCulture);
+			return v;
+		}
 
 		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
 	}
@@ -41,11 +50,16 @@ namespace UnityEngine
 
 	public sealed class LocationService
 	{
-		public bool isEnabledByUser { get { return false; } }
-		public LocationServiceStatus status { get { return LocationServiceStatus.Stopped; } }
-		public LocationInfo lastData { get { return new LocationInfo(); } }
-		public void Start() { }
-		public void Stop() { }
+		LocationServiceStatus m_Status;
+
+		public bool isEnabledByUser { get { return AndroidJavaObject.answers.ContainsKey("location"); } }
+		public LocationServiceStatus status { get { return m_Status; } }
+		public LocationInfo lastData
+		{
+			get { float[] at = Input.Answer("location", 2); return m_Status == LocationServiceStatus.Running ? new LocationInfo { latitude = at[0], longitude = at[1] } : new LocationInfo(); }
+		}
+		public void Start() { if (isEnabledByUser) m_Status = LocationServiceStatus.Running; }
+		public void Stop() { m_Status = LocationServiceStatus.Stopped; }
 	}
 
 	public static class SleepTimeout
