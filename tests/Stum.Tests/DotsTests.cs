@@ -299,6 +299,18 @@ public class DotsTests
 	}
 
 	[Fact]
+	public void D8_the_location_service_sends_the_login_position_and_the_radar_lists_only_users_nearby()
+	{
+		User near = Enter("near", u => Game.Play("device location 33.51 126.54"));
+		Enter("far", u => Game.Play("device location 35.9 128.6"));
+		Enter("radar", u => Game.Play("device location 33.5 126.53"));
+		const string List = Dots + "/Friends(Clone)/friendGrid";
+		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn", "tap " + Dots + "/AddFriend(Clone)/findRadarBtn");
+		Assert.Equal(1, Items(List));
+		Assert.Equal(near.Nickname, Game.Label(List + "/FriendItem(Clone)/labelUserID"));
+	}
+
+	[Fact]
 	public void D8_finds_recommended_users_by_nickname_contacts_nearby_and_followers_but_not_me_or_my_friends()
 	{
 		string word = "z" + Guid.NewGuid().ToString("N").Substring(0, 4), number = "010" + new System.Random().Next(10000000, 99999999);

@@ -16,7 +16,7 @@ static class Game
 	static readonly StringWriter s_Output = new StringWriter();
 	static readonly PlayerConsole s_Console = new PlayerConsole(s_Output);
 
-	/// <summary>A fresh player start: no objects, no session, fresh PlayerPrefs, the client's hosts sent
+	/// <summary>A fresh player start: no objects, no session, no device answers or position, fresh PlayerPrefs, the client's hosts sent
 	/// to the server stand-in.</summary>
 	public static void Start()
 	{
@@ -24,6 +24,8 @@ static class Game
 		Environment.SetEnvironmentVariable("STUM_DATA", Path.Combine(Path.GetTempPath(), "stum-tests-" + Guid.NewGuid()));
 		PlayerLoop.Reset();
 		ZGameApp.ClearSessionCookie();
+		AndroidJavaObject.answers.Clear();
+		ZGameApp.LocationLatitude = ZGameApp.LocationLongitude = 0f;
 		ZGameApp.dataAssetBundle = null;
 		ZMusicDB.Clear();
 		typeof(XMainManager).GetField("s_weekRecordUpdateTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DateTime());

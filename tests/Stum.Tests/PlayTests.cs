@@ -131,6 +131,16 @@ public class PlayTests : IDisposable
 		Assert.Equal("GREAT : 1 COOL : 0 GOOD : 0 BAD : 0 MISS : 5 6 / 8", Counts);
 	}
 
+	[Fact]
+	public void P3_a_note_whose_collider_is_not_on_yet_takes_no_touch()
+	{
+		Load();
+		Game.Play("wait 6.7");
+		string counts = Counts, early = N + "RingNotePrefab(Clone)[3]";
+		Assert.Contains("is disabled", Game.Play("press " + early, "drag " + early + " 10 0", "release " + early));
+		Assert.Equal(counts, Counts);
+	}
+
 	// a judgement as a note gives it: GREAT on time, MISS far off
 	static void Hit(int times, bool great = true)
 	{
@@ -172,6 +182,16 @@ public class PlayTests : IDisposable
 		Hit(1);
 		Game.Play("wait 0.5");
 		Assert.Equal("1,000", Game.Label(S + "labelScore"));
+	}
+
+	[Fact]
+	public void P7_a_shake_with_the_gauge_at_a_step_starts_stum_time()
+	{
+		ZGameApp.bGyroSensor = true; // the login's default
+		Load();
+		Hit(7);
+		Game.Play("device acceleration 0 0 -2");
+		Assert.StartsWith("09:", Game.Label(S + "labelStumTimer"));
 	}
 
 	static float HP { get { return Game.Find(S + "sliderHP").GetComponent<UISlider>().sliderValue; } }
