@@ -124,7 +124,7 @@ public static class ZGameApp
 	public static int MaxHP = 100;
 
 	// 스텀 타임
-	public static float StumTimeDuration = 10f;
+	public static float StumTimeDuration = 5f;	// a stum-time bonus second: the 20 % XStumPoint shows
 	public static int StumChargeMax = 100;
 	public static int StumChargeGreat = 4;
 	public static int StumChargeCool = 3;

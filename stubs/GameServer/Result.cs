@@ -9,8 +9,8 @@ namespace GameServer
 	public sealed partial class StumServer
 	{
 		// rules of the stand-in: 10 points of life bonus per HP and capsule left; exp and gold from the total
-		// score, raised by the skill bonuses (%); a level takes level x 1000 exp and gives a skill point
-		const int LifePoint = 10, ExpPerLevel = 1000;
+		// score, raised by the skill bonuses (%); a level takes level x 25 exp and gives a skill point
+		const int LifePoint = 10, ExpPerLevel = 25;
 		const string Ranks = "PSABCDF";
 
 		[Path("/stum/saveresult.php")]

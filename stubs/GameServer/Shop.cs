@@ -57,13 +57,14 @@ namespace GameServer
 		}
 
 		/// <summary>coupontable: code, expiry, uses in all, phone needed, items. Answers use 0 (with the items),
-		/// 1 used by this user, 2 expired, 3 used up, 4 phone not verified.</summary>
+		/// 1 used by this user, 2 expired, 3 used up, 4 phone not verified, 5 no such code.</summary>
 		[Path("/stum/coupon.php")]
 		Dictionary<string, object> Coupon(Call c)
 		{
 			User u = c.User;
 			string code = c.Get("couponid");
-			JsonElement cp = Row("coupontable", r => r[0].GetString() == code);
+			JsonElement cp = State.Table("coupontable").EnumerateArray().FirstOrDefault(r => r[0].GetString() == code);
+			if (cp.ValueKind == JsonValueKind.Undefined) return Ok("use", 5);
 			int use = u.Coupons.Contains(code) ? 1
 				: DateTime.Parse(cp[1].GetString(), CultureInfo.InvariantCulture) < DateTime.Now ? 2
 				: State.Users.Count(x => x.Coupons.Contains(code)) >= cp[2].GetInt32() ? 3

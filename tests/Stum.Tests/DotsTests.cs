@@ -52,22 +52,6 @@ public class DotsTests
 		return text;
 	}
 
-	/// <summary>What the commands printed on the console, the device's toasts and alerts included.</summary>
-	static string Printed(params string[] commands)
-	{
-		TextWriter console = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			return Game.Play(commands) + printed;
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-	}
-
 	static int Items(string grid)
 	{
 		int count = 0;
@@ -205,7 +189,7 @@ public class DotsTests
 		Game.Play("tap " + Account + "/changeEmailBtn", "key escape", "tap " + Account + "/withdrawBtn");
 		Assert.StartsWith("[STUM] 회원 탈퇴를 위한 인증메일이 이메일로 발송되었습니다.", Alert());
 
-		string printed = Printed("tap " + Account + "/facebookBtn", "tap " + Account + "/twitterBtn");
+		string printed = Game.Printed("tap " + Account + "/facebookBtn", "tap " + Account + "/twitterBtn");
 		Assert.Contains("[toast] 페이스북에 연결되지 않았습니다.", printed);
 		Assert.Contains("[toast] 트위터에 연결되지 않았습니다.", printed);
 		Assert.Equal("로그인", Game.Label(Account + "/labelFacebookStatus"));
@@ -369,8 +353,8 @@ public class DotsTests
 		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn", "tap " + Add + "/inviteKakaoBtn");
 		Assert.Equal("[STUM] 카카오톡앱을 찾을 수 없습니다.", Alert());
 		string code = "STUM-" + me.Uid.ToString("D12").Insert(8, "-").Insert(4, "-");
-		Assert.Contains("[device] openKakaoLink(currentActivity, " + ZGameURL.StumDownURL, Printed("device kakao true", "tap " + Add + "/inviteKakaoBtn"));
-		Assert.Contains(code, Printed("tap " + Add + "/inviteKakaoBtn"));
+		Assert.Contains("[device] openKakaoLink(currentActivity, " + ZGameURL.StumDownURL, Game.Printed("device kakao true", "tap " + Add + "/inviteKakaoBtn"));
+		Assert.Contains(code, Game.Printed("tap " + Add + "/inviteKakaoBtn"));
 
 		foreach (string button in new[] { "inviteFacebookBtn", "facebookPostingBtn", "twitterPostingBtn" })
 		{
@@ -383,12 +367,12 @@ public class DotsTests
 		Game.Play("device contacts {\"data\":[{\"name\":\"Kim\",\"number\":\"010-1111-2222\"}]}", "tap " + Add + "/inviteContactsBtn");
 		Assert.Equal("Kim", Game.Label(Dots + "/InvitePhone(Clone)/friendGrid/InvitePhoneItem(Clone)/labelName"));
 		Assert.Contains("[device] ShowSMSComposer(currentActivity, 010-1111-2222, STUM 으로 당신을 초대합니다.",
-			Printed("tap " + Dots + "/InvitePhone(Clone)/friendGrid/InvitePhoneItem(Clone)/inviteBtn"));
+			Game.Printed("tap " + Dots + "/InvitePhone(Clone)/friendGrid/InvitePhoneItem(Clone)/inviteBtn"));
 
 		Game.Play("key escape", "tap " + Add + "/inviteEmailBtn", "set " + Email + "/inputFrom Gil", "set " + Email + "/inputRecv Kim",
 			"set " + Email + "/inputEmail kim@", "tap " + Email + "/sendEmailBtn");
 		Assert.Equal("[STUM] 유효한 이메일주소가 아닙니다.\n다시 확인해 주세요.", Alert());
-		Assert.Contains("[mail to kim@example.com]", Printed("set " + Email + "/inputEmail kim@example.com", "tap " + Email + "/sendEmailBtn"));
+		Assert.Contains("[mail to kim@example.com]", Game.Printed("set " + Email + "/inputEmail kim@example.com", "tap " + Email + "/sendEmailBtn"));
 		Assert.Equal("[STUM] 이메일을 통해 초대메시지를 보냈습니다", Alert());
 		Assert.Equal("", Game.Find(Email + "/inputEmail").GetComponent<UIInput>().text);
 	}
@@ -419,7 +403,7 @@ public class DotsTests
 
 		Game.Play("tap " + Account + "/photoSlot2", "tap " + Account + "/takePhotoBtn");
 		Assert.Equal("camera", EtceteraAndroid.openChooser);
-		Assert.Contains("[toast] 사진등록이 취소되었습니다", Printed("photo cancel"));
+		Assert.Contains("[toast] 사진등록이 취소되었습니다", Game.Printed("photo cancel"));
 		Assert.False(Game.Shown(Dots + "/photoEditor"));
 		Game.Play("tap " + Account + "/choosePhotoBtn", "photo " + file);
 		Assert.True(Game.Shown(Dots + "/photoEditor"));
@@ -492,10 +476,10 @@ public class DotsTests
 		FacebookAndroid.signIn(new { data = new object[0] });
 		Game.Play("tap " + Add + "/twitterPostingBtn");
 		Assert.Equal(new[] { "확인", "취소" }, EtceteraAndroid.openAlert);
-		Assert.DoesNotContain("[twitter]", Printed("alert 취소"));
+		Assert.DoesNotContain("[twitter]", Game.Printed("alert 취소"));
 		Game.Play("tap " + Add + "/twitterPostingBtn");
-		Assert.Contains("[twitter] posted: 블록버스터 리듬액션 게임 STUM 으로 당신을 초대합니다.", Printed("alert 확인"));
+		Assert.Contains("[twitter] posted: 블록버스터 리듬액션 게임 STUM 으로 당신을 초대합니다.", Game.Printed("alert 확인"));
 		Assert.Equal("[STUM] 트위터에 포스팅되었습니다.", Alert());
-		Assert.Contains("[facebook stream.publish]", Printed("tap " + Add + "/facebookPostingBtn"));
+		Assert.Contains("[facebook stream.publish]", Game.Printed("tap " + Add + "/facebookPostingBtn"));
 	}
 }

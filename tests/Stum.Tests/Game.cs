@@ -45,6 +45,22 @@ static class Game
 		return s_Output.ToString();
 	}
 
+	/// <summary>What the commands printed on the console, the device's toasts and alerts included.</summary>
+	public static string Printed(params string[] commands)
+	{
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try
+		{
+			return Play(commands) + printed;
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+	}
+
 	public static GameObject Find(string path) { return PlayerConsole.Find(path); }
 
 	public static bool Shown(string path) { GameObject go = Find(path); return go != null && go.activeInHierarchy; }

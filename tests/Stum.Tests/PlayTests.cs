@@ -132,7 +132,7 @@ public class PlayTests : IDisposable
 	}
 
 	// a judgement as a note gives it: GREAT on time, MISS far off
-	static void Hit(int times, bool great = true)
+	internal static void Hit(int times, bool great = true)
 	{
 		for (int i = 0; i < times; i++)
 			Notes.OnDecideNote(100 + i, Vector3.zero, NoteKey.KEY_1, NoteKind.RING, KeyEvent.KEY_DOWN, great ? XNoteManager.currentTime : -1f, 0f);
@@ -262,7 +262,7 @@ public class PlayTests : IDisposable
 		ZGameMusic.CurMusic.SetPlayItems(items);
 		Load();
 		string played = PlayAlong();
-		Assert.Equal("GREAT : 4 COOL : 0 GOOD : 1 BAD : 0 MISS : 3 8 / 8 840", played);
+		Assert.Equal("GREAT : 4 COOL : 0 GOOD : 1 BAD : 0 MISS : 3 8 / 8 700", played);
 		XPlayLoadData load = new XPlayLoadData();
 		Assert.True(load.FromString(ZGameMusic.CurMusic.saveData.ToString()));
 		Assert.Equal(0.1f, load.GetDownTime(1), 2);

@@ -63,11 +63,11 @@ public class ResultTests : IDisposable
 		User friend = Game.Server.State.AddUser("friend" + Guid.NewGuid().ToString("N").Substring(0, 6), "pw1234", "Friend" + m_User.Uid);
 		friend.Records[102] = new GameServer.Record { Score = 300, Rank = "C" };
 		m_User.Friends.Add(friend.Uid);
-		m_User.Exp = 99.9f;
+		m_User.Exp = 90f;
 		Start(m_User, 102);
 		Game.Play("wait 0.1", "press Play/noteManager/RingNotePrefab(Clone)[1]", "wait 21.5");
 
-		Assert.Equal(2, ZGameApp.Player.level);
+		Assert.Equal((2, 1), (ZGameApp.Player.level, ZGameApp.Player.skillpoint));
 		Assert.Equal("LEVEL 2", Game.Label(R + "levelUpObj/labelLevel1"));
 		Assert.True(Game.Shown(R + "levelUpObj"));
 		Game.Play("tap " + R + "levelUpObj/closeBtn");

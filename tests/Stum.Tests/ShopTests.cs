@@ -131,7 +131,8 @@ public class ShopTests
 
 		Assert.Equal("이미 등록된 번호입니다.", UseCoupon("GIFT2014OPEN0001"));
 		Assert.Equal("기간이 만료된 번호입니다.", UseCoupon("GIFT 2013 XMAS 0001"));
-		Assert.Equal("유효하지 않은 번호입니다.", UseCoupon("GIFT-0000-0000-0000"));
+		Assert.DoesNotContain("[toast]", Game.Printed("set " + Coupon + "/inputCoupon0 GIFT-0000-0000-0000", "tap " + Coupon + "/acceptBtn"));
+		Assert.Equal("유효하지 않은 번호입니다.", Game.Label(Box + "/labelDesc"));
 		Assert.Equal(1500, user.Item(User.Gold));
 
 		Assert.Equal("자신이 발급한 추천인 쿠폰은 등록할 수 없습니다.", UseCoupon("STUM-" + user.Uid.ToString("D12").Insert(8, "-").Insert(4, "-")));
@@ -164,6 +165,27 @@ public class ShopTests
 		Assert.Empty(user.Skills);
 		Assert.Equal("4 포인트", Game.Label(point + "/textStumPoint"));
 		Assert.Equal("[B9FE00]0 [FFFFFF]%  ([B9FE00]0[FFFFFF]/5)", Game.Label(point + "/textGoldBonus"));
+	}
+
+	[Fact]
+	public void A_raised_life_or_stum_time_skill_shows_the_bonus_that_play_uses()
+	{
+		Enter("bonus", u => u.SkillPoint = 2);
+		const string point = Option + "/stumPointObj", S = "Play/objGamePlay/playStatus/";
+		Game.Play("tap Main/mainPannel/optionBtn", "tap " + Option + "/contentsObj/skillBtn", "tap " + point + "/imgPlusLifeButton", "tap " + point + "/imgPlusStumTimeButton");
+		Assert.StartsWith("[B9FE00]10 [FFFFFF]%", Game.Label(point + "/textHPBonus"));
+		Assert.StartsWith("[B9FE00]20 [FFFFFF]%", Game.Label(point + "/textStumTimeBonus"));
+
+		// song 101: 110 HP less the two first rings missed; then stum time of 5 s + 20 %, a second later
+		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(101));
+		Scenes.Register();
+		PlayerLoop.LoadScene("Play");
+		Game.Play("wait 2");
+		Assert.Equal(90f / 110, Game.Find(S + "sliderHP").GetComponent<UISlider>().sliderValue, 3);
+		PlayTests.Hit(7);
+		Game.Play("tap " + S + "stumTimeButton");
+		Assert.StartsWith("04:9", Game.Label(S + "labelStumTimer"));
+		ZGameMusic.Reset();
 	}
 
 	const string Play = "Main/playPanel";

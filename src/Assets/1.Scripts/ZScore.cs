@@ -6,8 +6,8 @@ using UnityEngine;
 // - Score: greatScore/coolScore/goodScore/badScore, nothing for MISS, times nStumTime while stum time runs.
 //   A hold tick adds addNoteScore; the combo bonus is comboBonusScore x combo.
 // - Combo: a hit (GREAT, COOL, GOOD, BAD) carries it on, MISS breaks it.
-// - HP starts at maxLife + lifeBonus. MISS takes 10, or one capsule while any is left (LIFECAPSULE gives 10);
-//   BAD takes 2. HP stays at 0 or more.
+// - HP starts at maxLife + lifeBonus x 10 % of maxLife (as XStumPoint shows it). MISS takes 10, or one capsule
+//   while any is left (LIFECAPSULE gives 10); BAD takes 2. HP stays at 0 or more.
 // - Stum gauge, 0..stumChargeMax: a judgement adds stumChargeGreat..stumChargeMiss, a gain times
 //   (1 + chargeBonus / 100, + itemStumChargeBonus with STUMCHARGE); it does not charge while stum time runs.
 //   Each quarter steps nStumTime 1 -> 2 -> 4 -> 6 -> 8 (full). Stum time empties it, and ends at x1.
@@ -60,7 +60,7 @@ public class ZScore
 		if (m_music.HasItem(ITEM_ID.STUMCHARGE)) m_fChargeRatio += m_music.itemStumChargeBonus;
 
 		noteCount = m_music.noteTrack.NoteCount;
-		nMaxHP = nCurHP = m_music.maxLife + m_music.lifeBonus;
+		nMaxHP = nCurHP = m_music.maxLife + m_music.maxLife * m_music.lifeBonus / 10;
 		nCapsule = m_music.HasItem(ITEM_ID.LIFECAPSULE) ? 10 : 0;
 	}
 
