@@ -1,4 +1,4 @@
-// Stand-in for the STUM game server: accounts (login, register, logout, position).
+// Stand-in for the STUM game server: accounts (login, register, logout, position) and the mails it sends.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -100,7 +100,7 @@ namespace GameServer
 			return Ok();
 		}
 
-		/// <summary>Stores the email, to be verified by the mail the stand-in does not send.</summary>
+		/// <summary>Stores the email and mails the link that verifies it.</summary>
 		[Path("/dots/change_email.php")]
 		Dictionary<string, object> ChangeEmail(Call c)
 		{
@@ -109,7 +109,34 @@ namespace GameServer
 			if (State.Users.Exists(u => u.Email == email && u != c.User)) return Answer(3, "msg", "the email is taken");
 			c.User.Email = email;
 			c.User.EmailVerified = false;
+			MailVerification(c.User);
 			return Ok();
+		}
+
+		// the stand-in's mail is a console line, as its SMS; a mailed link is opened at this server's own base
+		const string MailPath = "/dots/mail/";
+
+		static void Mail(string to, string text) { Console.WriteLine("[mail to " + to + "] " + text); }
+
+		string MailLink(User u, string job)
+		{
+			string key = m_Random.Next().ToString("x8");
+			State.Links[key] = (u.Uid, job, u.Email);
+			return BaseUrl + MailPath + key;
+		}
+
+		void MailVerification(User u) { Mail(u.Email, "STUM 이메일 인증: " + MailLink(u, "verify")); }
+
+		/// <summary>A mailed link, once: "verify" verifies the email it was sent to, "withdraw" withdraws the user.</summary>
+		byte[] OpenMailLink(string key)
+		{
+			lock (State)
+			{
+				if (!State.Links.Remove(key, out var link) || State.FindUser(link.Uid) is not User u || u.Email != link.Email) return null;
+				if (link.Job == "verify") u.EmailVerified = true;
+				else State.Withdraw(u);
+				return System.Text.Encoding.UTF8.GetBytes(link.Job == "verify" ? "이메일 인증이 완료되었습니다." : "회원 탈퇴가 완료되었습니다.");
+			}
 		}
 
 		[Path("/dots/logout.php")]
@@ -131,14 +158,21 @@ namespace GameServer
 		Dictionary<string, object> FindName(Call c)
 		{
 			string email = c.Get("email");
-			return State.Users.Exists(u => u.Email == email) ? Ok() : Answer(5, "msg", "no such email");
+			User u = State.Users.Find(x => x.EmailVerified && x.Email == email);
+			if (u == null) return Answer(5, "msg", "no such email");
+			Mail(email, "STUM 아이디: " + u.Name);
+			return Ok();
 		}
 
+		/// <summary>Sets a temporary password and mails it.</summary>
 		[Path("/dots/login_find_passwd.php", Session = false)]
 		Dictionary<string, object> FindPassword(Call c)
 		{
 			User u = State.FindUser(c.Get("username"));
-			return u != null && u.Email == c.Get("email") ? Ok() : Answer(5, "msg", "no such account");
+			if (u == null || !u.EmailVerified || u.Email != c.Get("email")) return Answer(5, "msg", "no such account");
+			u.Password = m_Random.Next(10000000, 100000000).ToString();
+			Mail(u.Email, "STUM 아이디 " + u.Name + " 의 임시 비밀번호: " + u.Password);
+			return Ok();
 		}
 
 		// photos are served under the live server's host, which WWW_HOSTS sends here

@@ -97,17 +97,21 @@ namespace GameServer
 			return Ok();
 		}
 
-		/// <summary>The stand-in sends no mail: it answers whether there is an email to send to.</summary>
 		[Path("/dots/emailcert_resend.php")]
 		Dictionary<string, object> EmailCertResend(Call c)
 		{
-			return c.User.Email.Length > 0 ? Ok() : Answer(3, "msg", "no email");
+			if (c.User.Email.Length == 0) return Answer(3, "msg", "no email");
+			MailVerification(c.User);
+			return Ok();
 		}
 
+		/// <summary>Mails the link that withdraws the user.</summary>
 		[Path("/dots/withdraw_request.php")]
 		Dictionary<string, object> WithdrawRequest(Call c)
 		{
-			return c.User.EmailVerified ? Ok() : Answer(3, "msg", "the email is not verified");
+			if (!c.User.EmailVerified) return Answer(3, "msg", "the email is not verified");
+			Mail(c.User.Email, "STUM 회원 탈퇴 확인: " + MailLink(c.User, "withdraw"));
+			return Ok();
 		}
 
 		[Path("/dots/inquire.php")]

@@ -70,7 +70,8 @@ namespace GameServer
 			{
 				string path = ctx.Request.Url.AbsolutePath;
 				byte[] body = path.EndsWith(".php") ? HandlePhp(ctx) : path.StartsWith(PhotoPath) ? ReadPhoto(Path.GetFileNameWithoutExtension(path))
-					: path.StartsWith(ReplayPath) ? ReadReplay(Path.GetFileNameWithoutExtension(path)) : ReadAsset(Path.GetFileName(path));
+					: path.StartsWith(ReplayPath) ? ReadReplay(Path.GetFileNameWithoutExtension(path))
+					: path.StartsWith(MailPath) ? OpenMailLink(Path.GetFileName(path)) : ReadAsset(Path.GetFileName(path));
 				if (body == null) ctx.Response.StatusCode = 404;
 				else ctx.Response.OutputStream.Write(body, 0, body.Length);
 			}

@@ -137,6 +137,17 @@ namespace GameServer
 			foreach (string id in m_Sessions.Where(p => p.Value == user.Uid).Select(p => p.Key).ToList()) m_Sessions.Remove(id);
 		}
 
+		/// <summary>The links mailed and not yet opened, by key: the user, the job (verify, withdraw), the email sent to.</summary>
+		public readonly Dictionary<string, (int Uid, string Job, string Email)> Links = new Dictionary<string, (int, string, string)>();
+
+		/// <summary>The user is gone: from the users, the sessions and the friend lists.</summary>
+		public void Withdraw(User user)
+		{
+			Users.Remove(user);
+			EndSessions(user);
+			foreach (User u in Users) u.Friends.Remove(user.Uid);
+		}
+
 		/// <summary>The bonus of the user's level of a skill (skilltable: id, level, -, bonus, need point, -, reset price).</summary>
 		public int SkillBonus(User user, string skill)
 		{
