@@ -5,6 +5,7 @@ using System.IO;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class DotsTests
 {
@@ -50,22 +51,6 @@ public class DotsTests
 		string text = EtceteraAndroid.lastAlert;
 		EtceteraAndroid.answerAlert(EtceteraAndroid.openAlert[0]);
 		return text;
-	}
-
-	/// <summary>What the commands printed on the console, the device's toasts and alerts included.</summary>
-	static string Printed(params string[] commands)
-	{
-		TextWriter console = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			return Game.Play(commands) + printed;
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
 	}
 
 	static int Items(string grid)
@@ -197,13 +182,16 @@ public class DotsTests
 		Assert.Equal("W", me.Gender);
 		Assert.False(Game.Find(Account + "/checkMale").GetComponent<UICheckbox>().isChecked);
 
-		Game.Play("tap " + Account + "/emailResendBtn");
+		string mail = Printed("tap " + Account + "/emailResendBtn");
 		Assert.StartsWith("[STUM] 이메일 인증키가 발송되었습니다.", Alert());
 		Game.Play("tap " + Account + "/withdrawBtn");
 		Assert.Equal("[STUM] 이메일 인증을 하셔야 탈퇴가 가능합니다.", Alert());
-		me.EmailVerified = true;
-		Game.Play("tap " + Account + "/changeEmailBtn", "key escape", "tap " + Account + "/withdrawBtn");
+		Assert.Contains("[mail to gil@example.com] STUM 이메일 인증: ", mail);
+		Assert.Equal("이메일 인증이 완료되었습니다.", OpenLink(mail));
+		Assert.True(me.EmailVerified);
+		mail = Printed("tap " + Account + "/changeEmailBtn", "key escape", "tap " + Account + "/withdrawBtn");
 		Assert.StartsWith("[STUM] 회원 탈퇴를 위한 인증메일이 이메일로 발송되었습니다.", Alert());
+		Assert.Contains("[mail to gil@example.com] STUM 회원 탈퇴 확인: ", mail);
 
 		string printed = Printed("tap " + Account + "/facebookBtn", "tap " + Account + "/twitterBtn");
 		Assert.Contains("[toast] 페이스북에 연결되지 않았습니다.", printed);
@@ -213,6 +201,9 @@ public class DotsTests
 		Game.Play("tap " + Account + "/logoutBtn");
 		Assert.Equal("Login", PlayerLoop.loadedLevelName);
 		Assert.Equal("", ZGameApp.UserPW);
+		Assert.Equal("회원 탈퇴가 완료되었습니다.", OpenLink(mail));
+		Assert.Null(Game.Server.State.FindUser(me.Uid));
+		Assert.Null(OpenLink(mail));
 	}
 
 	[Fact]

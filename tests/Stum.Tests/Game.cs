@@ -3,6 +3,8 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using GameServer;
 using UnityEngine;
@@ -43,6 +45,33 @@ static class Game
 		s_Output.GetStringBuilder().Clear();
 		foreach (string command in commands) s_Console.Execute(command);
 		return s_Output.ToString();
+	}
+
+	/// <summary>What the commands printed on the console, the device's toasts and alerts and the server's mails included.</summary>
+	public static string Printed(params string[] commands)
+	{
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try
+		{
+			return Play(commands) + printed;
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+	}
+
+	/// <summary>Fetches the last link that the printed mails hold, as a mail reader would: its text, or null.</summary>
+	public static string OpenLink(string printed)
+	{
+		MatchCollection links = Regex.Matches(printed, @"http://127\.0\.0\.1:\d+/dots/mail/\w+");
+		using (HttpClient http = new HttpClient())
+		{
+			HttpResponseMessage answer = http.GetAsync(links[links.Count - 1].Value).Result;
+			return answer.IsSuccessStatusCode ? answer.Content.ReadAsStringAsync().Result : null;
+		}
 	}
 
 	public static GameObject Find(string path) { return PlayerConsole.Find(path); }

@@ -78,14 +78,19 @@ public class LoginTests
 	{
 		User user = Game.Server.State.FindUser("finder") ?? Game.Server.State.AddUser("finder", "finder12", "Finder");
 		user.Email = "finder@example.com";
+		user.EmailVerified = false;
 		Game.Boot();
 		Game.Play("tap Login/loginBtn", "set Login/LoginObject/inputEmailForID finder@example.com", "send Login/LoginObject OnButtonFindID");
-		Assert.StartsWith("메일로 계정정보가 발송되었습니다.", Game.Label(Box + "/labelDesc"));
-		Game.Play("set Login/LoginObject/inputEmailForID nobody@example.com", "send Login/LoginObject OnButtonFindID");
 		Assert.StartsWith("일치하는 계정정보가 없습니다.", Game.Label(Box + "/labelDesc"));
 		Assert.EndsWith("아이디를 찾을 수 없습니다.", Game.Label(Box + "/labelDesc"));
+		user.EmailVerified = true;
+		Assert.Contains("[mail to finder@example.com] STUM 아이디: finder", Game.Printed("send Login/LoginObject OnButtonFindID"));
+		Assert.StartsWith("메일로 계정정보가 발송되었습니다.", Game.Label(Box + "/labelDesc"));
 
-		Game.Play("set Login/LoginObject/inputIDForPW finder", "set Login/LoginObject/inputEmailForPW finder@example.com", "send Login/LoginObject OnButtonFindPW");
+		Game.Play("set Login/LoginObject/inputIDForPW finder", "set Login/LoginObject/inputEmailForPW finder@example.com");
+		string mail = Game.Printed("send Login/LoginObject OnButtonFindPW");
+		Assert.Contains("[mail to finder@example.com] STUM 아이디 finder 의 임시 비밀번호: " + user.Password, mail);
+		Assert.NotEqual("finder12", user.Password);
 		Assert.StartsWith("메일로 계정정보가 발송되었습니다.", Game.Label(Box + "/labelDesc"));
 		Game.Play("set Login/LoginObject/inputEmailForPW other@example.com", "send Login/LoginObject OnButtonFindPW");
 		Assert.EndsWith("비밀번호를 찾을 수 없습니다.", Game.Label(Box + "/labelDesc"));

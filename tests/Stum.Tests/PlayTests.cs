@@ -2,6 +2,7 @@
 // (XPlayPannel.StartGame), driven by console commands; then ZScore's rules and the judging branches.
 // The chart S101: rings at 0.11 s on keys 1 and 2, a long note on key 3 from 2.11 to 2.785 s, a slide
 // 4 -> 5 -> 6 from 4.11 (4.61, 5.085 s), rings at 8.11 s on key 6 and 9.61 s on key 1; the song ends at 11 s.
+// The chart S103: 60 rings every 0.5 s from 0.11 s on keys 1 to 6 in turn; a miss takes 10 of 100 HP.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -138,16 +139,31 @@ public class PlayTests : IDisposable
 			Notes.OnDecideNote(100 + i, Vector3.zero, NoteKey.KEY_1, NoteKind.RING, KeyEvent.KEY_DOWN, great ? XNoteManager.currentTime : -1f, 0f);
 	}
 
+	// song 103 loaded and started
+	static void Load103(params ITEM_ID[] items)
+	{
+		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(103));
+		ZGameMusic.CurMusic.SetPlayItems(new List<ITEM_ID>(items));
+		Load();
+	}
+
+	// on song 103, a press of each ring of these, on time (the pooled rings take turns)
+	static void Press(int first, int last)
+	{
+		if (first == 1) Game.Play("wait 0.1");
+		for (int n = first; n <= last; n++) Game.Play("press " + N + "RingNotePrefab(Clone)[" + n % 12 + "]", "wait 0.5");
+	}
+
 	[Fact]
 	public void P6_status_shows_score_combo_the_50_combo_bonus_hp_and_the_stum_gauge_steps()
 	{
-		Load();
-		Hit(7);
+		Load103();
+		Press(1, 7);
 		Assert.Equal("WARM UP READY", Game.Label(S + "labelStumTimeReady"));
 		Assert.Equal("x2", Game.Label(S + "lableStumTimeLevel"));
 		Assert.True(Game.Shown(S + "stumTimeButton"));
 		Assert.Equal(0.28f, Game.Find(S + "sliderStumTime").GetComponent<UISlider>().sliderValue, 3);
-		Hit(43);
+		Press(8, 50);
 		Assert.Equal("50 HIT STREAK", Game.Label(S + "comboBonus/labelText1"));
 		Assert.Equal("EUPHORIA READY", Game.Label(S + "labelStumTimeReady"));
 		Game.Play("wait 1");
@@ -197,27 +213,24 @@ public class PlayTests : IDisposable
 	[Fact]
 	public void P8_capsules_take_misses_the_stum_starter_readies_stum_time_and_revive_restores_hp_once()
 	{
-		ZGameMusic.CurMusic.SetPlayItems(new List<ITEM_ID> { ITEM_ID.STUMSTARTER, ITEM_ID.LIFECAPSULE, ITEM_ID.REVIVE });
-		ZGameMusic.CurMusic.maxLife = 20;
-		Load();
+		Load103(ITEM_ID.STUMSTARTER, ITEM_ID.LIFECAPSULE, ITEM_ID.REVIVE);
 		Assert.True(Game.Shown(S + "spCapsuleItem9"));
 		Assert.Equal("icon_Revival", Game.Find(S + "spPassiveItem0").GetComponent<UISprite>().spriteName);
-		Hit(1, false);
+		Game.Play("wait 0.4");
 		Assert.False(Game.Shown(S + "spCapsuleItem9"));
 		Assert.True(Game.Shown(S + "spCapsuleItem8"));
 		Assert.Equal(1f, HP);
 
-		Game.Play("wait 1.6");
+		Game.Play("wait 1.2");
 		Assert.Equal("WARM UP READY", Game.Label(S + "labelStumTimeReady"));
 		Assert.True(Game.Shown(S + "stumTimeButton"));
 
-		Hit(9, false);
+		Game.Play("wait 8.3");
 		Assert.False(Game.Shown(S + "spCapsuleItem0"));
-		Assert.Equal(0.5f, HP);
+		Assert.Equal(0.1f, HP, 3);
 		Assert.True(Game.Shown(S + "reviveEffect"));
 		Assert.False(Game.Shown(S + "spPassiveItem0"));
-		Hit(1, false);
-		Game.Play("wait 1.5");
+		Game.Play("wait 2");
 		Assert.True(Game.Shown("Play/objResult"));
 	}
 
@@ -289,10 +302,10 @@ public class PlayTests : IDisposable
 		Assert.True(Game.Shown("Play/objResult"));
 		Assert.False(Game.Shown("Play/objGamePlay"));
 
-		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(101));
-		ZGameMusic.CurMusic.maxLife = 20;
-		Load();
-		Game.Play("wait 0.4");
+		Load103();
+		Game.Play("wait 4.75");
+		Assert.False(Game.Shown(N + "screenBlur"));
+		Game.Play("wait 0.1");
 		Assert.True(Game.Shown(N + "screenBlur"));
 		Game.Play("wait 1.2");
 		Assert.True(Game.Shown("Play/objResult"));

@@ -62,7 +62,7 @@ public class RankingTests
 		Assert.False(Game.Shown(Panel + "friendButton"));
 
 		Game.Play("tap " + Panel + "closeBtn");
-		Game.Server.State.Users.Remove(pro);
+		Game.Server.State.Withdraw(pro);
 		Game.Play("tap " + Top + "/infoButton");
 		Assert.False(Game.Shown("Main/userPanel"));
 		Assert.Equal("탈퇴한 유저입니다.", Game.Label(Box + "/labelDesc"));

@@ -94,7 +94,7 @@ public class ResultTests : IDisposable
 		Assert.Equal(3, ZGameApp.Player.freeEnergy);
 		XPlayLoadData load = new XPlayLoadData();
 		Assert.True(load.FromString(m_User.Replays[103]));
-		Assert.Equal((100, 400), (load.gameScore, load.totalScore));
+		Assert.Equal((100, 100), (load.gameScore, load.totalScore));
 		string best = m_User.Replays[103];
 		Start(m_User, 103);
 		Game.Play("wait 21.5");
@@ -105,7 +105,7 @@ public class ResultTests : IDisposable
 		Scenes.Register();
 		PlayerLoop.LoadScene("Play");
 		Game.Play("wait 25");
-		Assert.Equal("400", Game.Label(R + "labelScore"));
+		Assert.Equal("100", Game.Label(R + "labelScore"));
 		Assert.Equal("1", Game.Label(R + "labelGreat"));
 		Assert.True(Game.Shown(R + "exitBtn"));
 		Assert.False(Game.Shown(R + "replyBtn"));
