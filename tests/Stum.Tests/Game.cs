@@ -3,6 +3,8 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using GameServer;
 using UnityEngine;
@@ -47,7 +49,7 @@ static class Game
 		return s_Output.ToString();
 	}
 
-	/// <summary>What the commands printed on the console, the device's toasts and alerts included.</summary>
+	/// <summary>What the commands printed on the console, the device's toasts and alerts and the server's mails included.</summary>
 	public static string Printed(params string[] commands)
 	{
 		TextWriter console = Console.Out;
@@ -60,6 +62,17 @@ static class Game
 		finally
 		{
 			Console.SetOut(console);
+		}
+	}
+
+	/// <summary>Fetches the last link that the printed mails hold, as a mail reader would: its text, or null.</summary>
+	public static string OpenLink(string printed)
+	{
+		MatchCollection links = Regex.Matches(printed, @"http://127\.0\.0\.1:\d+/dots/mail/\w+");
+		using (HttpClient http = new HttpClient())
+		{
+			HttpResponseMessage answer = http.GetAsync(links[links.Count - 1].Value).Result;
+			return answer.IsSuccessStatusCode ? answer.Content.ReadAsStringAsync().Result : null;
 		}
 	}
 
