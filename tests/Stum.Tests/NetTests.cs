@@ -62,7 +62,7 @@ public class NetTests
 		MonoBehaviour caller = new GameObject("caller").AddComponent<XCaller>();
 		caller.StartCoroutine(ZGameNet.ReqServer(ZGameURL.LogoutURL, new Dictionary<string, string>(), (r, d) => result = r));
 		caller.StartCoroutine(ZGameNet.ReqServer(ZGameURL.LogoutURL, new Dictionary<string, string>(), (r, d) => queued = r));
-		for (int i = 0; i < 600 && EtceteraAndroid.openAlert == null; i++) PlayerLoop.Frame();
+		for (int i = 0; i < 600 && result == -2; i++) PlayerLoop.Frame();
 		Environment.SetEnvironmentVariable("WWW_HOSTS", Game.Server.HostsSetting);
 		Assert.Equal(-1, result);
 		Assert.NotNull(EtceteraAndroid.openAlert);
