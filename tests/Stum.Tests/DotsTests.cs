@@ -5,7 +5,6 @@ using System.IO;
 using GameServer;
 using UnityEngine;
 using Xunit;
-using static Game;
 
 public class DotsTests
 {
@@ -182,14 +181,14 @@ public class DotsTests
 		Assert.Equal("W", me.Gender);
 		Assert.False(Game.Find(Account + "/checkMale").GetComponent<UICheckbox>().isChecked);
 
-		string mail = Printed("tap " + Account + "/emailResendBtn");
+		string mail = Game.Printed("tap " + Account + "/emailResendBtn");
 		Assert.StartsWith("[STUM] 이메일 인증키가 발송되었습니다.", Alert());
 		Game.Play("tap " + Account + "/withdrawBtn");
 		Assert.Equal("[STUM] 이메일 인증을 하셔야 탈퇴가 가능합니다.", Alert());
 		Assert.Contains("[mail to gil@example.com] STUM 이메일 인증: ", mail);
-		Assert.Equal("이메일 인증이 완료되었습니다.", OpenLink(mail));
+		Assert.Equal("이메일 인증이 완료되었습니다.", Game.OpenLink(mail));
 		Assert.True(me.EmailVerified);
-		mail = Printed("tap " + Account + "/changeEmailBtn", "key escape", "tap " + Account + "/withdrawBtn");
+		mail = Game.Printed("tap " + Account + "/changeEmailBtn", "key escape", "tap " + Account + "/withdrawBtn");
 		Assert.StartsWith("[STUM] 회원 탈퇴를 위한 인증메일이 이메일로 발송되었습니다.", Alert());
 		Assert.Contains("[mail to gil@example.com] STUM 회원 탈퇴 확인: ", mail);
 
@@ -201,9 +200,9 @@ public class DotsTests
 		Game.Play("tap " + Account + "/logoutBtn");
 		Assert.Equal("Login", PlayerLoop.loadedLevelName);
 		Assert.Equal("", ZGameApp.UserPW);
-		Assert.Equal("회원 탈퇴가 완료되었습니다.", OpenLink(mail));
+		Assert.Equal("회원 탈퇴가 완료되었습니다.", Game.OpenLink(mail));
 		Assert.Null(Game.Server.State.FindUser(me.Uid));
-		Assert.Null(OpenLink(mail));
+		Assert.Null(Game.OpenLink(mail));
 	}
 
 	[Fact]

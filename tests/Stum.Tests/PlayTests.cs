@@ -35,7 +35,7 @@ public class PlayTests : IDisposable
 	}
 
 	// loads the scene and runs frames until the song starts (XNoteManager.currentTime 0)
-	static void Load(string scene = "Play")
+	internal static void Load(string scene = "Play")
 	{
 		Scenes.Register();
 		PlayerLoop.LoadScene(scene);

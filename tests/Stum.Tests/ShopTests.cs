@@ -178,8 +178,7 @@ public class ShopTests
 
 		// song 101: 110 HP less the two first rings missed; then stum time of 5 s + 20 %, a second later
 		ZGameMusic.CurMusic = new ZGameMusic(ZMusicDB.FindMusicData(101));
-		Scenes.Register();
-		PlayerLoop.LoadScene("Play");
+		PlayTests.Load();
 		Game.Play("wait 2");
 		Assert.Equal(90f / 110, Game.Find(S + "sliderHP").GetComponent<UISlider>().sliderValue, 3);
 		PlayTests.Hit(7);
