@@ -1,6 +1,7 @@
 // The start: what the Unity player does for the game. It starts the server stand-in in this process,
 // sends the client's hosts to it (WWW_HOSTS) unless the setting is given, registers the scene table,
-// loads the Login scene and reads console commands (PlayerConsole), one a line.
+// loads the Login scene and reads console commands (PlayerConsole), one a line; when it ends it writes the PlayerPrefs, as
+// the engine does when the application quits.
 using System;
 using GameServer;
 using UnityEngine;
@@ -26,6 +27,7 @@ static class Program
 				if (line.Trim() == "quit") break;
 				console.Execute(line);
 			}
+			PlayerPrefs.Save();
 		}
 		return 0;
 	}

@@ -51,6 +51,7 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			Console.WriteLine("[Application] Quit");
+			PlayerPrefs.Save();
 			PlayerLoop.quitRequested = true;
 		}
 

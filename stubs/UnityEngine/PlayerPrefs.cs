@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.dll): PlayerPrefs, kept in memory and written as JSON to
-// Application.persistentDataPath (the setting STUM_DATA) on Save().
+// Application.persistentDataPath (the setting STUM_DATA) on Save() and when the application quits.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,5 @@
 // L1-L5, L9, L10: the Login scene from the start's scene table, driven by console commands.
+using System.IO;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -124,7 +125,7 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void Back_key_asks_to_quit_and_the_credits_open_and_close_with_their_sound()
+	public void Back_key_asks_to_quit_writing_the_settings_and_the_credits_open_and_close_with_their_sound()
 	{
 		Game.Boot();
 		AudioSource music = Game.Find("Login/visualizerObj").audio;
@@ -144,7 +145,9 @@ public class LoginTests
 		Assert.Equal("STUM을 종료하시겠습니까?", Game.Label(Box + "/labelDesc"));
 		Game.Play("tap " + Box + "/negativeButton");
 		Assert.False(PlayerLoop.quitRequested);
+		Game.Play("tap Login/ScreenObject/optionBtn", "set Login/VisualizerOption/sliderBright 0.35", "tap Login/VisualizerOption/saveBtn");
 		Game.Play("key escape", "tap " + Box + "/positiveButton");
 		Assert.True(PlayerLoop.quitRequested);
+		Assert.Contains("\"vis_brightness\":\"0.35\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
 	}
 }
