@@ -53,7 +53,7 @@ namespace GameServer
 				.Select(u => (object)SongScore(u, music)).ToArray());
 		}
 
-		/// <summary>The favourite songs of the listed friends that have some: uid, name, status, song ids.</summary>
+		/// <summary>The favourite songs (maybe none) of each listed friend: uid, name, status, song ids.</summary>
 		[Path("/stum/favorites_friend.php")]
 		Dictionary<string, object> FavoritesFriend(Call c)
 		{
@@ -62,7 +62,7 @@ namespace GameServer
 				foreach (JsonElement uid in list.RootElement.GetProperty("friend").EnumerateArray())
 				{
 					User f = State.FindUser(uid.GetInt32());
-					if (f != null && f.Favorites.Count > 0) favorites.Add(new object[] { f.Uid, f.Nickname, null, f.Favorites.ToArray() });
+					if (f != null) favorites.Add(new object[] { f.Uid, f.Nickname, f.Status, f.Favorites.ToArray() });
 				}
 			return Ok("favorites", favorites.ToArray());
 		}

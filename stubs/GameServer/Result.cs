@@ -41,7 +41,7 @@ namespace GameServer
 			u.Exp += exp * 100f / (u.Level * ExpPerLevel);
 			while (u.Exp >= 100f)
 			{
-				u.Exp -= 100f;
+				u.Exp = (u.Exp - 100f) * u.Level / (u.Level + 1);
 				u.Level++;
 				points++;
 			}

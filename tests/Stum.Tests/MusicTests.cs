@@ -191,10 +191,12 @@ public class MusicTests
 	{
 		User pal = Other("pal");
 		pal.Favorites.AddRange(new[] { 102, 103 });
+		pal.Status = "새벽 세 시의 연습";
+		User mute = Other("mute");
 		Enter("favor", u =>
 		{
 			u.Favorites.Add(103);
-			u.Friends.Add(pal.Uid);
+			u.Friends.AddRange(new[] { pal.Uid, mute.Uid });
 			foreach (int song in new[] { 101, 102, 101 }) ZGameMusic.AddPlayMusic(song);
 		});
 		Game.Play("tap " + Category + "buttonFavor", "tap " + List + "/favorItem 0000/openButton", "tap " + List + "/favorItem 0001/openButton");
@@ -202,8 +204,10 @@ public class MusicTests
 		Assert.Equal(new[] { 103 }, Songs(List + "/favorItem 0001/musiicTable"));
 
 		const string Friends = List + "/favorItem 0002";
-		Assert.Equal("1/1", Game.Label(Friends + "/labelCount"));
+		Assert.Equal("2/2", Game.Label(Friends + "/labelCount"));
 		Game.Play("tap " + Friends + "/openButton", "tap " + Friends + "/musiicTable/FriendItem 00000/openButton");
+		Assert.Equal(new[] { "새벽 세 시의 연습", "" }, Labels(Friends + "/musiicTable", "labelStatus"));
+		Assert.False(Game.Find(Friends).GetComponent<XFavorItem>().listMoreObj.activeSelf);
 		Assert.Equal(("PAL", "0/2"), (Game.Label(Friends + "/musiicTable/FriendItem 00000/labelName"), Game.Label(Friends + "/musiicTable/FriendItem 00000/labelCount")));
 		Assert.Equal(new[] { 102, 103 }, Songs(Friends + "/musiicTable/FriendItem 00000/musiicTable"));
 	}

@@ -61,20 +61,23 @@ public class ResultTests : IDisposable
 	public void Pop_ups_show_one_by_one_level_up_best_score_song_rank_and_rank_up_over_a_friend()
 	{
 		User friend = Game.Server.State.AddUser("friend" + Guid.NewGuid().ToString("N").Substring(0, 6), "pw1234", "Friend" + m_User.Uid);
-		friend.Records[102] = new GameServer.Record { Score = 300, Rank = "C" };
+		friend.Records[103] = new GameServer.Record { Score = 300, Rank = "C" };
 		m_User.Friends.Add(friend.Uid);
 		m_User.Exp = 90f;
-		Start(m_User, 102);
-		Game.Play("wait 0.1", "press Play/noteManager/RingNotePrefab(Clone)[1]", "wait 21.5");
+		Start(m_User, 103);
+		Game.Play("wait 0.1");
+		for (int n = 1; n <= 60; n++) Game.Play("press Play/noteManager/RingNotePrefab(Clone)[" + n % 12 + "]", "wait 0.5");
+		Game.Play("wait 12");
 
-		Assert.Equal((2, 1), (ZGameApp.Player.level, ZGameApp.Player.skillpoint));
-		Assert.Equal("LEVEL 2", Game.Label(R + "levelUpObj/labelLevel1"));
+		// 22.5 + 75 exp: 25 for level 2, 50 for level 3, 22.5 of 75 left
+		Assert.Equal((3, 2, 0.3f), (ZGameApp.Player.level, ZGameApp.Player.skillpoint, ZGameApp.Player.exp));
+		Assert.Equal("LEVEL 3", Game.Label(R + "levelUpObj/labelLevel1"));
 		Assert.True(Game.Shown(R + "levelUpObj"));
 		Game.Play("tap " + R + "levelUpObj/closeBtn");
 		Assert.True(Game.Shown(R + "bestScoreObj"));
-		Assert.Equal("400", Game.Label(R + "bestScoreObj/labelScore1"));
+		Assert.Equal("7,500", Game.Label(R + "bestScoreObj/labelScore1"));
 		Game.Play("tap " + R + "bestScoreObj/closeBtn");
-		int ahead = Game.Server.State.Users.Count(u => u.Records.TryGetValue(102, out GameServer.Record r) && (r.Score > 400 || r.Score == 400 && u.Uid < m_User.Uid));
+		int ahead = Game.Server.State.Users.Count(u => u.Records.TryGetValue(103, out GameServer.Record r) && (r.Score > 7500 || r.Score == 7500 && u.Uid < m_User.Uid));
 		Assert.Equal("[FF8800]\"" + (ahead + 1) + "위\"[FFFFFF]를 달성하셨습니다.", Game.Label(R + "musicRankObj/labelDesc"));
 		Game.Play("tap " + R + "musicRankObj/closeBtn");
 		Assert.True(Game.Shown(R + "rankUpObj"));
