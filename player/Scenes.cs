@@ -679,6 +679,7 @@ public static class Scenes
 		Button(Child(list.searchObj, "clearBtn", true), listObj, "OnSearchClear");
 		Button(Child(main.listPannel, "topBtn", true), listObj, "OnButtonTop");
 		list.listMoreObj.AddComponent<XListMore>();
+		Button(list.listMoreObj, listObj, "OnButtonMore");
 
 		// a ranking row (top 3 of a song, rankings): user info and replay buttons
 		GameObject rankUser = Child(root, "rankUserPrefab");

@@ -28,10 +28,11 @@ public class CoreDataTests
 		Game.Run(ZMusicDB.LoadMusicData(e => error = e, progress.Add));
 
 		Assert.Null(error);
-		Assert.Equal(new[] { "Blue Sky (Remix)", "Crystal Rain", "Neon Road" }, ZMusicDB.MusicList.Select(m => m.title));
+		Assert.Equal(new[] { "Blue Sky (Remix)", "Crystal Rain", "Neon Road", "Track 04" }, ZMusicDB.MusicList.Take(4).Select(m => m.title));
 		ZMusicData blue = ZMusicDB.FindMusicData(101);
 		Assert.Equal("Blue Sky ", blue.titleOnly);
-		Assert.True(ZMusicDB.MusicList.All(m => m.isNew && m.texIcon != null));
+		Assert.True(ZMusicDB.MusicList.All(m => m.texIcon != null));
+		Assert.Equal(Enumerable.Range(101, 18), ZMusicDB.MusicList.Where(m => m.isNew).Select(m => m.musicID).Order());
 		Assert.EndsWith("/S101.unity3d", blue.GetAssetBundleURL());
 		ZArtist alremex = ZArtist.Find(1);
 		Assert.Equal(new[] { 101, 103 }, alremex.musicList.Select(m => m.musicID));

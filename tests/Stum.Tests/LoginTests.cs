@@ -25,7 +25,7 @@ public class LoginTests
 		Assert.True(Game.Shown("Login/ScreenObject") && Game.Shown("Login/visualizerObj"));
 		Assert.False(Game.Shown("Login/spAlremex"));
 		Assert.NotNull(ZGameApp.dataAssetBundle);
-		Assert.Equal(3, ZMusicDB.MusicList.Count);
+		Assert.Equal(30, ZMusicDB.MusicList.Count);
 		Assert.Equal("게임 데이타를 초기화 중입니다.", Game.Label("Login/loadingObject/labelLoadStatus"));
 		Assert.Equal(1f, Game.Find("Login/loadingObject/sliderLoading").GetComponent<UISlider>().sliderValue, 3);
 		Assert.False(Game.Shown("Login/loadingObject"));

@@ -66,36 +66,25 @@ public class MusicTests
 	}
 
 	[Fact]
-	public void Each_category_lists_its_songs_in_its_order_more_rows_come_past_the_bottom_and_top_scrolls_back()
+	public void Each_category_lists_its_songs_in_its_order_the_more_row_loads_the_next_batch_and_top_scrolls_back()
 	{
 		Enter("hotlist", u => { u.WeekRecords[103] = new Record { PlayCount = 5 }; u.WeekRecords[101] = new Record { PlayCount = 2 }; });
 
-		// rows come in batches: pulled past the bottom, the list loads the next
+		// rows come in batches: the "more" row after the first 23 loads the rest (songs 104-130 are "Track 04"-"Track 30")
 		UIDraggablePanel drag = Game.Find(List).GetComponent<UIDraggablePanel>();
-		XMusicList.musicLoadCount = 2;
-		try
-		{
-			Game.Play("tap " + Category + "buttonAll");
-			Assert.Equal(new[] { 101 }, Songs(List));
-			drag.panel.clipRange.y = -10000f;
-			drag.onDragFinished();
-			Game.Play("wait 1");
-			Assert.Equal(new[] { 101, 103 }, Songs(List));
-			drag.onDragFinished();
-			Game.Play("wait 1");
-			Assert.Equal(new[] { 101, 103, 102 }, Songs(List));
-			Assert.Null(drag.onDragFinished);
-		}
-		finally
-		{
-			XMusicList.musicLoadCount = 24;
-			drag.panel.clipRange.y = -250f;
-		}
+		Game.Play("tap " + Category + "buttonAll", "wait 1");
+		Assert.Equal(23, Songs(List).Length);
+		Assert.True(Game.Shown(List + "/MusicItem 0023/moreObj"));
+		Game.Play("tap " + List + "/MusicItem 0023", "wait 1");
+		Assert.Equal(new[] { 101, 103, 102 }.Concat(Enumerable.Range(104, 27)), Songs(List));
+		Assert.False(Game.Shown(List + "/MusicItem 0023/moreObj"));
+		Assert.Null(drag.onDragFinished);
 
 		Game.Play("tap " + Category + "buttonHot");
 		Assert.Equal(new[] { 103, 101 }, Songs(List));
 		Game.Play("tap " + Category + "buttonNew");
-		Assert.Equal(new[] { 101, 102, 103 }, Songs(List));
+		Assert.Equal(new[] { 101, 102, 103 }, Songs(List).Take(3));
+		Assert.Equal(18, Rows(List).Length);
 		Game.Play("tap " + Category + "buttonArtist");
 		Assert.Equal(new[] { "Alremex", "Fenrir" }, Labels(List, "labelNameEng"));
 		Game.Play("tap " + Category + "buttonDifficult");
@@ -122,7 +111,7 @@ public class MusicTests
 		Game.Play("set " + Search + "inputSearch 알렘");
 		Assert.Equal(new[] { 101, 103 }, Songs(List));
 		Game.Play("tap " + Search + "clearBtn");
-		Assert.Equal(new[] { 101, 103, 102 }, Songs(List));
+		Assert.Equal(new[] { 101, 103, 102 }, Songs(List).Take(3));
 		Assert.Equal("", Game.Find(Search + "inputSearch").GetComponent<UIInput>().text);
 	}
 
@@ -177,7 +166,7 @@ public class MusicTests
 		Assert.Equal(("Alremex", "Seoul producer.\nDebut 2012."), (Game.Label("Main/artistInfoObj/labelName"), Game.Label("Main/artistInfoObj/labelDesc")));
 
 		Game.Play("tap " + Category + "buttonDifficult", "tap " + List + "/LevelItem 0003/openButton");
-		Assert.Equal(new[] { "1/1", "0/0", "0/1", "0/0", "0/1" }, Labels(List, "labelCount"));
+		Assert.Equal(new[] { "1/28", "0/0", "0/1", "0/0", "0/1" }, Labels(List, "labelCount"));
 		Assert.Equal(new[] { 102 }, Songs(List + "/LevelItem 0003/musiicTable"));
 
 		const string Pick = List + "/RecommnedItem 0000";

@@ -46,7 +46,7 @@ public class RankingTests
 		const string Panel = "Main/userPanel/";
 		Assert.True(Game.Shown("Main/userPanel") && Game.Shown("Main/blurPanel"));
 		Assert.Equal(("PROUSER", "LV.7"), (Game.Label(Panel + "textUsername"), Game.Label(Panel + "textLevel")));
-		Assert.Equal("[FF9B00]전체 [BCFF00]3 [FF9B00]곡    클리어 [BCFF00]1 [FF9B00]곡   ([BCFF00]33[FF9B00]%)", Game.Label(Panel + "textClearCount"));
+		Assert.Equal("[FF9B00]전체 [BCFF00]30 [FF9B00]곡    클리어 [BCFF00]1 [FF9B00]곡   ([BCFF00]3[FF9B00]%)", Game.Label(Panel + "textClearCount"));
 		Assert.Equal("[FF9B00]전체 [BCFF00]4 [FF9B00]플레이", Game.Label(Panel + "textPlayCount"));
 		Assert.Equal(("[B9FE00]10 [FFFFFF]%", "[B9FE00]30 [FFFFFF]%", "[B9FE00]20 [FFFFFF]%"),
 			(Game.Label(Panel + "textGoldBonus"), Game.Label(Panel + "textHPBonus"), Game.Label(Panel + "textStumTimeBonus")));
