@@ -32,7 +32,7 @@ public class CoreDataTests
 		ZMusicData blue = ZMusicDB.FindMusicData(101);
 		Assert.Equal("Blue Sky ", blue.titleOnly);
 		Assert.True(ZMusicDB.MusicList.All(m => m.texIcon != null));
-		Assert.Equal(Enumerable.Range(101, 18), ZMusicDB.MusicList.Where(m => m.isNew).Select(m => m.musicID).Order());
+		Assert.Equal(Enumerable.Range(101, 20), ZMusicDB.MusicList.Where(m => m.isNew).Select(m => m.musicID).Order());
 		Assert.EndsWith("/S101.unity3d", blue.GetAssetBundleURL());
 		ZArtist alremex = ZArtist.Find(1);
 		Assert.Equal(new[] { 101, 103 }, alremex.musicList.Select(m => m.musicID));

@@ -84,7 +84,7 @@ public class MusicTests
 		Assert.Equal(new[] { 103, 101 }, Songs(List));
 		Game.Play("tap " + Category + "buttonNew");
 		Assert.Equal(new[] { 101, 102, 103 }, Songs(List).Take(3));
-		Assert.Equal(18, Rows(List).Length);
+		Assert.Equal(20, Rows(List).Length);
 		Game.Play("tap " + Category + "buttonArtist");
 		Assert.Equal(new[] { "Alremex", "Fenrir" }, Labels(List, "labelNameEng"));
 		Game.Play("tap " + Category + "buttonDifficult");

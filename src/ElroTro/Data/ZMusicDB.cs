@@ -234,6 +234,7 @@ public static class ZMusicDB
 						}
 						foreach (ZMusicData data in MusicList)
 						{
+							if (data.isNew) continue;
 							if (dateCount < 20)
 							{
 								data.isNew = true;
