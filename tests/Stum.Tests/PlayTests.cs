@@ -158,7 +158,7 @@ public class PlayTests : IDisposable
 	}
 
 	// on song 103, a press of each ring of these, on time (the pooled rings take turns)
-	static void Press(int first, int last)
+	internal static void Press(int first, int last)
 	{
 		if (first == 1) Game.Play("wait 0.1");
 		for (int n = first; n <= last; n++) Game.Play("press " + N + "RingNotePrefab(Clone)[" + n % 12 + "]", "wait 0.5");

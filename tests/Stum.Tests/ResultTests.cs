@@ -65,8 +65,7 @@ public class ResultTests : IDisposable
 		m_User.Friends.Add(friend.Uid);
 		m_User.Exp = 90f;
 		Start(m_User, 103);
-		Game.Play("wait 0.1");
-		for (int n = 1; n <= 60; n++) Game.Play("press Play/noteManager/RingNotePrefab(Clone)[" + n % 12 + "]", "wait 0.5");
+		PlayTests.Press(1, 60);
 		Game.Play("wait 12");
 
 		// 22.5 + 75 exp: 25 for level 2, 50 for level 3, 22.5 of 75 left
