@@ -66,7 +66,7 @@ public class MusicTests
 	}
 
 	[Fact]
-	public void Each_category_lists_its_songs_in_its_order_the_more_row_loads_the_next_batch_and_top_scrolls_back()
+	public void Each_category_lists_its_songs_in_its_order_and_the_more_row_loads_the_next_batch()
 	{
 		Enter("hotlist", u => { u.WeekRecords[103] = new Record { PlayCount = 5 }; u.WeekRecords[101] = new Record { PlayCount = 2 }; });
 
@@ -93,10 +93,24 @@ public class MusicTests
 		Assert.Equal(new[] { "최근 플레이 음악 20", "나의 관심음악", "친구들의 관심음악" }, Labels(List, "labelTitle"));
 		Game.Play("tap " + Category + "buttonRecommend");
 		Assert.Equal(new[] { "Editor's Pick", "Level 3" }, Labels(List, "labelTitle"));
+	}
 
-		drag.verticalScrollBar.scrollValue = 0.8f;
+	[Fact]
+	public void Pulling_the_list_past_its_bottom_loads_the_next_batch_and_top_brings_it_back()
+	{
+		Enter("puller");
+		Transform list = Game.Find(List).transform;
+		Vector3 top = list.localPosition;
+		Game.Play("tap " + Category + "buttonAll", "wait 1");
+		Game.Play("press " + List, "drag " + List + " 0 300", "release " + List, "wait 1");
+		Assert.Equal(24, Rows(List).Length);
+		Game.Play("press " + List, "drag " + List + " 0 1700", "release " + List, "wait 2");
+		Assert.Equal(30, Rows(List).Length);
+		Assert.False(Game.Shown(List + "/MusicItem 0023/moreObj"));
+
 		Game.Play("tap Main/mainPannel/listPannel/topBtn");
-		Assert.Equal(0f, drag.verticalScrollBar.scrollValue);
+		Assert.Equal(top, list.localPosition);
+		Assert.Equal(-250f, list.GetComponent<UIPanel>().clipRange.y);
 	}
 
 	[Fact]

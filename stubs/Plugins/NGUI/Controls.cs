@@ -154,8 +154,14 @@ public class UIGrid : UITable { }
 
 public class UIScrollBar : MonoBehaviour
 {
-	public float scrollValue;
+	public delegate void OnScrollBarChange(UIScrollBar sb);
+
+	public OnScrollBarChange onChange;
 	public float barSize;
+	float mScroll;
+
+	/// <summary>The place of what it scrolls, 0 the top to 1 the bottom; setting it moves it there.</summary>
+	public float scrollValue { get { return mScroll; } set { mScroll = value; if (onChange != null) onChange(this); } }
 }
 
 public class UIPanel : MonoBehaviour
@@ -190,6 +196,33 @@ public class UIDraggablePanel : MonoBehaviour
 	public OnDragFinished onDragFinished;
 
 	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
+
+	Vector3 mTop;
+
+	void Start()
+	{
+		mTop = transform.localPosition;
+		if (verticalScrollBar != null) verticalScrollBar.onChange += OnScrollBar;
+	}
+
+	/// <summary>A drag moves the rows by its y: the panel moves, and its clip area the other way.</summary>
+	void OnDrag(Vector2 delta) { MoveRelative(delta.y); }
+
+	/// <summary>The release ends the drag.</summary>
+	void OnPress(bool pressed) { if (!pressed && onDragFinished != null) onDragFinished(); }
+
+	/// <summary>Moves the rows to the scroll bar's place between the top and the last rows at the clip's bottom.</summary>
+	void OnScrollBar(UIScrollBar sb)
+	{
+		float range = Mathf.Max(0f, bounds.max.y - bounds.min.y - panel.clipRange.w);
+		MoveRelative(mTop.y + sb.scrollValue * range - transform.localPosition.y);
+	}
+
+	void MoveRelative(float y)
+	{
+		transform.localPosition += new Vector3(0f, y, 0f);
+		panel.clipRange.y -= y;
+	}
 
 	/// <summary>The rectangle of the children's positions.</summary>
 	public Bounds bounds
