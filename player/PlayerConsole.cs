@@ -161,6 +161,7 @@ public sealed class PlayerConsole
 			else if (c is UIInput input) sb.Append("  input=\"").Append(input.text).Append('"');
 			else if (c is UICheckbox box) sb.Append("  checked=").Append(box.isChecked ? "true" : "false");
 			else if (c is UISlider slider) sb.Append("  slider=").Append(slider.sliderValue.ToString("0.##", CultureInfo.InvariantCulture));
+			else if (c is UIPanel panel) sb.Append("  clip=").Append(panel.clipRange.y.ToString("0.##", CultureInfo.InvariantCulture));
 			else if (c is XNoteManager) sb.Append("  time=").Append(XNoteManager.currentTime.ToString("0.000", CultureInfo.InvariantCulture));
 			else if (c is XBaseNote note && note.isActive) sb.Append("  note=").Append(note.noteKey).Append(' ').Append(NoteTime(note.noteID));
 		}

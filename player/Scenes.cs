@@ -92,6 +92,15 @@ public static class Scenes
 		tween.playDirection = forward ? UIButtonTween.Direction.Forward : UIButtonTween.Direction.Reverse;
 	}
 
+	// a table of rows clipped to an area (centre x, y, width, height), dragged by touch and moved by the scroll bar
+	static UIDraggablePanel Draggable(GameObject rows, Vector4 clip, UIScrollBar bar)
+	{
+		rows.AddComponent<UIPanel>().clipRange = clip;
+		UIDraggablePanel drag = rows.AddComponent<UIDraggablePanel>();
+		drag.verticalScrollBar = Swap(drag.verticalScrollBar, bar);
+		return drag;
+	}
+
 	static void Checkbox(GameObject box, GameObject receiver, string functionName, bool isChecked, Transform radioRoot = null)
 	{
 		UICheckbox check = box.AddComponent<UICheckbox>();
@@ -669,9 +678,7 @@ public static class Scenes
 			Button(main.categoryPannel.transform.Find("button" + menuButton).gameObject, listObj, "OnButton" + function);
 
 		// the table of rows is also the draggable panel (the stand-in's bounds are its children's)
-		listObj.AddComponent<UIPanel>().clipRange = new Vector4(0f, -250f, 760f, 600f);
-		list.dragPanel = Swap(list.dragPanel, listObj.AddComponent<UIDraggablePanel>());
-		list.dragPanel.verticalScrollBar = Swap(list.dragPanel.verticalScrollBar, list.scrollBar);
+		list.dragPanel = Swap(list.dragPanel, Draggable(listObj, new Vector4(0f, -250f, 760f, 600f), list.scrollBar));
 		list.scrollBar.transform.parent = main.listPannel.transform;
 		list.searchObj.transform.parent = main.listPannel.transform;
 		list.inputSearch.transform.parent = list.searchObj.transform;
@@ -735,7 +742,13 @@ public static class Scenes
 	static void Rankings(GameObject root, XMainManager manager, XMainPannel main, GameObject rankUser)
 	{
 		GameObject rankObj = Child(root, "rankPanel");
-		XRankList ranks = rankObj.AddComponent<XRankList>();
+		// its grid of rows shows three rows and scrolls (XRankList's "my rank" place); its labels and buttons sit beside it
+		GameObject listObj = Child(rankObj, "rankList", true);
+		XRankList ranks = listObj.AddComponent<XRankList>();
+		foreach (Component control in new Component[] { ranks.myRankButton.transform, ranks.labelRanking, ranks.labelData, ranks.scrollBar,
+			ranks.labelUpdateDate, ranks.emptyObj.transform, ranks.labelNextDate })
+			control.transform.parent = rankObj.transform;
+		Draggable(listObj, new Vector4(0f, -100f, 760f, 300f), ranks.scrollBar);
 		// its rows are not per song: no replay button
 		GameObject rankRow = Object.Instantiate(rankUser);
 		rankRow.transform.parent = root.transform;
@@ -745,17 +758,18 @@ public static class Scenes
 		Activate(Child(main.gameObject, "rankBtn", true), rankObj);
 		Activate(Child(rankObj, "closeBtn", true), rankObj, false);
 		GameObject tabs = Child(rankObj, "tabs", true);
-		Checkbox(Child(tabs, "tabTotal", true), rankObj, "OnTabTotalRanking", false, tabs.transform);
-		Checkbox(Child(tabs, "tabFriend", true), rankObj, "OnTabFriendRanking", false, tabs.transform);
-		Button(ranks.prevMoreObj, rankObj, "OnButtonPrev");
-		Button(ranks.nextMoreObj, rankObj, "OnButtonNext");
-		Button(ranks.myRankButton, rankObj, "OnButtonMyRankingTotal");
-		Button(Child(rankObj, "firstBtn", true), rankObj, "OnButtonFirst");
-		Button(Child(rankObj, "topBtn", true), rankObj, "OnButtonTop");
+		Checkbox(Child(tabs, "tabTotal", true), listObj, "OnTabTotalRanking", false, tabs.transform);
+		Checkbox(Child(tabs, "tabFriend", true), listObj, "OnTabFriendRanking", false, tabs.transform);
+		Button(ranks.prevMoreObj, listObj, "OnButtonPrev");
+		Button(ranks.nextMoreObj, listObj, "OnButtonNext");
+		Button(ranks.myRankButton, listObj, "OnButtonMyRankingTotal");
+		Button(Child(rankObj, "firstBtn", true), listObj, "OnButtonFirst");
+		Button(Child(rankObj, "topBtn", true), listObj, "OnButtonTop");
 
 		GameObject songObj = manager.musicRankPanel;
 		XMusicRankInfo song = songObj.AddComponent<XMusicRankInfo>();
 		song.rankItemPrefab = Swap(song.rankItemPrefab, rankUser);
+		Draggable(song.musicGrid.gameObject, new Vector4(0f, -100f, 760f, 300f), song.scrollBar);
 		song.prevMoreObj.transform.parent = song.musicGrid.transform;
 		song.nextMoreObj.transform.parent = song.musicGrid.transform;
 		song.nextButton.transform.parent = song.nextMoreObj.transform;

@@ -17,7 +17,7 @@ public class LobbyRunTests
 		User pal = Other("pal", 101, 100);
 		Enter("leader", u => { u.Records[101] = new Record { Score = 900 }; u.Friends.Add(pal.Uid); });
 		Game.Play("tap Main/mainPannel/rankBtn", "tap Main/rankPanel/tabs/tabFriend");
-		Assert.Equal(new[] { "LEADER", "PAL" }, Labels("Main/rankPanel", "textName"));
+		Assert.Equal(new[] { "LEADER", "PAL" }, Labels("Main/rankPanel/rankList", "textName"));
 		Assert.True(Game.Shown("Main/rankPanel/myRankButton"));
 	}
 }

@@ -3,6 +3,7 @@
 // stand-in stored.
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,7 @@ public class RankingTests
 
 	const string Box = "Main/msgboxObj";
 	const string Ranks = "Main/rankPanel";
+	const string RankRows = Ranks + "/rankList";
 	const string Song = "Main/musicRankPanel";
 	const string Top = List + "/MusicItem 0000/rankingObj/RankUser 0000";
 
@@ -86,30 +88,30 @@ public class RankingTests
 			Game.Play("tap Main/mainPannel/rankBtn", "tap " + Ranks + "/tabs/tabTotal");
 			Assert.Equal(("25", "5,000"), (Game.Label(Ranks + "/labelRanking"), Game.Label(Ranks + "/labelData")));
 			Assert.Equal("최종 갱신일 : " + update.Year + "." + update.Month + "." + update.Day, Game.Label(Ranks + "/labelUpdateDate"));
-			Assert.Equal(20, Labels(Ranks, "textName").Length);
-			const string First = Ranks + "/rank 0000000001";
+			Assert.Equal(20, Labels(RankRows, "textName").Length);
+			const string First = RankRows + "/rank 0000000001";
 			Assert.Equal(("PLAYER0", "10,000  [FFAA44](+1,000)", "result_arrowUp", "2"), (Game.Label(First + "/textName"), Game.Label(First + "/textData"),
 				Game.Find(First + "/spriteUpdown").GetComponent<UISprite>().spriteName, Game.Label(First + "/labelUpdown")));
-			Assert.True(Game.Find(Ranks + "/rank 0000000002/labelNew").GetComponent<UILabel>().enabled);
+			Assert.True(Game.Find(RankRows + "/rank 0000000002/labelNew").GetComponent<UILabel>().enabled);
 			Assert.False(Game.Shown(First + "/replayButton"));
-			Assert.False(Game.Shown(Ranks + "/rank 0000000000"));
+			Assert.False(Game.Shown(RankRows + "/rank 0000000000"));
 
-			Game.Play("tap " + Ranks + "/rank 9999999999");
-			Assert.Equal(new[] { "21", "22", "23", "24", "25" }, Labels(Ranks, "textRank"));
-			Assert.False(Game.Shown(Ranks + "/rank 9999999999"));
-			Game.Play("tap " + Ranks + "/rank 0000000000");
-			Assert.Equal("1", Labels(Ranks, "textRank")[0]);
+			Game.Play("tap " + RankRows + "/rank 9999999999");
+			Assert.Equal(new[] { "21", "22", "23", "24", "25" }, Labels(RankRows, "textRank"));
+			Assert.False(Game.Shown(RankRows + "/rank 9999999999"));
+			Game.Play("tap " + RankRows + "/rank 0000000000");
+			Assert.Equal("1", Labels(RankRows, "textRank")[0]);
 			Game.Play("tap " + Ranks + "/myRankButton");
-			Assert.Equal("RANKER", Labels(Ranks, "textName").Last());
+			Assert.Equal("RANKER", Labels(RankRows, "textName").Last());
 			Game.Play("tap " + Ranks + "/firstBtn");
-			Assert.Equal("PLAYER0", Labels(Ranks, "textName")[0]);
+			Assert.Equal("PLAYER0", Labels(RankRows, "textName")[0]);
 
 			// the reset in half an hour: the friend tab counts it down by the second
 			Game.Server.State.RankingUpdate = DateTime.Now.AddDays(-7).AddMinutes(30).AddSeconds(30);
 			Game.Play("tap " + Ranks + "/tabs/tabFriend");
-			Assert.Equal(new[] { "PLAYER20", "PLAYER21", "RANKER" }, Labels(Ranks, "textName"));
-			Assert.Equal(new[] { "8,000", "8,000", "5,000" }, Labels(Ranks, "textData"));
-			Assert.Equal(new[] { "rank 0000000001", "rank 0000000001", "rank 0000000002" }, Rows(Ranks).Where(r => r.Find("textName") != null).Select(r => r.name));
+			Assert.Equal(new[] { "PLAYER20", "PLAYER21", "RANKER" }, Labels(RankRows, "textName"));
+			Assert.Equal(new[] { "8,000", "8,000", "5,000" }, Labels(RankRows, "textData"));
+			Assert.Equal(new[] { "rank 0000000001", "rank 0000000001", "rank 0000000002" }, Rows(RankRows).Where(r => r.Find("textName") != null).Select(r => r.name));
 			Assert.Equal(("2", "5,000"), (Game.Label(Ranks + "/labelRanking"), Game.Label(Ranks + "/labelData")));
 			Assert.Matches("^초기화까지 남은시간 : 30:[0-2][0-9]$", Game.Label(Ranks + "/labelUpdateDate"));
 			Game.Play("wait 3");
@@ -119,6 +121,35 @@ public class RankingTests
 		{
 			Game.Server.State.RankingUpdate = update;
 		}
+	}
+
+	/// <summary>The place of the clipped rows at PATH, as show prints it.</summary>
+	static string Place(string path)
+	{
+		return Regex.Match(Game.Play("show " + path), "clip=(\\S+)").Groups[1].Value;
+	}
+
+	[Fact]
+	public void My_rank_scrolls_the_rankings_to_my_row_and_top_and_a_drag_of_the_songs_ranking_are_undone_by_top()
+	{
+		User[] others = Enumerable.Range(1, 5).Select(i => Other("scroller" + i, 101, i * 1000)).ToArray();
+		Enter("lowest", u => { u.Records[101] = new Record { Score = 100 }; u.Friends.AddRange(others.Skip(1).Select(o => o.Uid)); });
+		Game.Play("tap Main/mainPannel/rankBtn", "tap " + Ranks + "/tabs/tabTotal");
+		Assert.Equal("-100", Place(RankRows));
+		// my row is the sixth of six: past the bottom, so the list's bottom
+		Game.Play("tap " + Ranks + "/myRankButton");
+		Assert.Equal("-300", Place(RankRows));
+		Game.Play("tap " + Ranks + "/topBtn");
+		Assert.Equal("-100", Place(RankRows));
+		Game.Play("tap " + Ranks + "/tabs/tabFriend", "tap " + Ranks + "/myRankButton");
+		Assert.Equal(("LOWEST", "-200"), (Labels(RankRows, "textName")[4], Place(RankRows)));
+
+		const string Grid = Song + "/musicGrid";
+		Game.Play("tap " + Ranks + "/closeBtn", "tap Main/mainPannel/categoryPannel/buttonAll", "tap " + List + "/MusicItem 0000/detailBtn",
+			"press " + Grid, "drag " + Grid + " 0 150", "release " + Grid);
+		Assert.Equal("-250", Place(Grid));
+		Game.Play("tap " + Song + "/topBtn");
+		Assert.Equal("-100", Place(Grid));
 	}
 
 	[Fact]

@@ -161,7 +161,7 @@ public class UIScrollBar : MonoBehaviour
 	float mScroll;
 
 	/// <summary>The place of what it scrolls, 0 the top to 1 the bottom; setting it moves it there.</summary>
-	public float scrollValue { get { return mScroll; } set { mScroll = value; if (onChange != null) onChange(this); } }
+	public float scrollValue { get { return mScroll; } set { mScroll = Mathf.Clamp01(value); if (onChange != null) onChange(this); } }
 }
 
 public class UIPanel : MonoBehaviour
@@ -224,7 +224,7 @@ public class UIDraggablePanel : MonoBehaviour
 		panel.clipRange.y -= y;
 	}
 
-	/// <summary>The rectangle of the children's positions.</summary>
+	/// <summary>The rectangle of the shown children's positions.</summary>
 	public Bounds bounds
 	{
 		get
@@ -233,6 +233,7 @@ public class UIDraggablePanel : MonoBehaviour
 			bool first = true;
 			foreach (Transform child in transform)
 			{
+				if (!child.gameObject.activeSelf) continue;
 				Vector3 p = child.localPosition;
 				b.min = first ? p : new Vector3(Mathf.Min(b.min.x, p.x), Mathf.Min(b.min.y, p.y), 0f);
 				b.max = first ? p : new Vector3(Mathf.Max(b.max.x, p.x), Mathf.Max(b.max.y, p.y), 0f);
