@@ -92,6 +92,9 @@ public static class Scenes
 		tween.playDirection = forward ? UIButtonTween.Direction.Forward : UIButtonTween.Direction.Reverse;
 	}
 
+	// the rankings' clip area: three rows from the first row's top
+	static readonly Vector4 ThreeRows = new Vector4(0f, -100f, 760f, 300f);
+
 	// a table of rows clipped to an area (centre x, y, width, height), dragged by touch and moved by the scroll bar
 	static UIDraggablePanel Draggable(GameObject rows, Vector4 clip, UIScrollBar bar)
 	{
@@ -742,13 +745,13 @@ public static class Scenes
 	static void Rankings(GameObject root, XMainManager manager, XMainPannel main, GameObject rankUser)
 	{
 		GameObject rankObj = Child(root, "rankPanel");
-		// its grid of rows shows three rows and scrolls (XRankList's "my rank" place); its labels and buttons sit beside it
+		// its grid of rows scrolls (XRankList's "my rank" place); its labels and buttons sit beside it
 		GameObject listObj = Child(rankObj, "rankList", true);
 		XRankList ranks = listObj.AddComponent<XRankList>();
 		foreach (Component control in new Component[] { ranks.myRankButton.transform, ranks.labelRanking, ranks.labelData, ranks.scrollBar,
 			ranks.labelUpdateDate, ranks.emptyObj.transform, ranks.labelNextDate })
 			control.transform.parent = rankObj.transform;
-		Draggable(listObj, new Vector4(0f, -100f, 760f, 300f), ranks.scrollBar);
+		Draggable(listObj, ThreeRows, ranks.scrollBar);
 		// its rows are not per song: no replay button
 		GameObject rankRow = Object.Instantiate(rankUser);
 		rankRow.transform.parent = root.transform;
@@ -769,7 +772,7 @@ public static class Scenes
 		GameObject songObj = manager.musicRankPanel;
 		XMusicRankInfo song = songObj.AddComponent<XMusicRankInfo>();
 		song.rankItemPrefab = Swap(song.rankItemPrefab, rankUser);
-		Draggable(song.musicGrid.gameObject, new Vector4(0f, -100f, 760f, 300f), song.scrollBar);
+		Draggable(song.musicGrid.gameObject, ThreeRows, song.scrollBar);
 		song.prevMoreObj.transform.parent = song.musicGrid.transform;
 		song.nextMoreObj.transform.parent = song.musicGrid.transform;
 		song.nextButton.transform.parent = song.nextMoreObj.transform;
