@@ -94,7 +94,7 @@ namespace UnityEngine
 			WWW.WaitAll();
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
-			Time.realtimeSinceStartup += FrameTime;
+			Time.realtimeSinceStartup = Time.frameCount * FrameTime;
 			MonoBehaviour[] list = s_Behaviours.ToArray();
 			foreach (MonoBehaviour b in list)
 				if (IsRunning(b) && !b.m_Started) { b.m_Started = true; Call(b, "Start"); }
