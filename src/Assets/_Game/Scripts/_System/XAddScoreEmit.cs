@@ -1,76 +1,86 @@
 using UnityEngine;
-using System.Collections;
 
-public class XAddScore : MonoBehaviour 
-{
-    /// <summary>
-    /// 스코어를 보여주는 프리팹
-    /// </summary>
-    public GameObject addScoreEmitPrefab = null;
-
-    /// <summary>
-    /// 애니메이션 종료하지않고 유지하는 리스트.
-    /// </summary>
-    private ArrayList m_emitList = new ArrayList();
+public class XAddScoreEmit : MonoBehaviour {
     
     /// <summary>
-    /// 초기 준비
+    /// 스코어 보여주는 Label
+    /// </summary>
+    private UILabel m_labelText;
+    
+    /// <summary>
+    /// 애니메이션 시간.
+    /// </summary>
+    private float m_movingTime = 0f;
+    
+    /// <summary>
+    /// 애니메이션 중인가?
+    /// </summary>
+    private bool m_bMoving = false;
+    
+    /// <summary>
+    /// 마지막 위치.
+    /// </summary>
+    private static Vector3 to = new Vector3(0f, 45f, 0f);
+
+    public bool isActive
+    {
+        get { return m_bMoving; }
+    }
+
+    /// <summary>
+    /// 초기 준비.
     /// </summary>
     void Awake()
     {
-        for( int i=0; i<10; i++ )
+        m_labelText = GetComponent<UILabel>();
+    } 
+    
+    void FixedUpdate () 
+    {
+        if( m_movingTime > 0 )
         {
-            GameObject p = Instantiate(addScoreEmitPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-            p.transform.parent = this.transform;
-            p.transform.localPosition = Vector3.zero;
-            p.transform.localScale = new Vector3(42f, 42f, 1f);
+            m_movingTime -= Time.deltaTime;
+            if( m_movingTime < 0 )
+            {
+                m_labelText.transform.localPosition = Vector3.zero;
+                m_labelText.alpha = 1f;
+                
+                m_bMoving = false;
+                
+                gameObject.SetActive(false);
+                
+                return;
+            }
             
-            p.SetActive(false);
-            
-            m_emitList.Add(p);
+            float p = m_movingTime / 0.5f;
+            m_labelText.transform.localPosition = Vector3.Lerp(to, Vector3.zero, p);
+            m_labelText.alpha = Mathf.Lerp(0f, 1f , p);
         }
     }
-    
-    // Use this for initialization
-    void Start () 
+
+
+    /// <summary>
+    /// 애니메이션 시작
+    /// </summary>
+    /// <param name="text"></param>
+    public void Play( string text )
     {
+        gameObject.SetActive(true);
         
-    }
-    
-    // Update is called once per frame
-    void Update () 
-    {
+        m_labelText.text = text;
         
+        m_movingTime = 0.5f;
+        
+        m_bMoving = true;
     }
     
     /// <summary>
-    /// 스코어 연출 시작 함수.
+    /// 애니메이션 종료
     /// </summary>
-    /// <param name="text">보여줄 텍스트</param>
-    public void AddEffect( string text )
+    public void Stop()
     {
-        foreach( GameObject p in m_emitList )
-        {
-            if( p.GetComponent<XAddScoreEmit>().isActive == false )
-            {
-                p.GetComponent<XAddScoreEmit>().Play(text);
-                return;
-            }
-        }
-        GameObject t = Instantiate(addScoreEmitPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-        t.transform.parent = this.transform;
-        t.transform.localPosition = Vector3.zero;
-        t.transform.localScale = new Vector3(42f, 42f, 1f);
-
-        t.GetComponent<XAddScoreEmit>().Play(text);
-        m_emitList.Add(t);
-    }
-
-    public void Reset()
-    {
-        foreach(GameObject p in m_emitList)
-        {
-            p.GetComponent<XAddScoreEmit>().Stop();
-        }
+        m_bMoving = false;
+        m_movingTime = 0; 
+        gameObject.SetActive(false);
     }
 }
