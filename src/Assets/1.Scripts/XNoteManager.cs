@@ -355,6 +355,7 @@ public class XNoteManager : MonoBehaviour {
 		m_mainAudio.Stop();
 		m_mainAudio.time = 0f;
 		m_mainAudio.pitch = Time.timeScale;
+		stumTimeButton.collider.enabled = true;
 
 		if (ZGameMusic.CurMusic.isReplay) {
 			if(ZGameApp.bAutoPlay) {

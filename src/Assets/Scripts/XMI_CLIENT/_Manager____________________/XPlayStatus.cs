@@ -126,6 +126,8 @@ public class XPlayStatus : MonoBehaviour
         }
         spActiveItem[0].gameObject.SetActive(false);
         spActiveItem[1].gameObject.SetActive(false);
+        spActiveItem[0].gameObject.collider.enabled = true;
+        spActiveItem[1].gameObject.collider.enabled = true;
         foreach (UISprite sp in spCapsuleItem)
         {
             sp.gameObject.SetActive(false);
