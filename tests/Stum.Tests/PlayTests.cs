@@ -92,6 +92,17 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
+	public void P2_playing_again_while_the_song_runs_keeps_the_music_on_the_music_note()
+	{
+		Load();
+		Game.Play("wait 0.5");
+		Notes.Play();
+		Game.Play("wait 0.5");
+		Assert.True(Game.Find("Play/objVisualizer").audio.isPlaying);
+		Assert.DoesNotContain(Game.Find("Play/noteManager").GetComponentsInChildren<XSoundNote>(true), s => s.audio.clip.name == "S101");
+	}
+
+	[Fact]
 	public void P3_a_ring_tapped_in_the_great_window_is_GREAT_later_COOL_or_BAD_and_untapped_MISS()
 	{
 		Load();

@@ -378,6 +378,7 @@ public class XNoteManager : MonoBehaviour {
 			stumTimeButton.collider.enabled = false;
 		}
 
+		m_bgmNote = null;
 		foreach (ZNoteData note in noteTrack.m_NoteList) {
 			if (note.IsSound()) {
                 AudioClip clip = noteTrack.GetSound(note.iData);
