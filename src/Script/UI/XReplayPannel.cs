@@ -284,7 +284,9 @@ public class XReplayPannel : MonoBehaviour {
 		{
 			int price = GetInvenItemPrice();
 			ZPlayItem selectedItem = ZPlayItem.Find(selectedItemID);
-			if(ZGameApp.Player.gold < price + selectedItem.price)
+			int diffLv = ZGameUtils.DifficultToMusicLevel(m_curMusic.musicData.level);
+			bool bFree = (selectedItemID == ITEM_ID.LIFECAPSULE && (diffLv == 1 || diffLv == 2)) || (selectedItemID == ITEM_ID.REVIVE && diffLv == 1);
+			if(ZGameApp.Player.gold < price + (bFree ? 0 : selectedItem.price))
 			{
 				XPlayManager.instance.PlaySound(XPlayManager.SND.WARNING);
 				ZNativeSDK.ShowToast("골드가 부족하여 아이템을 구입할 수 없습니다.", true);
