@@ -394,7 +394,10 @@ public class XReplayPannel : MonoBehaviour {
 		XPlayManager.instance.PopWait(gameObject, "FavoriteAddURL");
 
 		if(result != 0)
+		{
+			favorBtn.isChecked = m_curMusic.musicData.isFavor;
 			return;
+		}
 
 		m_curMusic.musicData.isFavor = true;
 		ZNativeSDK.ShowToast("관심음악 리스트에 추가 되었습니다.", true);
@@ -405,7 +408,10 @@ public class XReplayPannel : MonoBehaviour {
 		XPlayManager.instance.PopWait(gameObject, "FavoriteDelURK");
 
 		if(result != 0)
+		{
+			favorBtn.isChecked = m_curMusic.musicData.isFavor;
 			return;
+		}
 
 		m_curMusic.musicData.isFavor = false;
 		ZNativeSDK.ShowToast("관심음악 리스트에서 삭제 되었습니다.", true);

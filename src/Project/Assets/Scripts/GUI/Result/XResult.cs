@@ -800,6 +800,7 @@ public class XResult : MonoBehaviour
 		
 		if (result != 0)
 		{
+			checkMyMusic.isChecked = ZGameMusic.CurMusic.musicData.isFavor;
 			return;
 		}
 
@@ -814,6 +815,7 @@ public class XResult : MonoBehaviour
 		
 		if (result != 0)
 		{
+			checkMyMusic.isChecked = ZGameMusic.CurMusic.musicData.isFavor;
 			return;
 		}
 
