@@ -22,6 +22,7 @@ public class XScoreCount : MonoBehaviour
 
         labelScore.text = string.Format( "{0:N0}", m_curScore );
 
+        CancelInvoke("UpdateScore");
         InvokeRepeating("UpdateScore", 0.1f, stepDuration);
     }
 
@@ -43,6 +44,10 @@ public class XScoreCount : MonoBehaviour
                 labelScore.text = string.Format( "{0:N0}", m_curScore );
                 CancelInvoke("UpdateScore");
             }
+        }
+        else
+        {
+            CancelInvoke("UpdateScore");
         }
     }
 }
