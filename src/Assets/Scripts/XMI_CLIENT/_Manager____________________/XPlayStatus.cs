@@ -616,7 +616,7 @@ public class XPlayStatus : MonoBehaviour
         float fRemainBeat = XNoteManager.currentTime / noteManager.noteTrack.BeatTime;
         fRemainBeat -= (int)fRemainBeat;
 
-        InvokeRepeating("StumRandomEffect", fRemainBeat, noteManager.noteTrack.BeatTime);
+        InvokeRepeating("StumRandomEffect", (1f - fRemainBeat) * noteManager.noteTrack.BeatTime, noteManager.noteTrack.BeatTime);
     }
 
     void DisableStumTime()
