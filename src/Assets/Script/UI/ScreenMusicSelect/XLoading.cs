@@ -250,5 +250,6 @@ public class XLoading : MonoBehaviour {
 		}
 		
 		m_bLoading = false;
+		m_www.Dispose();
 	}
 }
