@@ -119,7 +119,7 @@ public class XLongNote : XBaseNote
 					noteEffect.transform.localRotation = noteRotate.transform.localRotation;
 					m_eState = NoteState.RELEASED;
 				}
-                if (m_scoreTimes.Count > 0 && XNoteManager.currentTime >= m_scoreTimes.Peek())
+                while (m_scoreTimes.Count > 0 && XNoteManager.currentTime >= m_scoreTimes.Peek())
                 {
                     m_scoreTimes.Dequeue();
                     noteManager.AddNoteScore();
