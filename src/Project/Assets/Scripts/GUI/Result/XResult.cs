@@ -628,6 +628,7 @@ public class XResult : MonoBehaviour
 			else
 			{
 				m_nTopScore = 0;
+				m_nMyBestScore = ZGameMusic.CurMusic.GetMyScore();
 				m_nFriendBestScore = 0;
 			}
 
