@@ -125,6 +125,10 @@ public class RegistrationTests
 		Assert.Equal(0.62f, PlayerPrefs.GetFloat("vis_brightness"));
 		Game.Play("tap " + Vis + "/cancelBtn");
 		Assert.Equal(before, PlayerPrefs.GetFloat("vis_brightness"));
+		GlowEffect glow = Game.Find("Login/mainCamera").GetComponent<GlowEffect>();
+		Assert.Equal((ZGameApp.vis_glow, ZGameApp.vis_blur), (glow.glowIntensity, glow.blurIterations));
+		Assert.Equal(1f - before, Game.Find(Vis + "/imgBlend").GetComponent<UISprite>().alpha);
+		Assert.Equal(CameraClearFlags.SolidColor, Game.Find("Login/mainCamera").GetComponent<Camera>().clearFlags);
 		Assert.False(Game.Shown(Vis));
 		Assert.True(Game.Shown("Login/visualizerObj"));
 
@@ -138,6 +142,7 @@ public class RegistrationTests
 		AudioSource music = Game.Find("Login/visualizerObj").audio;
 		Game.Play("tap " + Vis + "/creditBtn");
 		Assert.Equal("creditSound", music.clip.name);
+		Assert.True(music.time > 0f);
 		Game.Play("tap Login/OptionCredit/closeBtn");
 		Assert.False(Game.Shown("Login/OptionCredit"));
 		Assert.NotEqual("creditSound", music.clip?.name);

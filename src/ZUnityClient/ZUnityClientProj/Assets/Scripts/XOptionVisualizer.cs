@@ -66,6 +66,10 @@ public class XOptionVisualizer : UnityEngine.MonoBehaviour
         UnityEngine.PlayerPrefs.SetFloat("vis_brightness", ZGameApp.vis_brightness);
         UnityEngine.PlayerPrefs.SetFloat("vis_glow", ZGameApp.vis_glow);
         UnityEngine.PlayerPrefs.SetInt("vis_blur", ZGameApp.vis_blur);
+        this.glowEffect.glowIntensity = ZGameApp.vis_glow;
+        this.glowEffect.blurIterations = ZGameApp.vis_blur;
+        this.imgBlend.alpha = (1.0F - ZGameApp.vis_brightness);
+        UICamera.current.camera.clearFlags = UnityEngine.CameraClearFlags.SolidColor;
         this.visObject.SetActive(false);
     }
 

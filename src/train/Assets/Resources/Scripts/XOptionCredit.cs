@@ -28,6 +28,7 @@ public class XOptionCredit : MonoBehaviour {
     void OnEnable() {
         m_backSound = visManager.audio.clip;
         visManager.audio.clip = creditSound;
+        visManager.audio.Play();
     
         UICamera.current.camera.clearFlags = CameraClearFlags.Depth;
         
@@ -40,6 +41,7 @@ public class XOptionCredit : MonoBehaviour {
     
     void OnDisable() {
         visManager.audio.clip = m_backSound;
+        visManager.audio.Play();
         UICamera.current.camera.clearFlags = CameraClearFlags.SolidColor;
         visObject.SetActive(false);
     }
