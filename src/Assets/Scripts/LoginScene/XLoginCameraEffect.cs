@@ -52,6 +52,7 @@ public class XLoginCameraEffect : MonoBehaviour {
     public void Play() {
         m_bPlay = true;
         m_fTime = duration;
+        enabled = true;
         
         m_vortexEffect.enabled = true;
         m_vortexEffect.radius.x = 0.3f;
