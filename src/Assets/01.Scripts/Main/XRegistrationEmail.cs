@@ -148,6 +148,7 @@ public class XRegistrationEmail : MonoBehaviour {
 				//1.이메일 변경 요청에 성공
 				//-> UI를 전송 완료로 바꾸기
 				SetCompleteEmail();
+				m_bSendEmail = true;
 				
 				//2.승인 요청 메일 발송 확인 메시지를 띄움
 				ZNativeSDK.ShowAlert("DOTS", "등록하신 이메일로 인증 요청메일이 발송되었습니다.\n이메일을 확인하시고 인증하기를 클릭해 주세요.\n이메일 확인이 되지 않는 경우 스팸편지함을 다시 한번 확인해 주시기 바랍니다", "확인", "");
