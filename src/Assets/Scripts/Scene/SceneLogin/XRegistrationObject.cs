@@ -309,7 +309,7 @@ public class XRegistrationObject : MonoBehaviour
 		args.Add( "username", inputID.text );
 		args.Add( "nickname", inputNickname.text );
 		args.Add( "passwd1", inputPW.text );
-		args.Add( "passwd2", inputPW.text );
+		args.Add( "passwd2", inputPWVerify.text );
 		StartCoroutine( ZGameNet.ReqServer( ZGameURL.RegisterURL, args, OnNetRegister ) );
 	}
 
