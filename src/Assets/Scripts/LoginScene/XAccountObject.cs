@@ -48,6 +48,9 @@ public class XAccountObject : MonoBehaviour {
                 Debug.LogException( e );
             }            
         }
+        else {
+            GetComponent<TweenPosition>().enabled = true;
+        }
         
         XLoginManager.instance.PopWait( gameObject, string.Empty );
     }
