@@ -130,7 +130,7 @@ public static class ZGameNet
                         break;
                 }
             }
-            catch (JsonException json)
+            catch (Exception json) when (json is JsonException || json is KeyNotFoundException || json is FormatException || json is ArgumentNullException)
             {
                 Debug.LogException(json);
 
@@ -275,7 +275,7 @@ public static class ZGameNet
 							}
 						}
 					}
-					catch (JsonException json)
+					catch (Exception json) when (json is JsonException || json is FormatException || json is ArgumentNullException)
 					{
 						Debug.LogError(url);
 						Debug.LogError(www.text);
@@ -329,7 +329,6 @@ public static class ZGameNet
 			{
                 Debug.Log("ReqServer bError");
 				
-				NetDisconnect();
 			}
 		}
     }

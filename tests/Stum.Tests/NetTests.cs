@@ -57,6 +57,7 @@ public class NetTests
 	public void Server_that_does_not_answer_ends_in_the_network_lost_alert_and_the_restart_drops_what_was_queued()
 	{
 		Game.Login();
+		int handlers = EtceteraAndroidManager.alertButtonClickedEvent?.GetInvocationList().Length ?? 0;
 		Environment.SetEnvironmentVariable("WWW_HOSTS", "game-server.example=http://127.0.0.1:1");
 		int result = -2, queued = -2;
 		MonoBehaviour caller = new GameObject("caller").AddComponent<XCaller>();
@@ -66,6 +67,7 @@ public class NetTests
 		Environment.SetEnvironmentVariable("WWW_HOSTS", Game.Server.HostsSetting);
 		Assert.Equal(-1, result);
 		Assert.NotNull(EtceteraAndroid.openAlert);
+		Assert.Equal(handlers + 1, EtceteraAndroidManager.alertButtonClickedEvent.GetInvocationList().Length);
 		EtceteraAndroid.answerAlert(EtceteraAndroid.openAlert[0]);
 		PlayerLoop.Frame();
 		Assert.Equal("Login", PlayerLoop.loadedLevelName);
@@ -74,6 +76,23 @@ public class NetTests
 		Game.Login();
 		PlayerLoop.RunUntilIdle();
 		Assert.Equal(-2, queued);
+	}
+
+	[Fact]
+	public void Reply_without_a_numeric_result_ends_the_login_and_the_request_with_an_error()
+	{
+		string login = ZGameURL.LoginURL, reply = ZGameURL.AssetBundelURL + "reply.txt", error = "not called";
+		int result = -2;
+		using (Game.ServeChanged(("reply.txt", ZGameNet.aesEncoder.Encrypt("{\"seq\":\"1\",\"result\":\"busy\"}"))))
+		{
+			ZGameURL.LoginURL = reply;
+			try { Game.Run(ZGameNet.ReqLogin("tester", "pass1234", e => error = e)); }
+			finally { ZGameURL.LoginURL = login; }
+			Game.Run(ZGameNet.ReqServer(reply, new Dictionary<string, string>(), (r, d) => result = r));
+		}
+		Assert.StartsWith("죄송합니다.알 수 없는 오류가 발생했습니다.", error);
+		Assert.Equal(-1, result);
+		Assert.False(ZGameNet.bRequest);
 	}
 
 	[Fact]
