@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GameServer;
@@ -65,6 +66,15 @@ public class CoreDataTests
 		yield return www;
 	}
 
+	// as on a device whose locale writes decimals with a comma
+	static void OnCommaLocale(Action run)
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+		try { run(); }
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
+
 	static void AssertChart(ZNoteTrack track)
 	{
 		Assert.Equal(8, track.NoteCount);
@@ -109,6 +119,7 @@ public class CoreDataTests
 		Assert.Null(reader.warning);
 
 		AssertChart(new ZNoteReader().CreateNoteTrack(Path.Combine(StumServer.DataFolder, "S101")));
+		OnCommaLocale(() => AssertChart(new ZNoteReader().CreateNoteTrack(Path.Combine(StumServer.DataFolder, "S101"))));
 	}
 
 	[Fact]
@@ -186,6 +197,7 @@ public class CoreDataTests
 		Assert.Equal(10, ZSkill.Find(SKILL_ID.GOLD_BONUS, 2).bonus);
 		Assert.Equal(10, ZSaleTable.Find(1).quantity);
 		Assert.Equal(1, ZAttendTable.Find(2).itemID);
+		OnCommaLocale(() => Assert.True(player.SetPlayerInfo(JsonMapper.ToObject(answer))));
 	}
 
 	[Fact]

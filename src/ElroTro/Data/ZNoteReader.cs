@@ -480,7 +480,7 @@ public class ZNoteReader
 							}
 						}
 						noteInfo.nTune = short.Parse(elem.GetAttribute("Tune"));
-						noteInfo.fGrid = float.Parse(elem.GetAttribute("Grid"));
+						noteInfo.fGrid = float.Parse(elem.GetAttribute("Grid"), System.Globalization.CultureInfo.InvariantCulture);
 						noteInfo.nData = short.Parse(elem.GetAttribute("Data"));
 						noteInfo.iKey = 0;
 						noteInfo.fTempo = 0f;

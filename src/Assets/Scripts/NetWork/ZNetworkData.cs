@@ -727,7 +727,7 @@ public class ZPlayer : IDisposable
                 item.productID = int.Parse(data["shoptable"][i][1].ToString());
                 item.quantity = int.Parse(data["shoptable"][i][2].ToString());
                 item.priceWon = int.Parse(data["shoptable"][i][3].ToString());
-                item.priceDollar = float.Parse(data["shoptable"][i][4].ToString());
+                item.priceDollar = float.Parse(data["shoptable"][i][4].ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 item.priceCrystal = int.Parse(data["shoptable"][i][5].ToString());
                 item.priceGold = int.Parse(data["shoptable"][i][6].ToString());
                 item.itemID = int.Parse(data["shoptable"][i][7].ToString());

@@ -571,7 +571,7 @@ public class XResult : MonoBehaviour
 			int prevLevel = ZGameApp.Player.level;
 			int curLevel = int.Parse(jsonData["user"][0].ToString());
 			int curMusicRank = int.Parse( jsonData["user"][1].ToString());
-			float curExpFactor = float.Parse(jsonData["user"][2].ToString()) / 100.0f;
+			float curExpFactor = float.Parse(jsonData["user"][2].ToString(), System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
 
 			ZGameApp.Player.exp = curExpFactor;
 			ZGameApp.Player.freeEnergy = int.Parse(jsonData["user"][3].ToString());
