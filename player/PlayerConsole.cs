@@ -123,17 +123,18 @@ public sealed class PlayerConsole
 				Touched(w[1]).SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 				return true;
 			case "set":
+				if (w.Length < 2) return false;
 				if (Target(w[1]).GetComponents<UISlider>() is [UISlider slider])
 				{
 					slider.sliderValue = float.Parse(rest, CultureInfo.InvariantCulture);
 					return true;
 				}
-				UIInput input = Target(w[1]).GetComponent<UIInput>();
+				UIInput input = Target(w[1]).GetComponent<UIInput>() ?? throw new ArgumentException(w[1] + " has no input");
 				if (!input.enabled) throw new InvalidOperationException(w[1] + " is disabled");
 				input.text = rest ?? "";
 				input.Submit();
 				return true;
-			case "check": Target(w[1]).GetComponent<UICheckbox>().isChecked = rest == "true"; return true;
+			case "check": if (w.Length < 2) return false; (Target(w[1]).GetComponent<UICheckbox>() ?? throw new ArgumentException(w[1] + " has no checkbox")).isChecked = rest == "true"; return true;
 			case "key":
 				if (w.Length < 2 || w[1] != "escape") return false;
 				PlayerLoop.PressKey(KeyCode.Escape);
@@ -144,7 +145,7 @@ public sealed class PlayerConsole
 				if (w.Length < 3) return false;
 				AndroidJavaObject.answers[w[1]] = rest;
 				return true;
-			case "wait": PlayerLoop.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return true;
+			case "wait": if (w.Length < 2) return false; PlayerLoop.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); return true;
 		}
 		return false;
 	}

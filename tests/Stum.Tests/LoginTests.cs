@@ -1,4 +1,5 @@
 // L1-L5, L9, L10: the Login scene from the start's scene table, driven by console commands.
+using System;
 using System.IO;
 using GameServer;
 using UnityEngine;
@@ -122,6 +123,15 @@ public class LoginTests
 		PlayerLoop.RunUntilIdle();
 		Assert.False(Game.Shown(Box));
 		Assert.True(Game.Shown("Login/touchBtn"));
+	}
+
+	[Fact]
+	public void Console_refuses_a_command_without_its_object_or_number_and_an_object_without_the_widget()
+	{
+		Game.Boot();
+		new GameObject("plain");
+		string printed = Game.Play("set", "check", "wait", "set plain text", "check plain true");
+		Assert.Equal(new[] { "? set", "? check", "? wait", "! plain has no input", "! plain has no checkbox" }, printed.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
 	}
 
 	[Fact]
