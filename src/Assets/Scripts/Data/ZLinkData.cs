@@ -49,7 +49,7 @@ public class ZLinkData
 		get
 		{
 			float fTime = 0;
-			ZLinkData linkData = this.nextLink;
+			ZLinkData linkData = this;
 			while(linkData != null)
 			{
 				fTime += linkData.LinkTime;
