@@ -58,7 +58,7 @@ public class ZNoteTrack
 			m_nNoteCount = 0;
 
 			m_NoteList.Sort();
-			ZNoteData kPrevNote = m_NoteList[0];
+			ZNoteData kPrevNote = null;
 
             foreach (ZNoteData _note in m_NoteList)
             {
@@ -78,7 +78,7 @@ public class ZNoteTrack
                         m_nNoteCount++;
                     }
                     // Check Twin Note
-                    if (Mathf.Abs(_note.fPlayTime - kPrevNote.fPlayTime) < 0.01f)	// Twin Check
+                    if (kPrevNote != null && Mathf.Abs(_note.fPlayTime - kPrevNote.fPlayTime) < 0.01f)	// Twin Check
                     {
                         _note.fFlashTime = _note.fPlayTime - ZGameApp.NoteShowTime*0.7f;
                         kPrevNote.fFlashTime = _note.fFlashTime;
