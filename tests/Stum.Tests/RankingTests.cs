@@ -182,6 +182,27 @@ public class RankingTests
 	}
 
 	[Fact]
+	public void Another_songs_ranking_opened_over_a_later_page_starts_at_page_one_with_its_own_best_player()
+	{
+		User[] players = Enumerable.Range(1, 25).Select(i => Other("pager" + i, 101, i * 10)).ToArray();
+		players[24].Photos[0] = new Texture2D(8, 8).EncodeToPNG();
+		Other("neonbest", 102, 500);
+		Enter("switcher");
+		XMusicRankInfo panel = Game.Find(Song).GetComponent<XMusicRankInfo>();
+		Game.Play("tap Main/mainPannel/categoryPannel/buttonAll", "tap " + List + "/MusicItem 0000/detailBtn", "tap " + Song + "/musicGrid/rank 9999999999/nextButton");
+		Assert.NotNull(panel.texBestPhoto.mainTexture);
+		// 103 has no record: page one, with the dashes and without 101's best photo
+		Game.Play("tap " + List + "/MusicItem 0001/detailBtn");
+		Assert.True(Game.Shown(Song + "/bestRankObj"));
+		Assert.Equal("-", Game.Label(Song + "/bestRankObj/labelBestName"));
+		Assert.Null(panel.texBestPhoto.mainTexture);
+		// 102 after 101: its own best player, without 101's best photo
+		Game.Play("tap " + List + "/MusicItem 0000/detailBtn", "tap " + List + "/MusicItem 0002/detailBtn", "tap " + Song + "/bestRankObj/infoBtn");
+		Assert.Null(panel.texBestPhoto.mainTexture);
+		Assert.Equal("NEONBEST", Game.Label("Main/userPanel/textUsername"));
+	}
+
+	[Fact]
 	public void Watching_a_replay_charges_its_gold_loads_it_and_starts_the_play_scene_not_without_the_gold()
 	{
 		User star = Other("replaystar", 101, 9000);

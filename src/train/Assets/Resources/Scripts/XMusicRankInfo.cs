@@ -90,6 +90,7 @@ public class XMusicRankInfo : MonoBehaviour {
 	
 	public void InitMusicRanking(ZMusicData musicData) {
 		m_musicID = musicData.musicID;
+		m_curPage = 1;
 		labelTitle.text = musicData.titleOnly;
 		
 		if(musicData.texIcon != null) {
@@ -338,8 +339,10 @@ public class XMusicRankInfo : MonoBehaviour {
 					spriteBestRank.enabled = false;
 				}
 				
-				if(m_bestUserID == 0 && bestuid != 0) {
+				if(m_bestUserID != bestuid && bestuid != 0) {
 					m_bestUserID = bestuid;
+					texBestPhoto.mainTexture = null;
+					textBestPhotoBlend.SetActive(true);
 					if(m_bestUserID == ZGameApp.Player.uid && ZGameApp.Player.mainPhoto != null) {
 						textBestPhotoBlend.SetActive(false);
 						texBestPhoto.mainTexture = ZGameApp.Player.mainPhoto;
@@ -361,6 +364,8 @@ public class XMusicRankInfo : MonoBehaviour {
 				
        		} else {
 				m_bestUserID = 0;
+				texBestPhoto.mainTexture = null;
+				textBestPhotoBlend.SetActive(true);
 				labelBestScore.text = "-";
 	            labelBestCombo.text = "-";
 	            labelBestName.text = "-";
