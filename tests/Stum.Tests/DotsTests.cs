@@ -345,6 +345,21 @@ public class DotsTests
 	}
 
 	[Fact]
+	public void D8_a_second_nickname_search_lists_only_its_own_users()
+	{
+		string word = "y" + Guid.NewGuid().ToString("N").Substring(0, 4);
+		for (int i = 0; i < 12; i++) NewUser("m").Nickname = word + "Many" + i;
+		User one = NewUser("o");
+		one.Nickname = word + "One";
+		Enter("seeker");
+		const string Find = Dots + "/FindDotsID(Clone)";
+		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn", "tap " + Dots + "/AddFriend(Clone)/findDotsIDBtn",
+			"set " + Find + "/inputFindID " + word + "Many", "set " + Find + "/inputFindID " + word + "One");
+		Assert.Equal(1, Items(Find + "/friendGrid"));
+		Assert.Equal(one.Nickname, Game.Label(Find + "/friendGrid/FriendItem(Clone)/labelUserID"));
+	}
+
+	[Fact]
 	public void D8_facebook_friends_are_refused_without_a_sign_in_and_listed_when_they_play()
 	{
 		User player = NewUser("fbuser");

@@ -69,6 +69,8 @@ public class XDotsFindDotsID : XDots {
 			GameObject.Destroy(obj);
 		}
 		m_ItemList.Clear();
+		m_FriendList.Clear();
+		m_iLastUpdate = 0;
 		friendGrid.Reposition();
 		if(string.IsNullOrEmpty(findID)) {
 			return;
