@@ -216,6 +216,30 @@ public class MusicTests
 	}
 
 	[Fact]
+	public void A_favourite_marked_while_my_favourites_fill_lists_them_all_without_an_error()
+	{
+		Enter("refill", u => u.Favorites.AddRange(new[] { 101, 102 }));
+		Game.Play("tap " + Category + "buttonFavor");
+		Game.Find(List + "/favorItem 0001/openButton").SendMessage("OnClick");
+		ZMusicData song = ZMusicDB.FindMusicData(103);
+		song.isFavor = true;
+		System.IO.TextWriter stderr = Console.Error;
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		Console.SetError(errors);
+		try
+		{
+			Game.Find(List).GetComponent<XMusicList>().OnUpdateItem(song);
+			Game.Play("wait 1");
+		}
+		finally
+		{
+			Console.SetError(stderr);
+		}
+		Assert.DoesNotContain("Exception", errors.ToString());
+		Assert.Equal(new[] { 101, 103, 102 }, Songs(List + "/favorItem 0001/musiicTable"));
+	}
+
+	[Fact]
 	public void A_list_hidden_while_it_fills_goes_on_filling_when_shown_again()
 	{
 		Enter("resume");

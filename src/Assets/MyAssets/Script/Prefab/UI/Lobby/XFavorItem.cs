@@ -32,6 +32,7 @@ public class XFavorItem : MonoBehaviour
     private bool        m_bOpenList     = false;
 
     private bool        m_bListUpdating = false;
+    private Color       m_countColor;
 
     private List<ZMusicData>    m_musicList     = null;
     private List<FriendData>    m_friendList    = null;
@@ -39,6 +40,7 @@ public class XFavorItem : MonoBehaviour
     private void Awake()
     {
         m_nFriendIndex = 0;
+        m_countColor   = labelCount.color;
         listMoreObj.SetActive(false);
     }
 
@@ -232,6 +234,7 @@ public class XFavorItem : MonoBehaviour
         {
             int totCount    = 0;
             int compCount   = 0;
+            StopCoroutine("UpdateList");
             m_musicList.Clear();
             foreach (ZMusicData favorData in ZMusicDB.MusicList)
             {
@@ -249,6 +252,10 @@ public class XFavorItem : MonoBehaviour
             if (compCount > 0 && compCount == totCount)
             {
                 labelCount.color = new Color32(108, 132, 255, 255);  
+            }
+            else
+            {
+                labelCount.color = m_countColor;
             }
             if (m_bOpenList)
             {
