@@ -466,6 +466,23 @@ public class DotsTests
 	}
 
 	[Fact]
+	public void Each_new_crop_preview_and_a_cancel_release_the_last_preview()
+	{
+		Enter("preview");
+		string file = Path.Combine(Application.persistentDataPath, "picture.jpg");
+		File.WriteAllBytes(file, Jpeg(Color.green, 300));
+		const string Rect = Dots + "/photoEditor/resizePhoto/tRect";
+		UITexture preview = Game.Find(Dots + "/photoEditor/resizePhoto/previewTex").GetComponent<UITexture>();
+		Game.Play("tap Main/mainPannel/dotsAccountBtn", "tap " + Account + "/photoSlot1", "tap " + Account + "/choosePhotoBtn", "photo " + file);
+		Texture first = preview.mainTexture;
+		Game.Play("press " + Rect, "drag " + Rect + " 20 0", "release " + Rect, "wait 0.1");
+		Texture second = preview.mainTexture;
+		Assert.True(first == null && second != null);
+		Game.Play("tap " + Dots + "/photoEditor/cancelBtn");
+		Assert.True(second == null);
+	}
+
+	[Fact]
 	public void Refused_or_incomplete_changes_keep_what_is_stored()
 	{
 		User me = Enter("refuse", u => u.FirstName = "Gil");

@@ -128,6 +128,7 @@ public class XResizePhoto : MonoBehaviour
 	{
 		m_photoTex = null;
 		imageTex.mainTexture = null;
+		Destroy (previewTex.mainTexture);
 		previewTex.mainTexture = null;
 		XDotsManager.GetInstance().ClosePhotoEditor ();
 	}
@@ -189,6 +190,7 @@ public class XResizePhoto : MonoBehaviour
 			Texture2D resTex = new Texture2D (width, height, m_photoTex.format, false);
 			resTex.SetPixels (pixels);
 			resTex.Apply ();
+			Destroy (previewTex.mainTexture);
 			previewTex.mainTexture = resTex;
 			return resTex;
 		}
