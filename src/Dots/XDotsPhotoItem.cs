@@ -50,6 +50,8 @@ public class XDotsPhotoItem : MonoBehaviour
 	
 	private void OnDisable()
 	{
+		if (XDotsManager.GetInstance () != null)
+			XDotsManager.GetInstance ().inputWait.RemoveWait (gameObject);
 	}
 
 	private void OnClick()

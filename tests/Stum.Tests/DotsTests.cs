@@ -166,6 +166,21 @@ public class DotsTests
 	}
 
 	[Fact]
+	public void D3_a_slot_hidden_before_its_photo_answers_leaves_the_input_free()
+	{
+		Enter("hidden");
+		Game.Play("tap Main/mainPannel/dotsBtn");
+		GameObject slot = Game.Find(Home + "/photo1");
+		slot.SetActive(false);
+		slot.SetActive(true);
+		slot.SetActive(false);
+		Game.Play("wait 1");
+		Assert.False(XDotsManager.GetInstance().inputWait.isWait);
+		// the stopped request also leaves the one-request-at-a-time flag set (ZGameNet, left): clear it for the next tests
+		ZGameNet.bRequest = false;
+	}
+
+	[Fact]
 	public void D4_account_shows_and_stores_the_info_resends_withdraws_when_verified_refuses_sign_ins_and_logs_out()
 	{
 		User me = Enter("account", u => { u.FirstName = "Gil"; u.LastName = "Hong"; u.Gender = "M"; u.Email = "gil@example.com"; u.Phone = "010-1234-5678"; });
