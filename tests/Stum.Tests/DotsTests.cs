@@ -166,6 +166,21 @@ public class DotsTests
 	}
 
 	[Fact]
+	public void D3_a_slot_hidden_before_its_photo_answers_leaves_the_input_free()
+	{
+		Enter("hidden");
+		Game.Play("tap Main/mainPannel/dotsBtn");
+		GameObject slot = Game.Find(Home + "/photo1");
+		slot.SetActive(false);
+		slot.SetActive(true);
+		slot.SetActive(false);
+		Game.Play("wait 1");
+		Assert.False(XDotsManager.GetInstance().inputWait.isWait);
+		// the stopped request also leaves the one-request-at-a-time flag set (ZGameNet, left): clear it for the next tests
+		ZGameNet.bRequest = false;
+	}
+
+	[Fact]
 	public void D4_account_shows_and_stores_the_info_resends_withdraws_when_verified_refuses_sign_ins_and_logs_out()
 	{
 		User me = Enter("account", u => { u.FirstName = "Gil"; u.LastName = "Hong"; u.Gender = "M"; u.Email = "gil@example.com"; u.Phone = "010-1234-5678"; });
@@ -345,6 +360,21 @@ public class DotsTests
 	}
 
 	[Fact]
+	public void D8_a_second_nickname_search_lists_only_its_own_users()
+	{
+		string word = "y" + Guid.NewGuid().ToString("N").Substring(0, 4);
+		for (int i = 0; i < 12; i++) NewUser("m").Nickname = word + "Many" + i;
+		User one = NewUser("o");
+		one.Nickname = word + "One";
+		Enter("seeker");
+		const string Find = Dots + "/FindDotsID(Clone)";
+		Game.Play("tap Main/mainPannel/dotsBtn", "tap " + Home + "/addFriendBtn", "tap " + Dots + "/AddFriend(Clone)/findDotsIDBtn",
+			"set " + Find + "/inputFindID " + word + "Many", "set " + Find + "/inputFindID " + word + "One");
+		Assert.Equal(1, Items(Find + "/friendGrid"));
+		Assert.Equal(one.Nickname, Game.Label(Find + "/friendGrid/FriendItem(Clone)/labelUserID"));
+	}
+
+	[Fact]
 	public void D8_facebook_friends_are_refused_without_a_sign_in_and_listed_when_they_play()
 	{
 		User player = NewUser("fbuser");
@@ -448,6 +478,23 @@ public class DotsTests
 		Texture2D stored = new Texture2D(1, 1);
 		Assert.True(stored.LoadImage(me.Photos[0]));
 		Assert.All(new[] { stored.GetPixel(0, 0), stored.GetPixel(127, 0), stored.GetPixel(0, 127), stored.GetPixel(127, 127) }, c => Assert.True(c.r > 0.9f && c.g < 0.1f));
+	}
+
+	[Fact]
+	public void Each_new_crop_preview_and_a_cancel_release_the_last_preview()
+	{
+		Enter("preview");
+		string file = Path.Combine(Application.persistentDataPath, "picture.jpg");
+		File.WriteAllBytes(file, Jpeg(Color.green, 300));
+		const string Rect = Dots + "/photoEditor/resizePhoto/tRect";
+		UITexture preview = Game.Find(Dots + "/photoEditor/resizePhoto/previewTex").GetComponent<UITexture>();
+		Game.Play("tap Main/mainPannel/dotsAccountBtn", "tap " + Account + "/photoSlot1", "tap " + Account + "/choosePhotoBtn", "photo " + file);
+		Texture first = preview.mainTexture;
+		Game.Play("press " + Rect, "drag " + Rect + " 20 0", "release " + Rect, "wait 0.1");
+		Texture second = preview.mainTexture;
+		Assert.True(first == null && second != null);
+		Game.Play("tap " + Dots + "/photoEditor/cancelBtn");
+		Assert.True(second == null);
 	}
 
 	[Fact]
