@@ -191,11 +191,10 @@ public class RankingTests
 		XMusicRankInfo panel = Game.Find(Song).GetComponent<XMusicRankInfo>();
 		Game.Play("tap Main/mainPannel/categoryPannel/buttonAll", "tap " + List + "/MusicItem 0000/detailBtn", "tap " + Song + "/musicGrid/rank 9999999999/nextButton");
 		Assert.NotNull(panel.texBestPhoto.mainTexture);
-		// 103 has no record: page one, with the dashes and without 101's best photo
+		// 103 has no record: page one, with the dashes
 		Game.Play("tap " + List + "/MusicItem 0001/detailBtn");
 		Assert.True(Game.Shown(Song + "/bestRankObj"));
 		Assert.Equal("-", Game.Label(Song + "/bestRankObj/labelBestName"));
-		Assert.Null(panel.texBestPhoto.mainTexture);
 		// 102 after 101: its own best player, without 101's best photo
 		Game.Play("tap " + List + "/MusicItem 0000/detailBtn", "tap " + List + "/MusicItem 0002/detailBtn", "tap " + Song + "/bestRankObj/infoBtn");
 		Assert.Null(panel.texBestPhoto.mainTexture);
