@@ -293,7 +293,9 @@ public class XPlayPannel : MonoBehaviour
 		{
 			int totalPrice = GetInvenItemPrice();
 			ZPlayItem item = ZPlayItem.Find(selectedItemID);
-			if (ZGameApp.Player.gold < totalPrice + item.price)
+			int nMusicLevel = ZGameUtils.DifficultToMusicLevel(m_curMusic.musicData.level);
+			bool bFree = (selectedItemID == ITEM_ID.LIFECAPSULE && (nMusicLevel == 1 || nMusicLevel == 2)) || (selectedItemID == ITEM_ID.REVIVE && nMusicLevel == 1);
+			if (ZGameApp.Player.gold < totalPrice + (bFree ? 0 : item.price))
 			{
 				audio.PlayOneShot(warningSound);
 				ZNativeSDK.ShowToast("골드가 부족하여 아이템을 구입할 수 없습니다.", true);
@@ -451,7 +453,11 @@ public class XPlayPannel : MonoBehaviour
 	void OnNetBookMarkAdd(int result, JsonData data)
 	{
 		XMainManager.instance.PopWait(gameObject, "FavoriteAddURL");
-		if (result != 0)			return;
+		if (result != 0)
+		{
+			favorBtn.isChecked = m_curMusic.musicData.isFavor;
+			return;
+		}
 		m_curMusic.musicData.isFavor = true;
 		ZNativeSDK.ShowToast("관심음악 리스트에 추가 되었습니다.", true);
 		if (musicList != null)
@@ -463,7 +469,11 @@ public class XPlayPannel : MonoBehaviour
 	void OnNetBookMarkDel(int result, JsonData data)
 	{
 		XMainManager.instance.PopWait(gameObject, "FavoriteDelURK");
-		if (result != 0)			return;
+		if (result != 0)
+		{
+			favorBtn.isChecked = m_curMusic.musicData.isFavor;
+			return;
+		}
 		m_curMusic.musicData.isFavor = false;
 		ZNativeSDK.ShowToast("관심음악 리스트에서 삭제 되었습니다.", true);
 		if (musicList != null)
