@@ -827,5 +827,9 @@ public class XMusicList : MonoBehaviour
 			ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByHot));
 			StartCoroutine("UpdateList", true);
 		}
+		else
+		{
+			s_sortType = SortType.NONE;
+		}
 	}
 }
