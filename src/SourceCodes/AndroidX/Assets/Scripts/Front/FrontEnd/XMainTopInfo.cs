@@ -145,6 +145,7 @@ public class XMainTopInfo : MonoBehaviour {
 						InvokeRepeating("UpdateEnergyTime", 0.5f, 1.0f);
 					} catch (KeyNotFoundException e) {
 						Debug.LogException(e);
+						InvokeRepeating("UpdateEnergyTime", 0.5f, 1.0f);
 					}
 					break;
 				}
