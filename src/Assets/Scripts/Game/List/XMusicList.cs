@@ -827,9 +827,5 @@ public class XMusicList : MonoBehaviour
 			ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByHot));
 			StartCoroutine("UpdateList", true);
 		}
-		else
-		{
-			s_sortType = SortType.NONE;
-		}
 	}
 }
