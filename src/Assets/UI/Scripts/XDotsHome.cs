@@ -384,6 +384,7 @@ public class XDotsHome : XDots
 			return;
 		}
 
+		m_originStatus = inputStatus.text;
 		ZNativeSDK.ShowAlert("DOTS", "상태메시지가 변경되었습니다.", "확인", string.Empty);
 	}
 
