@@ -114,6 +114,7 @@ public class XDotsFriends : XDots
 				   && !ZGameApp.Player.isFriend(m_friendsID[m_iLastUpdate]))
 				{
 					++m_iLastUpdate;
+					--i;
 					continue;
 				}
 
@@ -141,6 +142,7 @@ public class XDotsFriends : XDots
 				   && !ZGameApp.Player.isFriend(m_friendsData[m_iLastUpdate].uid))
 				{
 					++m_iLastUpdate;
+					--i;
 					continue;
 				}
 
