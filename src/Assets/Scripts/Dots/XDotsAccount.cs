@@ -34,6 +34,7 @@ public class XDotsAccount : XDots
     string m_firstName = null;
     string m_lastName = null;
     string m_gender = null;
+    string m_savedGender = string.Empty;
     string[] m_phoneNumber = new string[3];
 
     void Awake()
@@ -471,7 +472,7 @@ public class XDotsAccount : XDots
 
             if (jsonData["user"][3] != null)
             {
-                m_gender = jsonData["user"][3].ToString();
+                m_savedGender = m_gender = jsonData["user"][3].ToString();
                 switch(m_gender)
                 {
                     case "M":
@@ -530,11 +531,15 @@ public class XDotsAccount : XDots
 
             inputFirstName.text = m_firstName;
             inputLastName.text = m_lastName;
+            m_gender = m_savedGender;
+            checkMale.isChecked = m_gender == "M";
+            checkFemale.isChecked = m_gender == "W";
             return;
         }
 
         m_firstName = inputFirstName.text;
         m_lastName = inputLastName.text;
+        m_savedGender = m_gender;
 
         ZNativeSDK.ShowToast("개인정보가 수정되었습니다", true);
     }
