@@ -91,6 +91,9 @@ public class XMusicRankInfo : MonoBehaviour {
 	public void InitMusicRanking(ZMusicData musicData) {
 		m_musicID = musicData.musicID;
 		m_curPage = 1;
+		m_bestUserID = 0;
+		texBestPhoto.mainTexture = null;
+		textBestPhotoBlend.SetActive(true);
 		labelTitle.text = musicData.titleOnly;
 		
 		if(musicData.texIcon != null) {
@@ -339,10 +342,8 @@ public class XMusicRankInfo : MonoBehaviour {
 					spriteBestRank.enabled = false;
 				}
 				
-				if(m_bestUserID != bestuid && bestuid != 0) {
+				if(m_bestUserID == 0 && bestuid != 0) {
 					m_bestUserID = bestuid;
-					texBestPhoto.mainTexture = null;
-					textBestPhotoBlend.SetActive(true);
 					if(m_bestUserID == ZGameApp.Player.uid && ZGameApp.Player.mainPhoto != null) {
 						textBestPhotoBlend.SetActive(false);
 						texBestPhoto.mainTexture = ZGameApp.Player.mainPhoto;
@@ -364,8 +365,6 @@ public class XMusicRankInfo : MonoBehaviour {
 				
        		} else {
 				m_bestUserID = 0;
-				texBestPhoto.mainTexture = null;
-				textBestPhotoBlend.SetActive(true);
 				labelBestScore.text = "-";
 	            labelBestCombo.text = "-";
 	            labelBestName.text = "-";
