@@ -16,7 +16,7 @@ public static class ZMusicDB
 	{
 		get
 		{
-			return ZMusicDB.m_MusicList;
+			return m_MusicList;
 		}
 	}
 
@@ -24,7 +24,7 @@ public static class ZMusicDB
 	{
 		ZArtist.Clear();
 		ZRecommendMusic.Clear();
-		using (List<ZMusicData>.Enumerator enumerator = ZMusicDB.m_MusicList.GetEnumerator())
+		using (List<ZMusicData>.Enumerator enumerator = m_MusicList.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -32,27 +32,27 @@ public static class ZMusicDB
 				current.Dispose();
 			}
 		}
-		ZMusicDB.m_MusicDic.Clear();
-		ZMusicDB.m_MusicList.Clear();
-		ZMusicDB.m_bLoaded = false;
+		m_MusicDic.Clear();
+		m_MusicList.Clear();
+		m_bLoaded = false;
 	}
 
 	public static ZMusicData FindMusicData(int musicID)
 	{
-		if (ZMusicDB.m_MusicDic.ContainsKey(musicID))
+		if (m_MusicDic.ContainsKey(musicID))
 		{
-			return ZMusicDB.m_MusicDic[musicID];
+			return m_MusicDic[musicID];
 		}
 		return null;
 	}
 
 	public static void SetTotalMusicRecord(int musicID, int score, string rank, int playcount)
 	{
-		if (ZMusicDB.m_MusicDic.ContainsKey(musicID))
+		if (m_MusicDic.ContainsKey(musicID))
 		{
-			ZMusicDB.m_MusicDic[musicID].totalScore = score;
-			ZMusicDB.m_MusicDic[musicID].rank = ZGameUtils.StringToRank(rank);
-			ZMusicDB.m_MusicDic[musicID].totalPlayCount = playcount;
+			m_MusicDic[musicID].totalScore = score;
+			m_MusicDic[musicID].rank = ZGameUtils.StringToRank(rank);
+			m_MusicDic[musicID].totalPlayCount = playcount;
 		}
 		else
 		{
@@ -62,7 +62,7 @@ public static class ZMusicDB
 
 	public static void ResetWeekMusicRecord()
 	{
-		using (List<ZMusicData>.Enumerator enumerator = ZMusicDB.m_MusicList.GetEnumerator())
+		using (List<ZMusicData>.Enumerator enumerator = m_MusicList.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
@@ -75,10 +75,10 @@ public static class ZMusicDB
 
 	public static void SetWeekMusicRecord(int musicID, int score, int playcount)
 	{
-		if (ZMusicDB.m_MusicDic.ContainsKey(musicID))
+		if (m_MusicDic.ContainsKey(musicID))
 		{
-			ZMusicDB.m_MusicDic[musicID].weekScore = score;
-			ZMusicDB.m_MusicDic[musicID].weekPlayCount = playcount;
+			m_MusicDic[musicID].weekScore = score;
+			m_MusicDic[musicID].weekPlayCount = playcount;
 		}
 		else
 		{
@@ -89,7 +89,7 @@ public static class ZMusicDB
 	public static IEnumerator LoadMusicData(Action<string> completeHandle, Action<float> onLoadUpdate)
 	{
 		bool bContinue = true;
-		if (ZMusicDB.m_bLoaded)
+		if (m_bLoaded)
 		{
 			bContinue = false;
 			completeHandle(null);
@@ -197,20 +197,16 @@ public static class ZMusicDB
 							{
 								musicData.texIcon = texAlbum;
 							}
-							ZMusicDB.m_MusicList.Add(musicData);
-							ZMusicDB.m_MusicDic.Add(musicData.musicID, musicData);
-							string[] artistArray = node.SelectSingleNode("ARTIST").InnerText.Split(new char[]
+							m_MusicList.Add(musicData);
+							m_MusicDic.Add(musicData.musicID, musicData);
+							string[] artistArray = node.SelectSingleNode("ARTIST").InnerText.Split(',');
+							for (int i = 0; i < artistArray.Length; i++)
 							{
-								','
-							});
-							string[] array = artistArray;
-							for (int i = 0; i < array.Length; i++)
-							{
-								string artist = array[i];
+								string artist = artistArray[i];
 								int artistID = int.Parse(artist);
 								if (artistID != 0)
 								{
-									ZArtist.AddMusic(int.Parse(artist), musicData);
+									ZArtist.AddMusic(artistID, musicData);
 								}
 							}
 							nCount++;
@@ -221,7 +217,7 @@ public static class ZMusicDB
 					ZArtist.Sort();
 					if (MusicList.Count > 0)
 					{
-						MusicList.Sort(new Comparison<ZMusicData>(ZMusicData.CompareByDate));
+						MusicList.Sort(ZMusicData.CompareByDate);
 						int dateCount = 0;
 						string date = MusicList[0].date;
 						foreach (ZMusicData data in MusicList)
@@ -245,7 +241,7 @@ public static class ZMusicDB
 								break;
 							}
 						}
-						MusicList.Sort(new Comparison<ZMusicData>(ZMusicData.CompareByTitle));
+						MusicList.Sort(ZMusicData.CompareByTitle);
 					}
 				}
 			}
@@ -284,33 +280,25 @@ public static class ZMusicDB
 					{
 						int id = int.Parse(node.SelectSingleNode("INDEX").InnerText);
 						ZRecommendMusic.Add(id, node.SelectSingleNode("TITLE").InnerText, node.SelectSingleNode("DATE").InnerText);
-						string[] musicArray = node.SelectSingleNode("MUSIC").InnerText.Split(new char[]
+						string[] musicArray = node.SelectSingleNode("MUSIC").InnerText.Split(',');
+						for (int i = 0; i < musicArray.Length; i++)
 						{
-							','
-						});
-						string[] array = musicArray;
-						for (int i = 0; i < array.Length; i++)
-						{
-							string musicIndex = array[i];
+							string musicIndex = musicArray[i];
 							int musicID = int.Parse(musicIndex);
 							if (musicID != 0)
 							{
-								ZMusicData data = ZMusicDB.FindMusicData(musicID);
+								ZMusicData data = FindMusicData(musicID);
 								if (data != null)
 								{
 									ZRecommendMusic.AddMusic(id, data);
 								}
 							}
 						}
-						string[] levelArray = node.SelectSingleNode("LEVEL").InnerText.Split(new char[]
+						string[] levelArray = node.SelectSingleNode("LEVEL").InnerText.Split(',');
+						for (int j = 0; j < levelArray.Length; j++)
 						{
-							','
-						});
-						string[] array2 = levelArray;
-						for (int j = 0; j < array2.Length; j++)
-						{
-							string level = array2[j];
-							foreach (ZMusicData musicData in ZMusicDB.m_MusicList)
+							string level = levelArray[j];
+							foreach (ZMusicData musicData in m_MusicList)
 							{
 								if (musicData.level == int.Parse(level))
 								{
@@ -332,9 +320,8 @@ public static class ZMusicDB
 		}
 		if (bContinue)
 		{
-			ZMusicDB.m_bLoaded = true;
+			m_bLoaded = true;
 			completeHandle(null);
 		}
-		yield break;
 	}
 }
