@@ -69,7 +69,7 @@ public class ZNoteReader
 
 	private const int NOTE_FILE_VERSION_MINOR = 0;
 
-	private List<ZNoteReader.S_NOTEREADER_NOTEINFO> m_vecTempo = new List<ZNoteReader.S_NOTEREADER_NOTEINFO>();
+	private List<S_NOTEREADER_NOTEINFO> m_vecTempo = new List<S_NOTEREADER_NOTEINFO>();
 
 	private bool m_bOldVer;
 
@@ -182,7 +182,7 @@ public class ZNoteReader
 	{
 		ASCIIEncoding encoding = new ASCIIEncoding();
 		float tempoGridTime = 0f;
-		ZNoteReader.S_NOTEREADER_HEADER noteHeader = default(ZNoteReader.S_NOTEREADER_HEADER);
+		S_NOTEREADER_HEADER noteHeader = default(S_NOTEREADER_HEADER);
 		noteHeader.identity = reader.ReadBytes(4);
 		noteHeader.version = reader.ReadBytes(2);
 		noteHeader.nModes = reader.ReadByte();
@@ -191,9 +191,9 @@ public class ZNoteReader
 			this.error += "dismatch xnot, ";
 			return false;
 		}
-		if (noteHeader.version[0] != 2 || noteHeader.version[1] != 0)
+		if (noteHeader.version[0] != NOTE_FILE_VERSION_MAJOR || noteHeader.version[1] != NOTE_FILE_VERSION_MINOR)
 		{
-			if (noteHeader.version[0] != 1 || noteHeader.version[1] != 0)
+			if (noteHeader.version[0] != NOTE_FILE_OLD_VERSION_MAJOR || noteHeader.version[1] != NOTE_FILE_OLD_VERSION_MINOR)
 			{
 				this.error += "dismatch version, ";
 				return false;
@@ -209,7 +209,7 @@ public class ZNoteReader
 			}
 		}
 		reader.ReadByte();
-		ZNoteReader.S_NOTEREADER_TRACKINFO trackInfo = default(ZNoteReader.S_NOTEREADER_TRACKINFO);
+		S_NOTEREADER_TRACKINFO trackInfo = default(S_NOTEREADER_TRACKINFO);
 		for (int j = 0; j < noteHeader.nModes; j++)
 		{
 			trackInfo.iType = reader.ReadByte();
@@ -222,9 +222,9 @@ public class ZNoteReader
 			trackInfo.nBeat2 = reader.ReadByte();
 			trackInfo.fTempo = reader.ReadSingle();
 			trackInfo.nNoteCount = reader.ReadInt32();
-			if (trackInfo.iType == 2)
+			if (trackInfo.iType == (byte)eNoteTrackType.TEMPO)
 			{
-				ZNoteReader.S_NOTEREADER_NOTEINFO noteInfos = default(ZNoteReader.S_NOTEREADER_NOTEINFO);
+				S_NOTEREADER_NOTEINFO noteInfos = default(S_NOTEREADER_NOTEINFO);
 				for (int k = 0; k < trackInfo.nNoteCount; k++)
 				{
 					noteInfos.iType = reader.ReadByte();
@@ -240,43 +240,43 @@ public class ZNoteReader
 			}
 			else
 			{
-				if (trackInfo.iType == 1)
+				if (trackInfo.iType == (byte)eNoteTrackType.NOTE)
 				{
 					if (trackInfo.fTempo <= 0f)
 					{
 						this.error += "(trackInfo.fTempo<=0), ";
 						return false;
 					}
-					this.m_nBaseBeat = (int)trackInfo.nBeat1;
+					this.m_nBaseBeat = trackInfo.nBeat1;
 					this.m_fBaseTempo = trackInfo.fTempo;
 					tempoGridTime = 60f / this.m_fBaseTempo / 4f;
 					track.BaseTempo = this.m_fBaseTempo;
-					track.BeatTime = this.GetPlayTime(0, 1f / (float)this.m_nBaseBeat);
-					foreach (ZNoteReader.S_NOTEREADER_NOTEINFO tempoInfo in this.m_vecTempo)
+					track.BeatTime = this.GetPlayTime(0, 1f / this.m_nBaseBeat);
+					foreach (S_NOTEREADER_NOTEINFO tempoInfo in this.m_vecTempo)
 					{
 						ZNoteData noteData = new ZNoteData();
 						noteData.iType = NoteType.TEMPO;
 						noteData.iKey = NoteKey.KEY_0;
 						noteData.fTempo = tempoInfo.fTempo;
-						noteData.fPlayTime = this.GetPlayTime((int)tempoInfo.nTune, tempoInfo.fGrid);
+						noteData.fPlayTime = this.GetPlayTime(tempoInfo.nTune, tempoInfo.fGrid);
 						track.AddNote(noteData);
 					}
-					for (int j2 = 0; j2 < (int)trackInfo.nTune; j2++)
+					for (int tune = 0; tune < trackInfo.nTune; tune++)
 					{
-						for (int i2 = 0; i2 < (int)this.m_nBaseBeat; i2++)
+						for (int beat = 0; beat < this.m_nBaseBeat; beat++)
 						{
 							ZNoteData noteData = new ZNoteData();
 							noteData.iType = NoteType.BEAT;
 							noteData.iKey = NoteKey.KEY_0;
 							noteData.fTempo = 0f;
-							noteData.fPlayTime = this.GetPlayTime(j2, 1f * (float)i2 / (float)this.m_nBaseBeat);
+							noteData.fPlayTime = this.GetPlayTime(tune, 1f * beat / this.m_nBaseBeat);
 							track.AddNote(noteData);
 						}
 					}
 				}
 				int maxTune = 0;
-				ZNoteReader.S_NOTEREADER_NOTEINFO noteInfos = default(ZNoteReader.S_NOTEREADER_NOTEINFO);
-				for (int l = 0; l < (int)trackInfo.nNoteCount; l++)
+				S_NOTEREADER_NOTEINFO noteInfos = default(S_NOTEREADER_NOTEINFO);
+				for (int l = 0; l < trackInfo.nNoteCount; l++)
 				{
 					noteInfos.iType = reader.ReadByte();
 					noteInfos.nTune = reader.ReadInt16();
@@ -290,7 +290,7 @@ public class ZNoteReader
 					switch (noteInfos.iType)
 					{
 					case 0:
-						eNT = ((trackInfo.iType != 1) ? NoteType.SOUND : NoteType.KEY);
+						eNT = ((trackInfo.iType != (byte)eNoteTrackType.NOTE) ? NoteType.SOUND : NoteType.KEY);
 						break;
 					default:
 						eNT = NoteType.EVENT;
@@ -303,11 +303,11 @@ public class ZNoteReader
 						noteData.iKey = ((eNT != NoteType.KEY) ? NoteKey.KEY_0 : ((NoteKey)noteInfos.iKey));
 						noteData.iData = noteInfos.nData;
 						noteData.iLink = noteInfos.iLink;
-						float playTie = this.GetPlayTime((int)noteInfos.nTune, noteInfos.fGrid);
-						noteData.fPlayTime = ((eNT != NoteType.KEY) ? playTie : (playTie + 0.11f));
+						float playTime = this.GetPlayTime(noteInfos.nTune, noteInfos.fGrid);
+						noteData.fPlayTime = ((eNT != NoteType.KEY) ? playTime : (playTime + 0.11f));
 						if (noteInfos.fTempo > 0f)
 						{
-							float longTime = this.GetLongTime((int)noteInfos.nTune, noteInfos.fGrid, noteInfos.fTempo);
+							float longTime = this.GetLongTime(noteInfos.nTune, noteInfos.fGrid, noteInfos.fTempo);
 							noteData.fLongTime = ((eNT != NoteType.KEY) ? longTime : (longTime + 0.11f));
 							if (noteData.iLink != 0)
 							{
@@ -333,23 +333,23 @@ public class ZNoteReader
 				}
 			}
 		}
-		foreach (ZNoteData noteData2 in track.m_NoteList)
+		foreach (ZNoteData noteData in track.m_NoteList)
 		{
-			if (noteData2.IsLongNote())
+			if (noteData.IsLongNote())
 			{
-				if (noteData2.fLongTime - noteData2.fPlayTime >= tempoGridTime * 3f)
+				if (noteData.fLongTime - noteData.fPlayTime >= tempoGridTime * 3f)
 				{
-					noteData2.fLongTime -= tempoGridTime;
+					noteData.fLongTime -= tempoGridTime;
 				}
-				noteData2.scoreTimes = new List<float>();
-				for (float t = noteData2.fPlayTime + tempoGridTime; t <= noteData2.fLongTime - tempoGridTime; t += tempoGridTime)
+				noteData.scoreTimes = new List<float>();
+				for (float t = noteData.fPlayTime + tempoGridTime; t <= noteData.fLongTime - tempoGridTime; t += tempoGridTime)
 				{
-					noteData2.scoreTimes.Add(t);
+					noteData.scoreTimes.Add(t);
 				}
 			}
-			else if (noteData2.IsLinkNote())
+			else if (noteData.IsLinkNote())
 			{
-				ZLinkData linkData = noteData2.LinkData;
+				ZLinkData linkData = noteData.LinkData;
 				ZLinkData lastData = linkData.nextLink;
 				while (lastData.nextLink != null)
 				{
@@ -360,17 +360,17 @@ public class ZNoteReader
 				{
 					lastData.fPlayTime -= tempoGridTime;
 				}
-				noteData2.scoreTimes = new List<float>();
-				for (float t = noteData2.fPlayTime + tempoGridTime; t <= lastData.fPlayTime - tempoGridTime; t += tempoGridTime)
+				noteData.scoreTimes = new List<float>();
+				for (float t = noteData.fPlayTime + tempoGridTime; t <= lastData.fPlayTime - tempoGridTime; t += tempoGridTime)
 				{
-					noteData2.scoreTimes.Add(t);
+					noteData.scoreTimes.Add(t);
 				}
 			}
 		}
 		int nSoundCount = reader.ReadInt32();
 		if (nSoundCount > 0)
 		{
-			for (int k2 = 0; k2 < nSoundCount; k2++)
+			for (int k = 0; k < nSoundCount; k++)
 			{
 				int iData = reader.ReadInt32();
 				int nLength = reader.ReadInt32();
@@ -379,7 +379,7 @@ public class ZNoteReader
 				if (bundle != null)
 				{
 					fileName = Path.GetFileNameWithoutExtension(fileName);
-					clip = (bundle.Load(fileName, typeof(AudioClip)) as AudioClip);
+					clip = bundle.Load(fileName, typeof(AudioClip)) as AudioClip;
 				}
 				else
 				{
@@ -420,7 +420,7 @@ public class ZNoteReader
 
 	private bool ReadXne(ZNoteTrack track, XmlTextReader reader)
 	{
-		ZNoteReader.S_NOTEREADER_NOTEINFO noteInfo = default(ZNoteReader.S_NOTEREADER_NOTEINFO);
+		S_NOTEREADER_NOTEINFO noteInfo = default(S_NOTEREADER_NOTEINFO);
 		XmlDocument xml = new XmlDocument();
 		try
 		{
@@ -436,20 +436,20 @@ public class ZNoteReader
 					if (elem != null)
 					{
 						noteInfo.iType = 0;
-						string a = elem.GetAttribute("Type");
-						if (a != null)
+						string type = elem.GetAttribute("Type");
+						if (type != null)
 						{
-							if (!(a == "Tempo"))
+							if (type != "Tempo")
 							{
-								if (!(a == "Camera"))
+								if (type != "Camera")
 								{
-									if (!(a == "Stage"))
+									if (type != "Stage")
 									{
-										if (!(a == "FeverTimeStart"))
+										if (type != "FeverTimeStart")
 										{
-											if (!(a == "FeverTimeEnd"))
+											if (type != "FeverTimeEnd")
 											{
-												if (a == "MotionStart")
+												if (type == "MotionStart")
 												{
 													noteInfo.iType = 9;
 												}
@@ -471,12 +471,12 @@ public class ZNoteReader
 								}
 								else
 								{
-									noteInfo.iType = 5;
+									noteInfo.iType = (byte)eNoteInfoType.CAMERA;
 								}
 							}
 							else
 							{
-								noteInfo.iType = 3;
+								noteInfo.iType = (byte)eNoteInfoType.TEMPO;
 							}
 						}
 						noteInfo.nTune = short.Parse(elem.GetAttribute("Tune"));
@@ -484,13 +484,13 @@ public class ZNoteReader
 						noteInfo.nData = short.Parse(elem.GetAttribute("Data"));
 						noteInfo.iKey = 0;
 						noteInfo.fTempo = 0f;
-						if (noteInfo.iType != 3)
+						if (noteInfo.iType != (byte)eNoteInfoType.TEMPO)
 						{
 							ZNoteData noteData = new ZNoteData();
 							noteData.iType = ((noteInfo.iType != 0) ? NoteType.EVENT : NoteType.SOUND);
 							noteData.iKey = NoteKey.KEY_0;
 							noteData.iData = noteInfo.nData;
-							noteData.fPlayTime = this.GetPlayTime((int)noteInfo.nTune, noteInfo.fGrid);
+							noteData.fPlayTime = this.GetPlayTime(noteInfo.nTune, noteInfo.fGrid);
 							track.AddNote(noteData);
 							this.m_fPlayTime = ((noteData.fPlayTime <= this.m_fPlayTime) ? this.m_fPlayTime : noteData.fPlayTime);
 						}
@@ -511,19 +511,19 @@ public class ZNoteReader
 	{
 		float fChangeGrid = 0f;
 		float fPrevGrid = 0f;
-		float fGridTime = (float)this.m_nBaseBeat * (60f / this.m_fBaseTempo);
+		float fGridTime = this.m_nBaseBeat * (60f / this.m_fBaseTempo);
 		float fPlayTime = 0f;
-		float fBar = (float)nTune + fGrid;
-		foreach (ZNoteReader.S_NOTEREADER_NOTEINFO noteInfo in this.m_vecTempo)
+		float fBar = nTune + fGrid;
+		foreach (S_NOTEREADER_NOTEINFO noteInfo in this.m_vecTempo)
 		{
-			fChangeGrid = (float)noteInfo.nTune + noteInfo.fGrid;
+			fChangeGrid = noteInfo.nTune + noteInfo.fGrid;
 			if (fBar < fChangeGrid)
 			{
 				break;
 			}
 			fPlayTime += (fChangeGrid - fPrevGrid) * fGridTime;
 			fPrevGrid = fChangeGrid;
-			fGridTime = (float)this.m_nBaseBeat * (60f / noteInfo.fTempo);
+			fGridTime = this.m_nBaseBeat * (60f / noteInfo.fTempo);
 		}
 		return fPlayTime + (fBar - fPrevGrid) * fGridTime;
 	}
@@ -531,7 +531,7 @@ public class ZNoteReader
 	private float GetLongTime(int nTune, float fGrid, float fRatio)
 	{
 		int offsetBar = (int)fRatio;
-		float offsetGrid = fRatio - (float)offsetBar;
+		float offsetGrid = fRatio - offsetBar;
 		int tuneBar = nTune + offsetBar;
 		float gridSum = fGrid + offsetGrid;
 		if (gridSum >= 1f)
