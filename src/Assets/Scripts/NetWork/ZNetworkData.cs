@@ -24,12 +24,12 @@ public class ZRecommendMusic
         recommnedList.Clear();
     }
 
-    public static ZRecommendMusic Find(int artistID)
+    public static ZRecommendMusic Find(int recommendID)
     {
-        foreach (ZRecommendMusic artist in recommnedList)
+        foreach (ZRecommendMusic recommend in recommnedList)
         {
-            if (artist.id == artistID)
-                return artist;
+            if (recommend.id == recommendID)
+                return recommend;
         }
         return null;
     }
@@ -323,31 +323,31 @@ public class ZPlayItem
     public string iconName;
     public int saleID;
 
-    static Dictionary<ITEM_ID, ZPlayItem> s_itemrDic = new Dictionary<ITEM_ID, ZPlayItem>();
+    static Dictionary<ITEM_ID, ZPlayItem> s_itemDic = new Dictionary<ITEM_ID, ZPlayItem>();
 
     public static void Clear()
     {
-        s_itemrDic.Clear();
+        s_itemDic.Clear();
     }
 
     public static void Add(ZPlayItem item)
     {
-        if (s_itemrDic.ContainsKey(item.itemID))
-            s_itemrDic[item.itemID] = item;
+        if (s_itemDic.ContainsKey(item.itemID))
+            s_itemDic[item.itemID] = item;
         else
-            s_itemrDic.Add(item.itemID, item);
+            s_itemDic.Add(item.itemID, item);
     }
 
     public static ZPlayItem Find(ITEM_ID itemID)
     {
-        if (s_itemrDic.ContainsKey(itemID))
-            return s_itemrDic[itemID];
+        if (s_itemDic.ContainsKey(itemID))
+            return s_itemDic[itemID];
         return null;
     }
 
     public static Dictionary<ITEM_ID, ZPlayItem>.Enumerator GetEnumerator()
     {
-        return s_itemrDic.GetEnumerator();
+        return s_itemDic.GetEnumerator();
     }
 }
 
@@ -667,21 +667,21 @@ public class ZPlayer : IDisposable
             SetFullTime(data["user"][16].ToString());
             
             // 선호도
-            foreach (ZMusicData data2 in ZMusicDB.MusicList)
+            foreach (ZMusicData musicData in ZMusicDB.MusicList)
             {
-                data2.isFavor = false;
-                data2.totalScore = 0;
-                data2.rank = StumRank.NONE;
-                data2.totalPlayCount = 0;
+                musicData.isFavor = false;
+                musicData.totalScore = 0;
+                musicData.rank = StumRank.NONE;
+                musicData.totalPlayCount = 0;
             }
 
             for (int i = 0; i < data["records"].Count; i++)
             {
                 int musicID = int.Parse(data["records"][i][0].ToString());
-                int level = int.Parse(data["records"][i][1].ToString());
+                int score = int.Parse(data["records"][i][1].ToString());
                 string rank = data["records"][i][2].ToString();
-                int score = int.Parse(data["records"][i][3].ToString());
-                ZMusicDB.SetTotalMusicRecord(musicID, level, rank, score);
+                int playCount = int.Parse(data["records"][i][3].ToString());
+                ZMusicDB.SetTotalMusicRecord(musicID, score, rank, playCount);
             }
 
             for (int i = 0; i < data["items"].Count; i++)
