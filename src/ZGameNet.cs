@@ -34,9 +34,9 @@ public static class ZGameNet
         };
 
         string jsonText = Json.jsonEncode(param);
-        string plaintext = aesEncoder.Encrypt(jsonText);
+        string cipherText = aesEncoder.Encrypt(jsonText);
 
-        if (plaintext == null)
+        if (cipherText == null)
         {
             Debug.LogError("AESEncoder.Encrypt()");
             onComplete("AES encrypt errorer.");
@@ -46,7 +46,7 @@ public static class ZGameNet
         var form = new WWWForm();
 
         form.AddField("seq", netSequence);
-        form.AddField("encrypt", plaintext);
+        form.AddField("encrypt", cipherText);
 
         WWW www = new WWW(ZGameURL.LoginURL, form);
 		
@@ -157,9 +157,9 @@ public static class ZGameNet
 			bool bError = false;
 
 			string jsonText = Json.jsonEncode(parameters);
-			string plaintext = aesEncoder.Encrypt(jsonText);
+			string cipherText = aesEncoder.Encrypt(jsonText);
 
-			if (plaintext == null)
+			if (cipherText == null)
 			{
 				Debug.LogError("AESEncoder.Encrypt()");
 
@@ -170,7 +170,7 @@ public static class ZGameNet
 				WWWForm form = new WWWForm();
 
 				form.AddField("seq", netSequence);
-				form.AddField("encrypt", plaintext);
+				form.AddField("encrypt", cipherText);
 
 				WWW www = null;
 				if(ZGameApp.IsSessionCookieIsSet) {
@@ -340,7 +340,7 @@ public static class ZGameNet
 
     public static void NetDisconnect(string message = null)
 	{
-		EtceteraAndroidManager.alertButtonClickedEvent += ObAlertButtonClickedEvent;
+		EtceteraAndroidManager.alertButtonClickedEvent += OnAlertButtonClickedEvent;
 		EtceteraAndroidManager.alertCancelledEvent += OnAlertCancelledEvent;
 		
 		
@@ -356,7 +356,7 @@ public static class ZGameNet
 
 	public static void LoginDisconnect(string message = null)
 	{
-		EtceteraAndroidManager.alertButtonClickedEvent += ObAlertButtonClickedEvent;
+		EtceteraAndroidManager.alertButtonClickedEvent += OnAlertButtonClickedEvent;
 		EtceteraAndroidManager.alertCancelledEvent += OnAlertCancelledEvent;
 		
 		
@@ -371,9 +371,9 @@ public static class ZGameNet
 	}
 	
 	
-	public static void ObAlertButtonClickedEvent(string positiveButton)
+	public static void OnAlertButtonClickedEvent(string positiveButton)
     {
-		EtceteraAndroidManager.alertButtonClickedEvent -= ObAlertButtonClickedEvent;
+		EtceteraAndroidManager.alertButtonClickedEvent -= OnAlertButtonClickedEvent;
 		EtceteraAndroidManager.alertCancelledEvent -= OnAlertCancelledEvent;
 
 
@@ -382,7 +382,7 @@ public static class ZGameNet
     }
     public static void OnAlertCancelledEvent()
     {
-		EtceteraAndroidManager.alertButtonClickedEvent -= ObAlertButtonClickedEvent;
+		EtceteraAndroidManager.alertButtonClickedEvent -= OnAlertButtonClickedEvent;
 		EtceteraAndroidManager.alertCancelledEvent -= OnAlertCancelledEvent;
 
 
