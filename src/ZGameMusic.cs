@@ -122,19 +122,19 @@ public class ZGameMusic
 	{
 		if (PlayMusic.Contains(musicID))
 		{
-			Queue<int> neWqueue = new Queue<int>();
+			Queue<int> newQueue = new Queue<int>();
 			while (PlayMusic.Count > 0)
 			{
 				int tempMusicID = PlayMusic.Dequeue();
 				if (tempMusicID != musicID)
 				{
-					neWqueue.Enqueue(tempMusicID);
+					newQueue.Enqueue(tempMusicID);
 				}
 			}
-			neWqueue.Enqueue(musicID);
+			newQueue.Enqueue(musicID);
 			PlayMusic.Clear();
 			PlayMusic = null;
-			PlayMusic = neWqueue;
+			PlayMusic = newQueue;
 		}
 		else
 		{
