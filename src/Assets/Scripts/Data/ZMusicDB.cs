@@ -129,7 +129,7 @@ public static class ZMusicDB
 						string desc = node.SelectSingleNode("DESC").InnerText;
 						ZArtist.Add(id, node.SelectSingleNode("NAME").InnerText, node.SelectSingleNode("NAMEKOR").InnerText, desc.Replace("\\n", "\n"));
 						nCount++;
-						onLoadUpdate((float)nCount / (float)nTotal * fLoadRatio);
+						onLoadUpdate((float)nCount / nTotal * fLoadRatio);
 						yield return new WaitForFixedUpdate();
 					}
 				}
@@ -210,7 +210,7 @@ public static class ZMusicDB
 								}
 							}
 							nCount++;
-							onLoadUpdate(0.3f + (float)nCount / (float)nTotal * fLoadRatio);
+							onLoadUpdate(0.3f + (float)nCount / nTotal * fLoadRatio);
 							yield return new WaitForFixedUpdate();
 						}
 					}
@@ -307,7 +307,7 @@ public static class ZMusicDB
 							}
 						}
 						nCount++;
-						onLoadUpdate(0.9f + (float)nCount / (float)nTotal * fLoadRatio);
+						onLoadUpdate(0.9f + (float)nCount / nTotal * fLoadRatio);
 						yield return new WaitForFixedUpdate();
 					}
 				}
