@@ -214,7 +214,7 @@ public static class Scenes
 		Tween<TweenVolume>(root, root, "OnTweenSound", 1f, false);
 		MessageBox(manager.msgboxObj);
 
-		// the Dots panel (its scripts join later): the phone-verify and add-friend prompts open it with a tween
+		// the Dots panel: the phone-verify and add-friend prompts open it with a tween
 		// whose end the Dots manager receives
 		GameObject dots = Child(root, "Dots");
 		Tween<TweenPosition>(dots, dots, null, 0.3f, false);
@@ -271,7 +271,7 @@ public static class Scenes
 		Checkbox(Child(manager.totorialPanel, "checkHelpNotice", true), root, "OnHelpNoticeCheckBox", false);
 		Activate(Child(manager.totorialPanel, "closeBtn", true), manager.totorialPanel, false);
 
-		// the option panel: its menu opens the shop (its script joins later) or the tutorial
+		// the option panel: its menu opens the shop or the tutorial
 		XOptionPannel option = main.optionPannel.AddComponent<XOptionPannel>();
 		option.tutorialObj = Swap(option.tutorialObj, manager.totorialPanel);
 		Button(Child(option.contentsObj, "shopBtn", true), mainObj, "OnOptionShop");
