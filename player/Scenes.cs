@@ -702,7 +702,7 @@ public static class Scenes
 		// a song row: tap opens the play panel; its ranking opens with total and friend tabs; detail
 		GameObject row = list.musicItemPrefab;
 		XMusicItem item = row.AddComponent<XMusicItem>();
-		item.mainPanel = Swap(item.mainPanel, (UIPanel)null);
+		item.mainPanel = Swap(item.mainPanel, null);
 		item.infoTexture.mainTexture = null;
 		item.rankUserPrefab = Swap(item.rankUserPrefab, rankUser);
 		OpenClose(item.openButton, item.closeButton, row, "OpenRanking", "CloseRanking");
