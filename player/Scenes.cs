@@ -89,7 +89,7 @@ public static class Scenes
 	{
 		UIButtonTween tween = button.AddComponent<UIButtonTween>();
 		tween.tweenTarget = target;
-		tween.playDirection = forward ? UIButtonTween.Direction.Forward : UIButtonTween.Direction.Reverse;
+		tween.playDirection = forward ? AnimationOrTween.Direction.Forward : AnimationOrTween.Direction.Reverse;
 	}
 
 	// the rankings' clip area: three rows from the first row's top
@@ -393,7 +393,7 @@ public static class Scenes
 		Button(close, panel, "OnButtonClose");
 		UIButtonTween closeTween = close.AddComponent<UIButtonTween>();
 		closeTween.tweenTarget = panel;
-		closeTween.playDirection = UIButtonTween.Direction.Reverse;
+		closeTween.playDirection = AnimationOrTween.Direction.Reverse;
 		closeTween.eventReceiver = manager;
 		closeTween.callWhenFinished = "OnClosePlayPannel";
 		return panel.transform.Find("STUMSTARTER").gameObject;

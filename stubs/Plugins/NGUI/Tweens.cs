@@ -113,14 +113,17 @@ public class TweenVolume : UITweener
 	protected override void OnUpdate(float f, bool isFinished) { volume = Mathf.Lerp(from, to, f); }
 }
 
+namespace AnimationOrTween
+{
+	public enum Direction { Reverse = -1, Forward = 1 }
+}
+
 /// <summary>Plays the tweens of its target (itself if none) on a click or when told; when given a receiver
 /// and a function, the tweens send it when they finish.</summary>
 public class UIButtonTween : MonoBehaviour
 {
-	public enum Direction { Reverse = -1, Forward = 1 }
-
 	[HideInInspector] public GameObject tweenTarget;
-	public Direction playDirection = Direction.Forward;
+	public AnimationOrTween.Direction playDirection = AnimationOrTween.Direction.Forward;
 	[HideInInspector] public GameObject eventReceiver;
 	public string callWhenFinished;
 
@@ -135,7 +138,7 @@ public class UIButtonTween : MonoBehaviour
 		go.SetActive(true);
 		foreach (UITweener tw in go.GetComponents<UITweener>())
 		{
-			tw.Play(playDirection == Direction.Forward ? forward : !forward);
+			tw.Play(playDirection == AnimationOrTween.Direction.Forward ? forward : !forward);
 			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
 			{
 				tw.eventReceiver = eventReceiver;
