@@ -99,7 +99,7 @@ public sealed class PlayerConsole
 		{
 			case "show":
 				if (w.Length == 1) foreach (GameObject root in PlayerLoop.RootObjects()) Show(root, root.name);
-				else Show(Target(line(w, 1)), line(w, 1).Trim('/'));
+				else Show(Target(WordsFrom(w, 1)), WordsFrom(w, 1).Trim('/'));
 				return true;
 			case "send":
 				if (w.Length < 3) return false;
@@ -108,13 +108,13 @@ public sealed class PlayerConsole
 				else Target(w[1]).SendMessage(call[0], Argument(call[1]));
 				return true;
 			case "tap":
-				Touched(line(w, 1)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				Touched(WordsFrom(w, 1)).SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				return true;
 			case "press":
 				UICamera.currentTouch.pos = Vector2.zero; // a touch starts where it hits (UICamera.lastHit)
-				Touched(line(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				Touched(WordsFrom(w, 1)).SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 				return true;
-			case "release": Touched(line(w, 1)).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
+			case "release": Touched(WordsFrom(w, 1)).SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); return true;
 			case "drag":
 				string[] by = (rest ?? "").Split(' ');
 				if (by.Length != 2) return false;
@@ -139,8 +139,8 @@ public sealed class PlayerConsole
 				if (w.Length < 2 || w[1] != "escape") return false;
 				PlayerLoop.PressKey(KeyCode.Escape);
 				return true;
-			case "alert": EtceteraAndroid.answerAlert(line(w, 1)); return true;
-			case "photo": EtceteraAndroid.answerPhoto(line(w, 1)); return true;
+			case "alert": EtceteraAndroid.answerAlert(WordsFrom(w, 1)); return true;
+			case "photo": EtceteraAndroid.answerPhoto(WordsFrom(w, 1)); return true;
 			case "device":
 				if (w.Length < 3) return false;
 				AndroidJavaObject.answers[w[1]] = rest;
@@ -150,7 +150,7 @@ public sealed class PlayerConsole
 		return false;
 	}
 
-	static string line(string[] w, int from) { return string.Join(" ", w, from, w.Length - from); }
+	static string WordsFrom(string[] w, int from) { return string.Join(" ", w, from, w.Length - from); }
 
 	void Show(GameObject go, string path)
 	{
