@@ -53,18 +53,18 @@ namespace UnityEngine
 			foreach (Component c in go.m_Components)
 			{
 				if (c is Transform || c.m_Destroyed) continue;
-				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
-				cc.m_GameObject = clone;
-				if (c is Behaviour b) ((Behaviour)cc).m_Enabled = b.m_Enabled;
-				clone.m_Components.Add(cc);
-				map[c] = cc;
+				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
+				copy.m_GameObject = clone;
+				if (c is Behaviour b) ((Behaviour)copy).m_Enabled = b.m_Enabled;
+				clone.m_Components.Add(copy);
+				map[c] = copy;
 			}
 			foreach (Transform child in go.transform.m_Children)
 			{
 				if (child.m_Destroyed) continue;
-				GameObject cc = CloneTree(child.gameObject, map);
-				cc.transform.m_Parent = clone.transform;
-				clone.transform.m_Children.Add(cc.transform);
+				GameObject childClone = CloneTree(child.gameObject, map);
+				childClone.transform.m_Parent = clone.transform;
+				clone.transform.m_Children.Add(childClone.transform);
 			}
 			return clone;
 		}
