@@ -89,7 +89,7 @@ public static class Scenes
 	{
 		UIButtonTween tween = button.AddComponent<UIButtonTween>();
 		tween.tweenTarget = target;
-		tween.playDirection = forward ? UIButtonTween.Direction.Forward : UIButtonTween.Direction.Reverse;
+		tween.playDirection = forward ? AnimationOrTween.Direction.Forward : AnimationOrTween.Direction.Reverse;
 	}
 
 	// the rankings' clip area: three rows from the first row's top
@@ -214,7 +214,7 @@ public static class Scenes
 		Tween<TweenVolume>(root, root, "OnTweenSound", 1f, false);
 		MessageBox(manager.msgboxObj);
 
-		// the Dots panel (its scripts join later): the phone-verify and add-friend prompts open it with a tween
+		// the Dots panel: the phone-verify and add-friend prompts open it with a tween
 		// whose end the Dots manager receives
 		GameObject dots = Child(root, "Dots");
 		Tween<TweenPosition>(dots, dots, null, 0.3f, false);
@@ -271,7 +271,7 @@ public static class Scenes
 		Checkbox(Child(manager.totorialPanel, "checkHelpNotice", true), root, "OnHelpNoticeCheckBox", false);
 		Activate(Child(manager.totorialPanel, "closeBtn", true), manager.totorialPanel, false);
 
-		// the option panel: its menu opens the shop (its script joins later) or the tutorial
+		// the option panel: its menu opens the shop or the tutorial
 		XOptionPannel option = main.optionPannel.AddComponent<XOptionPannel>();
 		option.tutorialObj = Swap(option.tutorialObj, manager.totorialPanel);
 		Button(Child(option.contentsObj, "shopBtn", true), mainObj, "OnOptionShop");
@@ -393,7 +393,7 @@ public static class Scenes
 		Button(close, panel, "OnButtonClose");
 		UIButtonTween closeTween = close.AddComponent<UIButtonTween>();
 		closeTween.tweenTarget = panel;
-		closeTween.playDirection = UIButtonTween.Direction.Reverse;
+		closeTween.playDirection = AnimationOrTween.Direction.Reverse;
 		closeTween.eventReceiver = manager;
 		closeTween.callWhenFinished = "OnClosePlayPannel";
 		return panel.transform.Find("STUMSTARTER").gameObject;
@@ -702,7 +702,7 @@ public static class Scenes
 		// a song row: tap opens the play panel; its ranking opens with total and friend tabs; detail
 		GameObject row = list.musicItemPrefab;
 		XMusicItem item = row.AddComponent<XMusicItem>();
-		item.mainPanel = Swap(item.mainPanel, (UIPanel)null);
+		item.mainPanel = Swap(item.mainPanel, null);
 		item.infoTexture.mainTexture = null;
 		item.rankUserPrefab = Swap(item.rankUserPrefab, rankUser);
 		OpenClose(item.openButton, item.closeButton, row, "OpenRanking", "CloseRanking");
