@@ -53,10 +53,10 @@ public class XRegistrationPhone : MonoBehaviour
 		}
 
 		bool bPass = true;
-		foreach( var i in inputNum ) {
-			if( string.IsNullOrEmpty( i.text ) == true
-				|| i.text.Length < 3
-				|| i.text.Length > 4 ) {
+		foreach( var input in inputNum ) {
+			if( string.IsNullOrEmpty( input.text ) == true
+				|| input.text.Length < 3
+				|| input.text.Length > 4 ) {
 				bPass = false;
 				break;
 			}
