@@ -147,7 +147,7 @@ public class XLoginObject : MonoBehaviour
 	{
 		XLoginManager.instance.PopWait(this.gameObject);
 		
-		if (result == 0) {
+		if (result == ZGameNet.ZERROR_NONE) {
 			XLoginManager.instance.MessageBox("메일로 계정정보가 발송되었습니다.\n이메일 확인 후 다시 접속해주세요.", "확인", null, null);
 		} else {       
 			XLoginManager.instance.MessageBox("일치하는 계정정보가 없습니다.\n확인 후 다시 입력해주세요.\n\n[FF9900]이메일인증을 하지 않았다면\n아이디를 찾을 수 없습니다.", "확인", null, null);
@@ -159,7 +159,7 @@ public class XLoginObject : MonoBehaviour
 	{
 		XLoginManager.instance.PopWait(this.gameObject);
 		
-		if (result == 0) {
+		if (result == ZGameNet.ZERROR_NONE) {
 			XLoginManager.instance.MessageBox("메일로 계정정보가 발송되었습니다.\n이메일 확인 후 다시 접속해주세요.", "확인", null, null);
 		} else {          
 			XLoginManager.instance.MessageBox("일치하는 계정정보가 없습니다.\n확인 후 다시 입력해주세요.\n\n[FF9900]이메일인증을 하지 않았다면\n비밀번호를 찾을 수 없습니다.", "확인", null, null);
