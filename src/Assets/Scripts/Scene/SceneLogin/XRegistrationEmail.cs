@@ -144,7 +144,7 @@ public class XRegistrationEmail : MonoBehaviour {
 		
 		switch(result)
 		{
-			case 0 :	//성공
+			case ZGameNet.ZERROR_NONE :	//성공
 				//1.이메일 변경 요청에 성공
 				//-> UI를 전송 완료로 바꾸기
 				SetCompleteEmail();
@@ -171,7 +171,7 @@ public class XRegistrationEmail : MonoBehaviour {
 		
 		switch(result)
 		{
-			case 0 :	//성공
+			case ZGameNet.ZERROR_NONE :	//성공
 				//JSON message
 				//-> {"result":"OK","resultCode":0,"use":"1"||"0","email":"Entered Email"}
 				//1.확인된 이메일 주소 존재여부 값을 참조
