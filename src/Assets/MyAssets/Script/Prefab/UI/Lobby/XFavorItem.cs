@@ -161,9 +161,9 @@ public class XFavorItem : MonoBehaviour
                 }
                 labelCount.text = string.Empty;
                 XMainManager.instance.PushWait(this.gameObject, "OnNetFriends");
-                Dictionary<string, string>  response = new Dictionary<string, string>();
-                response.Add("useruid", ZGameApp.Player.uid.ToString());
-                StartCoroutine(ZGameNet.ReqServer(ZGameURL.DotsFriendURL, response, OnNetFriends));
+                Dictionary<string, string>  parameters = new Dictionary<string, string>();
+                parameters.Add("useruid", ZGameApp.Player.uid.ToString());
+                StartCoroutine(ZGameNet.ReqServer(ZGameURL.DotsFriendURL, parameters, OnNetFriends));
                 
                 break;
         }
@@ -177,9 +177,9 @@ public class XFavorItem : MonoBehaviour
         if (m_favorType == 3)
         { 
             XMainManager.instance.PushWait(this.gameObject, "OnNetFriends");
-            Dictionary<string, string>  response = new Dictionary<string, string>();
-            response.Add("useruid", ZGameApp.Player.uid.ToString());
-            StartCoroutine(ZGameNet.ReqServer(ZGameURL.DotsFriendURL, response, OnNetFriends));
+            Dictionary<string, string>  parameters = new Dictionary<string, string>();
+            parameters.Add("useruid", ZGameApp.Player.uid.ToString());
+            StartCoroutine(ZGameNet.ReqServer(ZGameURL.DotsFriendURL, parameters, OnNetFriends));
         }
     }
 
@@ -299,9 +299,9 @@ public class XFavorItem : MonoBehaviour
                 data.Add("friend", lstRequest);
                 XMainManager.instance.PushWait(this.gameObject, "FavoriteFriendURL");
                 string                      reqString   = Json.jsonEncode(data);
-                Dictionary<string, string>  response    = new Dictionary<string, string>();
-                response.Add("friendlist", reqString);
-                StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteFriendURL, response, OnNetFavorFriends));
+                Dictionary<string, string>  parameters  = new Dictionary<string, string>();
+                parameters.Add("friendlist", reqString);
+                StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteFriendURL, parameters, OnNetFavorFriends));
                 break;
         }
 
@@ -371,9 +371,9 @@ public class XFavorItem : MonoBehaviour
         data.Add("friend", lstRequest);
         XMainManager.instance.PushWait(this.gameObject, "FavoriteFriendURL");
         string                      reqString   = Json.jsonEncode(data);
-        Dictionary<string, string>  response    = new Dictionary<string, string>();
-        response.Add("friendlist", reqString);
-        StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteFriendURL, response, OnNetFavorFriends));
+        Dictionary<string, string>  parameters  = new Dictionary<string, string>();
+        parameters.Add("friendlist", reqString);
+        StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteFriendURL, parameters, OnNetFavorFriends));
     }
 
     private IEnumerator UpdateList()
@@ -508,7 +508,7 @@ public class XFavorItem : MonoBehaviour
                             m_friendList.Add(data);
                         }
                     }
-                    bool    bStart  = (m_friendDic.Count == 0) ? true : false;
+                    bool    bStart  = m_friendDic.Count == 0;
                     StartCoroutine("UpdateFriendList", bStart);
                 }
                 catch (KeyNotFoundException e)

@@ -69,9 +69,9 @@ public class XFriendItem : MonoBehaviour
         int totCount    = 0;
         int compCount   = 0;
 
-        foreach (int data in friendData.musicList)
+        foreach (int musicID in friendData.musicList)
         {
-            ZMusicData musicData = ZMusicDB.FindMusicData(data);
+            ZMusicData musicData = ZMusicDB.FindMusicData(musicID);
             if (musicData != null)
             {
                 m_musicList.Add(musicData);
@@ -89,16 +89,16 @@ public class XFriendItem : MonoBehaviour
         }
 
         // user가 캐시되어있는지 확인..
-        ZUser cashUser  = ZUser.FindUser(m_userID);
-        if (cashUser != null && cashUser.photoTexture != null)
+        ZUser cachedUser  = ZUser.FindUser(m_userID);
+        if (cachedUser != null && cachedUser.photoTexture != null)
         {
-            userPhoto.mainTexture = cashUser.photoTexture;
+            userPhoto.mainTexture = cachedUser.photoTexture;
         }
         else
         {
-            Dictionary<string, string>  response = new Dictionary<string, string>();
-            response.Add("useruid", m_userID.ToString());
-            StartCoroutine(ZGameNet.ReqServer(ZGameURL.UserPhotoURL, response, OnNetUserPhoto));    
+            Dictionary<string, string>  parameters = new Dictionary<string, string>();
+            parameters.Add("useruid", m_userID.ToString());
+            StartCoroutine(ZGameNet.ReqServer(ZGameURL.UserPhotoURL, parameters, OnNetUserPhoto));    
         }
 
         m_bListUpdating = false;
