@@ -629,14 +629,14 @@ public class XOptionStore : MonoBehaviour
 			{
 				try
 				{
-					int ok = int.Parse(jsonData["use"].ToString());
-					switch(ok)
+					int status = int.Parse(jsonData["use"].ToString());
+					switch(status)
 					{
 					case 0:
 						{
 							XMainManager.instance.PlaySound(XMainManager.SND.ITEM_BUY);
 							
-							string strPre	= "\n";
+							string strItems	= "\n";
 							int preCrystal	= ZGameApp.Player.crystal;
 							int preEnergy	= ZGameApp.Player.paidEnergy;
 							int preGold		= ZGameApp.Player.gold;
@@ -652,19 +652,19 @@ public class XOptionStore : MonoBehaviour
 							
 							if (preCrystal != ZGameApp.Player.crystal)
 							{
-								strPre += string.Format("\n크리스탈 : +{0:N0}",
+								strItems += string.Format("\n크리스탈 : +{0:N0}",
                                                         (ZGameApp.Player.crystal - preCrystal));
 							}
 							
 							if (preEnergy != ZGameApp.Player.paidEnergy)
 							{
-								strPre += string.Format("\n에너지드링크 : +{0:N0}",
+								strItems += string.Format("\n에너지드링크 : +{0:N0}",
                                                         (ZGameApp.Player.paidEnergy - preEnergy));
 							}
 							
 							if (preGold != ZGameApp.Player.gold)
 							{
-								strPre += string.Format("\n골드 : +{0:N0}",
+								strItems += string.Format("\n골드 : +{0:N0}",
                                                         (ZGameApp.Player.gold - preGold));
 							}
 							
@@ -677,7 +677,7 @@ public class XOptionStore : MonoBehaviour
 								input.text = string.Empty;
 							}
 							
-							XMainManager.instance.MessageBox("쿠폰이 등록되었습니다." + strPre, "확인", null, null);
+							XMainManager.instance.MessageBox("쿠폰이 등록되었습니다." + strItems, "확인", null, null);
 
 						}break;
 					case 1:
