@@ -55,7 +55,7 @@ public class XMusicList : MonoBehaviour
 	void Awake()
 	{
 		m_mainTable = GetComponent<UITable>();
-		m_onDragFinished = new UIDraggablePanel.OnDragFinished(OnDragFinished);
+		m_onDragFinished = OnDragFinished;
 		
 		// component initialize
 		searchObj.SetActive(false);
@@ -203,7 +203,7 @@ public class XMusicList : MonoBehaviour
 		{
 			StopUpdateList(s_sortType);
 			s_sortType = SortType.NEW;
-			ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByDate));
+			ZMusicDB.MusicList.Sort(ZMusicData.CompareByDate);
 			StartCoroutine("UpdateList", true);
 		}
 	}
@@ -214,7 +214,7 @@ public class XMusicList : MonoBehaviour
 		{
 			StopUpdateList(s_sortType);
 			s_sortType = SortType.TOTAL;
-			ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByTitle));
+			ZMusicDB.MusicList.Sort(ZMusicData.CompareByTitle);
 			inputSearch.text = string.Empty;
 			searchObj.SetActive(true);
 			StartCoroutine("UpdateList", true);
@@ -247,7 +247,7 @@ public class XMusicList : MonoBehaviour
 		{
 			StopUpdateList(s_sortType);
 			s_sortType = SortType.FAVOR;
-			ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByTitle));
+			ZMusicDB.MusicList.Sort(ZMusicData.CompareByTitle);
 			StartCoroutine("UpdateFavoriteList", true);
 		}
 	}
@@ -296,7 +296,7 @@ public class XMusicList : MonoBehaviour
 	{
 		StopUpdateList(s_sortType);
 		s_sortType = SortType.TOTAL;
-		ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByTitle));
+		ZMusicDB.MusicList.Sort(ZMusicData.CompareByTitle);
 		m_bSearchMode = !string.IsNullOrEmpty(text);
 		m_searchText = text;
 		searchObj.SetActive(true);
@@ -312,7 +312,7 @@ public class XMusicList : MonoBehaviour
 		{
 			StopUpdateList(s_sortType);
 			s_sortType = SortType.TOTAL;
-			ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByTitle));
+			ZMusicDB.MusicList.Sort(ZMusicData.CompareByTitle);
 			m_bSearchMode = false;
 			searchObj.SetActive(true);
 			StartCoroutine("UpdateList", true);
@@ -824,7 +824,7 @@ public class XMusicList : MonoBehaviour
                 }
 			}
 
-			ZMusicDB.MusicList.Sort(new System.Comparison<ZMusicData>(ZMusicData.CompareByHot));
+			ZMusicDB.MusicList.Sort(ZMusicData.CompareByHot);
 			StartCoroutine("UpdateList", true);
 		}
 	}
