@@ -89,12 +89,12 @@ public class XMusicInfoRender : MonoBehaviour {
 	}
 
 	public static void RenderMusicInfo(ZMusicData musicData, System.Action<Texture> onComplete) {
-		RenderData temp = new RenderData();
+		RenderData renderData = new RenderData();
 
-		temp.musicData = musicData;
-		temp.onComplete = onComplete;
+		renderData.musicData = musicData;
+		renderData.onComplete = onComplete;
 
-		s_renderQueue.Enqueue(temp);
+		s_renderQueue.Enqueue(renderData);
 	}
 
 	void BeginRender(ZMusicData musicData) {
@@ -191,7 +191,7 @@ public class XMusicInfoRender : MonoBehaviour {
 
 		renderCamera.targetTexture = texture;
 		renderCamera.Render ();
-		renderCamera.camera.targetTexture = null;
+		renderCamera.targetTexture = null;
 
 		contents.SetActive(false);
 		renderCamera.gameObject.SetActive (false);
