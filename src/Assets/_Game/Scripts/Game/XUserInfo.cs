@@ -89,15 +89,15 @@ public class XUserInfo : MonoBehaviour
         StartCoroutine(ZGameNet.ReqServer(ZGameURL.StatInfoURL, info, OnNetStatInfo));
 
         XMainManager.instance.PushWait(this.gameObject, "OnNetRanking");
-        Dictionary<string, string> item = new Dictionary<string, string>() {
+        Dictionary<string, string> parameters = new Dictionary<string, string>() {
             {"type", "1"},
             {"useruid", m_userID.ToString()}
         };
-        StartCoroutine(ZGameNet.ReqServer(ZGameURL.RankingUserURL, item, OnNetRanking));
+        StartCoroutine(ZGameNet.ReqServer(ZGameURL.RankingUserURL, parameters, OnNetRanking));
 
         if(this.userPhoto != null)
         {
-            if(m_userID == (int)ZGameApp.Player.uid && ZGameApp.Player.mainPhoto != null)
+            if(m_userID == ZGameApp.Player.uid && ZGameApp.Player.mainPhoto != null)
             {
                 userPhoto.mainTexture = ZGameApp.Player.mainPhoto;
             }
@@ -129,10 +129,10 @@ public class XUserInfo : MonoBehaviour
     {
         XMainManager.instance.PushWait(this.gameObject, "DotsFriendAddURL");
 
-        Dictionary<string, string> item = new Dictionary<string, string>() {
+        Dictionary<string, string> parameters = new Dictionary<string, string>() {
             {"frienduid", m_userID.ToString()},
         };
-        StartCoroutine(ZGameNet.ReqServer(ZGameURL.DotsFriendAddURL, item, OnNetFriendAdd));
+        StartCoroutine(ZGameNet.ReqServer(ZGameURL.DotsFriendAddURL, parameters, OnNetFriendAdd));
     }
 
     void OnNetStatInfo( int result, JsonData jsonData )
