@@ -312,7 +312,7 @@ public class XRankList : MonoBehaviour
 		catch( KeyNotFoundException e )
 		{
 			Debug.LogException( e );
-			ZNativeSDK.ShowAlert( "오류", (e).ToString(), "OK", string.Empty );
+			ZNativeSDK.ShowAlert( "오류", e.ToString(), "OK", string.Empty );
 		}
 	}
 
@@ -418,7 +418,7 @@ public class XRankList : MonoBehaviour
 		catch( KeyNotFoundException e )
 		{
 			Debug.LogException( e );
-			ZNativeSDK.ShowAlert( "오류", (e).ToString(), "OK", string.Empty );
+			ZNativeSDK.ShowAlert( "오류", e.ToString(), "OK", string.Empty );
 		}
 	}
 
@@ -455,13 +455,13 @@ public class XRankList : MonoBehaviour
 				rankList.Sort();
 
 				int rank = 0;
-				long tempData = -1;
+				long prevData = -1;
 				foreach( RankData data in rankList )
 				{
-					if( data.data != tempData )
+					if( data.data != prevData )
 					{
 						++rank;
-						tempData = data.data;
+						prevData = data.data;
 					}
 					data.rank = rank;
 				}
@@ -517,7 +517,7 @@ public class XRankList : MonoBehaviour
 		catch( KeyNotFoundException e )
 		{
 			Debug.LogException( e );
-			ZNativeSDK.ShowAlert( "오류", (e).ToString(), "OK", string.Empty );
+			ZNativeSDK.ShowAlert( "오류", e.ToString(), "OK", string.Empty );
 		}
 	}
 
@@ -559,12 +559,12 @@ public class XRankList : MonoBehaviour
 		catch( KeyNotFoundException e )
 		{
 			Debug.LogException( e );
-			ZNativeSDK.ShowAlert( "오류", (e).ToString(), "OK", string.Empty );
+			ZNativeSDK.ShowAlert( "오류", e.ToString(), "OK", string.Empty );
 		}
 		catch( FormatException e )
 		{
 			Debug.LogException( e );
-			ZNativeSDK.ShowAlert( "오류", (e).ToString(), "OK", string.Empty );
+			ZNativeSDK.ShowAlert( "오류", e.ToString(), "OK", string.Empty );
 		}
 
 		labelUpdateDate.text = string.Empty;
@@ -609,13 +609,13 @@ public class XRankList : MonoBehaviour
 		catch( KeyNotFoundException e )
 		{
 			Debug.LogException( e );
-			ZNativeSDK.ShowAlert( "오류", (e).ToString(), "OK", string.Empty );
+			ZNativeSDK.ShowAlert( "오류", e.ToString(), "OK", string.Empty );
 			return;
 		}
 		catch( FormatException e )
 		{
 			Debug.LogException( e );
-			ZNativeSDK.ShowAlert( "오류", (e).ToString(), "OK", string.Empty );
+			ZNativeSDK.ShowAlert( "오류", e.ToString(), "OK", string.Empty );
 		}
 
 		labelUpdateDate.text = string.Empty;
