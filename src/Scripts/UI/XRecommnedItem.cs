@@ -85,7 +85,7 @@ public class XRecommnedItem : MonoBehaviour {
 
 		labelCount.text = string.Format( "{0}/{1}", count, m_recommend.musicList.Count );
 		if( count == m_recommend.musicList.Count )
-			labelCount.color = new Color32( (byte)108, (byte)132, (byte)255, 255 );
+			labelCount.color = new Color32( 108, 132, 255, 255 );
 	}
 
 	private void OpenMusic()
