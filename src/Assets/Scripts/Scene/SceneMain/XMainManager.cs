@@ -433,22 +433,22 @@ public class XMainManager : MonoBehaviour {
 					MessageBox("새로운 데이타를 다운로드 하기 위해 어플리케이션을 다시 시작합니다.", "확인", null, OnReconnectMsgEvent);
 				} else {
 					instance.PushWait(gameObject, "AttendURL");
-					Dictionary<string, string> param1 = new Dictionary<string, string>() {
+					Dictionary<string, string> param = new Dictionary<string, string>() {
 						{ "useruid",	ZGameApp.Player.uid.ToString()	}
 					};
-					StartCoroutine(ZGameNet.ReqServer(ZGameURL.AttendURL, param1, OnNetAttend));
+					StartCoroutine(ZGameNet.ReqServer(ZGameURL.AttendURL, param, OnNetAttend));
 
 					instance.PushWait(gameObject, "NoticeURL");
-					param1 = new Dictionary<string, string>() {
+					param = new Dictionary<string, string>() {
 						{ "useruid",	ZGameApp.Player.uid.ToString()	}
 					};
-					StartCoroutine(ZGameNet.ReqServer(ZGameURL.NoticeURL, param1, OnNetNotice));
+					StartCoroutine(ZGameNet.ReqServer(ZGameURL.NoticeURL, param, OnNetNotice));
 
 					instance.PushWait(gameObject, "MailBoxURL");
-					param1 = new Dictionary<string, string>() {
+					param = new Dictionary<string, string>() {
 						{ "useruid",	ZGameApp.Player.uid.ToString()	}
 					};
-					StartCoroutine(ZGameNet.ReqServer(ZGameURL.MailBoxURL, param1, OnNetMailBox));
+					StartCoroutine(ZGameNet.ReqServer(ZGameURL.MailBoxURL, param, OnNetMailBox));
 
 					string key = ZGameApp.UserID + "_" + "bHelpNotice";
 					int helpNoticeOpen = PlayerPrefs.GetInt(key, 0);

@@ -66,10 +66,10 @@ public class XMainPannel : MonoBehaviour
 	{
 		if (bOK == true) 
 		{
-			Dictionary<string, string> param1 = new Dictionary<string,string>() {
+			Dictionary<string, string> param = new Dictionary<string,string>() {
 				{ "useruid",	ZGameApp.Player.uid.ToString() }
 			};
-			StartCoroutine(ZGameNet.ReqServer(ZGameURL.LogoutURL, param1, OnNetLogout));
+			StartCoroutine(ZGameNet.ReqServer(ZGameURL.LogoutURL, param, OnNetLogout));
 		}
 	}
 	
