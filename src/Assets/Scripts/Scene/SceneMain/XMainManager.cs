@@ -164,11 +164,11 @@ public class XMainManager : MonoBehaviour {
 			case 0: {
 					try {
 						int attend = int.Parse(jsonData["attend"][0].ToString());
-						int count = int.Parse(jsonData["attend"][1].ToString());
-						int dotsEventPossible = int.Parse(jsonData["attend"][2].ToString());
+						int itemID = int.Parse(jsonData["attend"][1].ToString());
+						int itemCount = int.Parse(jsonData["attend"][2].ToString());
 						if (attend > 0) {
 							attendPanel.SetActive(true);
-							attendPanel.GetComponent<XAttendPanel>().InitPanel(attend, count, dotsEventPossible);
+							attendPanel.GetComponent<XAttendPanel>().InitPanel(attend, itemID, itemCount);
 
 							topInfoObj.UpdateInfo();
 						}
