@@ -309,7 +309,7 @@ public class XMainManager : MonoBehaviour {
 		playPanel.SetActive(true);
 
 		if (ZGameApp.bBGM == true) {
-			BGMFadeIn();
+			BGMFadeOut();
 		}
 	}
 
@@ -333,7 +333,7 @@ public class XMainManager : MonoBehaviour {
 	public void OnClosePlayPannel() {
 		blurPanel.SetActive(false);
 		if (ZGameApp.bBGM == true) {
-			BGMFadeOut();
+			BGMFadeIn();
 		}
 	}
 
@@ -490,11 +490,11 @@ public class XMainManager : MonoBehaviour {
 	}
 
 	//------------------------------------------//
-	public void BGMFadeIn() {
+	public void BGMFadeOut() {
 		tweenVol.Play(false); //소리줄이기
 	}
 
-	public void BGMFadeOut() {
+	public void BGMFadeIn() {
 		tweenVol.Play(true); //소리키우기
 	}
 
