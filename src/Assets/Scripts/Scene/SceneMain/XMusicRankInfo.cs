@@ -130,8 +130,8 @@ public class XMusicRankInfo : MonoBehaviour {
 		
 		if(page == 1) {
 			XMainManager.instance.PushWait(gameObject, "MusicBestScoreURL");
-			Dictionary<string, string>	param2 = new Dictionary<string, string>() { { "musicid", m_musicID.ToString() } };
-			StartCoroutine(ZGameNet.ReqServer(ZGameURL.MusicBestScoreURL, param2, OnNetMusciBestRank));
+			Dictionary<string, string>	bestParam = new Dictionary<string, string>() { { "musicid", m_musicID.ToString() } };
+			StartCoroutine(ZGameNet.ReqServer(ZGameURL.MusicBestScoreURL, bestParam, OnNetMusciBestRank));
 			
 			bestRankObj.SetActive(true);
 		} else {
