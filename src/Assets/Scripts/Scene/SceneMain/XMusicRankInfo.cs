@@ -426,29 +426,29 @@ public class XMusicRankInfo : MonoBehaviour {
                 int     len = jsonData["ranking"].Count;
                 
                 for(int i = 0; i < len; i++) {
-					int		list = int.Parse(jsonData["ranking"][i][0].ToString());
-					int		listCombo = 0;
+					int		rank = int.Parse(jsonData["ranking"][i][0].ToString());
+					int		score = 0;
                     if (jsonData["ranking"][i][1] != null)
                     {
-                        listCombo = int.Parse(jsonData["ranking"][i][1].ToString());
+                        score = int.Parse(jsonData["ranking"][i][1].ToString());
                     }
 					
-					int		listUpDown = 0;
+					int		combo = 0;
 					if(jsonData["ranking"][i][2] != null) {
-						listUpDown = int.Parse(jsonData["ranking"][i][2].ToString());
+						combo = int.Parse(jsonData["ranking"][i][2].ToString());
 					}
 				
 					GameObject		item = Instantiate(rankItemPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
-					item.name = string.Format("rank {0:D10}", list);
+					item.name = string.Format("rank {0:D10}", rank);
 					item.transform.parent = musicGrid.transform;
 					item.transform.localPosition = Vector3.zero;
 					item.transform.localScale = Vector3.one;
 					item.GetComponent<XMusicRankUser>().InitUserData(m_musicID, 
                                                                     int.Parse(jsonData["ranking"][i][4].ToString()), 
-																	list, 
+																	rank, 
                                                                     jsonData["ranking"][i][5].ToString(), 
-                                                                    listCombo.ToString(), 
-                                                                    listUpDown, 
+                                                                    score.ToString(), 
+                                                                    combo, 
                                                                     jsonData["ranking"][i][3].ToString(), 
                                                                     true);
 					
