@@ -36,15 +36,15 @@ public class XAttendItem : MonoBehaviour
 		if( attendData != null ) {
 
 			switch( attendData.itemID ) {
-				case 1:
+				case ZPlayer.ITEM_CRYSTAL:
 					spriteItem.spriteName = "main_option_shop_Cristal";
 					spriteItem.gameObject.transform.localScale = new Vector3( 96, 96, 1 );
 					break;
-				case 3:
+				case ZPlayer.ITEM_ENERGY:
 					spriteItem.spriteName = "main_Energy";
 					spriteItem.gameObject.transform.localScale = new Vector3( 59, 100, 1 );
 					break;
-				case 2:
+				case ZPlayer.ITEM_GOLD:
 					spriteItem.spriteName = "main_Gold";
 					spriteItem.gameObject.transform.localScale = new Vector3( 96, 96, 1 );
 					break;
@@ -149,13 +149,13 @@ public class XAttendPanel : MonoBehaviour
 			}
 
 			switch( m_itemID ) {
-				case 1:
+				case ZPlayer.ITEM_CRYSTAL:
 					labelDesc.text += string.Format( "보상으로 [44FFFF]크리스탈 {0}개[FFFFFF]가 수신함에 지급 되었습니다.", m_itemCount );
 					break;
-				case 3:
+				case ZPlayer.ITEM_ENERGY:
 					labelDesc.text += string.Format( "보상으로 [00BBFF]에너지 드링크 {0}개[FFFFFF]가 수신함에 지급 되었습니다.", m_itemCount );
 					break;
-				case 2:
+				case ZPlayer.ITEM_GOLD:
 					labelDesc.text += string.Format( "보상으로 [FF9900]{0} 골드[FFFFFF] 가 수신함에 지급 되었습니다.", m_itemCount );
 					break;
 				default:

@@ -59,17 +59,17 @@ public class XMailboxGiftItem : MonoBehaviour {
 		newMailObj.SetActive( m_mailItem.isNewMail );
 
 		switch( m_mailItem.itemID ) {
-		case 1:
+		case ZPlayer.ITEM_CRYSTAL:
 			spItemIcon.spriteName = "main_option_shop_Cristal";
 			spItemIcon.transform.localScale = new Vector3( 80, 80, 1 );
 			break;
 
-		case 3:
+		case ZPlayer.ITEM_ENERGY:
 			spItemIcon.spriteName = "main_Energy";
 			spItemIcon.transform.localScale = new Vector3( 50, 80, 1 );
 			break;
 
-		case 2:
+		case ZPlayer.ITEM_GOLD:
 			spItemIcon.spriteName = "main_Gold";
 			spItemIcon.transform.localScale = new Vector3( 80, 80, 1 );
 			break;
