@@ -418,7 +418,7 @@ public class XMusicRankInfo : MonoBehaviour {
         
         try
         {
-            prevMoreObj.SetActive((m_curPage>1));
+            prevMoreObj.SetActive(m_curPage>1);
         
             IDictionary	idict = jsonData;
             if (idict.Contains("ranking") && jsonData["ranking"] != null)
