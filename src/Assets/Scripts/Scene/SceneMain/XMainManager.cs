@@ -164,11 +164,11 @@ public class XMainManager : MonoBehaviour {
 			case 0: {
 					try {
 						int attend = int.Parse(jsonData["attend"][0].ToString());
-						int count = int.Parse(jsonData["attend"][1].ToString());
-						int dotsEventPossible = int.Parse(jsonData["attend"][2].ToString());
+						int itemID = int.Parse(jsonData["attend"][1].ToString());
+						int itemCount = int.Parse(jsonData["attend"][2].ToString());
 						if (attend > 0) {
 							attendPanel.SetActive(true);
-							attendPanel.GetComponent<XAttendPanel>().InitPanel(attend, count, dotsEventPossible);
+							attendPanel.GetComponent<XAttendPanel>().InitPanel(attend, itemID, itemCount);
 
 							topInfoObj.UpdateInfo();
 						}
@@ -309,7 +309,7 @@ public class XMainManager : MonoBehaviour {
 		playPanel.SetActive(true);
 
 		if (ZGameApp.bBGM == true) {
-			BGMFadeIn();
+			BGMFadeOut();
 		}
 	}
 
@@ -333,7 +333,7 @@ public class XMainManager : MonoBehaviour {
 	public void OnClosePlayPannel() {
 		blurPanel.SetActive(false);
 		if (ZGameApp.bBGM == true) {
-			BGMFadeOut();
+			BGMFadeIn();
 		}
 	}
 
@@ -433,22 +433,22 @@ public class XMainManager : MonoBehaviour {
 					MessageBox("새로운 데이타를 다운로드 하기 위해 어플리케이션을 다시 시작합니다.", "확인", null, OnReconnectMsgEvent);
 				} else {
 					instance.PushWait(gameObject, "AttendURL");
-					Dictionary<string, string> param1 = new Dictionary<string, string>() {
+					Dictionary<string, string> param = new Dictionary<string, string>() {
 						{ "useruid",	ZGameApp.Player.uid.ToString()	}
 					};
-					StartCoroutine(ZGameNet.ReqServer(ZGameURL.AttendURL, param1, OnNetAttend));
+					StartCoroutine(ZGameNet.ReqServer(ZGameURL.AttendURL, param, OnNetAttend));
 
 					instance.PushWait(gameObject, "NoticeURL");
-					param1 = new Dictionary<string, string>() {
+					param = new Dictionary<string, string>() {
 						{ "useruid",	ZGameApp.Player.uid.ToString()	}
 					};
-					StartCoroutine(ZGameNet.ReqServer(ZGameURL.NoticeURL, param1, OnNetNotice));
+					StartCoroutine(ZGameNet.ReqServer(ZGameURL.NoticeURL, param, OnNetNotice));
 
 					instance.PushWait(gameObject, "MailBoxURL");
-					param1 = new Dictionary<string, string>() {
+					param = new Dictionary<string, string>() {
 						{ "useruid",	ZGameApp.Player.uid.ToString()	}
 					};
-					StartCoroutine(ZGameNet.ReqServer(ZGameURL.MailBoxURL, param1, OnNetMailBox));
+					StartCoroutine(ZGameNet.ReqServer(ZGameURL.MailBoxURL, param, OnNetMailBox));
 
 					string key = ZGameApp.UserID + "_" + "bHelpNotice";
 					int helpNoticeOpen = PlayerPrefs.GetInt(key, 0);
@@ -490,11 +490,11 @@ public class XMainManager : MonoBehaviour {
 	}
 
 	//------------------------------------------//
-	public void BGMFadeIn() {
+	public void BGMFadeOut() {
 		tweenVol.Play(false); //소리줄이기
 	}
 
-	public void BGMFadeOut() {
+	public void BGMFadeIn() {
 		tweenVol.Play(true); //소리키우기
 	}
 
