@@ -135,15 +135,15 @@ public class XDotsUser : XDots {
 					labelStatus.text = string.Empty;
 				}
 				
-				string lastname = string.Empty;			
+				string firstName = string.Empty;			
 				if( jsonData["user"][3] != null ) {
-					lastname = jsonData["user"][3].ToString();
+					firstName = jsonData["user"][3].ToString();
 				}
-				string firstname = string.Empty;
+				string lastName = string.Empty;
 				if( jsonData["user"][4] != null ) {
-					firstname = jsonData["user"][4].ToString();
+					lastName = jsonData["user"][4].ToString();
 				}
-				labelUserName.text = string.Format( "{0} {1}", lastname, firstname );
+				labelUserName.text = string.Format( "{0} {1}", firstName, lastName );
 				
 				if( jsonData["user"][1] != null ) {
 					spriteGender.enabled = true;
