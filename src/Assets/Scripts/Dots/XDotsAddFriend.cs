@@ -22,7 +22,7 @@ public class XDotsAddFriend : XDots
 	List<int> m_friendsID = new List<int> ();
 	List<string> m_friendsDesc = new List<string> ();
 	List<string> m_stringID = new List<string> ();
-	Dictionary<int, string> m_contractsDic = new Dictionary<int, string> ();
+	Dictionary<int, string> m_contactsDic = new Dictionary<int, string> ();
     //--------------------------------------------------------------------------------------------
     // MonoBehaviour
     //--------------------------------------------------------------------------------------------
@@ -105,7 +105,7 @@ public class XDotsAddFriend : XDots
 
 	void OnButtonFindContacts()
 	{
-		m_contractsDic.Clear ();
+		m_contactsDic.Clear ();
 		using (AndroidJavaClass cls_UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		using (AndroidJavaObject obj_Activity = cls_UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 		{
@@ -123,7 +123,7 @@ public class XDotsAddFriend : XDots
 					JsonData jsonData = JsonMapper.ToObject(jsonString);
 					for ( int i=0 ; i<jsonData["data"].Count ; i++)
 					{
-						m_contractsDic.Add(index,string.Format("{0} {1}",jsonData["data"][i]["name"].ToString(),jsonData["data"][i]["number"].ToString()));
+						m_contactsDic.Add(index,string.Format("{0} {1}",jsonData["data"][i]["name"].ToString(),jsonData["data"][i]["number"].ToString()));
 						Dictionary<string, object> contactsDic = new Dictionary<string, object>();
 						string telNumber = jsonData["data"][i]["number"].ToString();
 						string telTemp = telNumber.Replace("-","");
@@ -180,7 +180,7 @@ public class XDotsAddFriend : XDots
 	
 	void OnButtonInviteKakao ()
 	{
-		m_contractsDic.Clear ();
+		m_contactsDic.Clear ();
 		XDotsManager.GetInstance ().PushWait (gameObject,"OnNetKakaoPublish");
 		Dictionary<string,string> parameters = new Dictionary<string,string> ();
 		parameters.Add ("useruid",ZGameApp.Player.uid.ToString());
@@ -302,8 +302,8 @@ public class XDotsAddFriend : XDots
 			}
 		}
 
-		GameObject contractsDots = XDotsManager.GetInstance ().AddDots (invitePhonePrefab);
-		contractsDots.GetComponent<XDotsInvitePhoneFriends> ().InitFriend ("연락처 친구들 초대",m_stringID,m_friendsDesc);				
+		GameObject contactsDots = XDotsManager.GetInstance ().AddDots (invitePhonePrefab);
+		contactsDots.GetComponent<XDotsInvitePhoneFriends> ().InitFriend ("연락처 친구들 초대",m_stringID,m_friendsDesc);				
 	}
 	
 	void OnButtonInviteEmail ()
@@ -577,12 +577,12 @@ public class XDotsAddFriend : XDots
 				if( ZGameApp.Player.isFriend(uid))
 					continue;
 				
-				if (m_contractsDic.ContainsKey(index)) 
+				if (m_contactsDic.ContainsKey(index)) 
 				{
 					UserFriendData friendData = new UserFriendData();
 					friendData.uid = uid;
 					friendData.name = null;
-					friendData.status = m_contractsDic [index];
+					friendData.status = m_contactsDic [index];
 					
 					friendList.Add (friendData);
 				}
