@@ -172,27 +172,27 @@ public class XDotsAccount : XDots
     //계정정보
     void OnButtonChangePhone()
     {
-        GameObject obj = XDotsManager.GetInstance().AddDots(ChangePhonePrefab);
+        XDotsManager.GetInstance().AddDots(ChangePhonePrefab);
     }
     void OnButtonChangeEmail()
     {
-        GameObject obj = XDotsManager.GetInstance().AddDots(ChangeEmailPrefab);
+        XDotsManager.GetInstance().AddDots(ChangeEmailPrefab);
     }
     void OnButtonDotsPolicy()
     {
-        GameObject obj = XDotsManager.GetInstance().AddDots(DotsPolicyPrefab);        
+        XDotsManager.GetInstance().AddDots(DotsPolicyPrefab);        
     }
     void OnButtonGPSPolicy()
     {
-        GameObject obj = XDotsManager.GetInstance().AddDots(GPSPolicyPrefab);
+        XDotsManager.GetInstance().AddDots(GPSPolicyPrefab);
     }
     void OnButtonPrivacyPolicy()
     {
-        GameObject obj = XDotsManager.GetInstance().AddDots(PrivacyPolicyPrefab);
+        XDotsManager.GetInstance().AddDots(PrivacyPolicyPrefab);
     }
     void OnButtonUsingPolicy()
     {
-        GameObject obj = XDotsManager.GetInstance().AddDots(UsingPolicyPrefab);
+        XDotsManager.GetInstance().AddDots(UsingPolicyPrefab);
     }
     void OnButtonContactUs()
     {
@@ -367,8 +367,8 @@ public class XDotsAccount : XDots
         {
             if(string.IsNullOrEmpty(imagePath) == false)
             {
-                Vector2 v2 = EtceteraAndroid.getImageSizeAtPath(imagePath);
-                float fMaxSize = Mathf.Max(v2.x, v2.y);
+                Vector2 imageSize = EtceteraAndroid.getImageSizeAtPath(imagePath);
+                float fMaxSize = Mathf.Max(imageSize.x, imageSize.y);
 
                 if(fMaxSize > 512.0f)
                 {
