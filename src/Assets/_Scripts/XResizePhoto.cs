@@ -33,11 +33,11 @@ public class XResizePhoto : MonoBehaviour
 		m_photoTex = tex;
 		imageTex.mainTexture = m_photoTex;
 
-		float tw = 1.0f * m_photoTex.width / m_photoTex.height;
-		if (tw >= 1.0f) {
-			imageTex.transform.localScale = new Vector3 (800f, 800f / tw, 1f);
+		float aspect = 1.0f * m_photoTex.width / m_photoTex.height;
+		if (aspect >= 1.0f) {
+			imageTex.transform.localScale = new Vector3 (800f, 800f / aspect, 1f);
 		} else {
-			imageTex.transform.localScale = new Vector3 (800f * tw, 800f, 1f);
+			imageTex.transform.localScale = new Vector3 (800f * aspect, 800f, 1f);
 		}
 
 		float fHafW = imageTex.transform.localScale.x / 2.0f;
@@ -81,32 +81,32 @@ public class XResizePhoto : MonoBehaviour
 		float halfScale = tRect.localScale.x / 2f;
 		float x = tRect.localPosition.x - halfScale;
 		float y = tRect.localPosition.y + halfScale;
-		float tw = tRect.localPosition.x + halfScale;
-		float th = tRect.localPosition.y - halfScale;
+		float right = tRect.localPosition.x + halfScale;
+		float bottom = tRect.localPosition.y - halfScale;
 
 		tLeftTop.localPosition = new Vector3(x, y, 0f);
-		tLeftBottom.localPosition = new Vector3(x, th, 0f);
-		tRightTop.localPosition = new Vector3(tw, y, 0f);
-		tRightBottom.localPosition = new Vector3(tw, th, 0f);
+		tLeftBottom.localPosition = new Vector3(x, bottom, 0f);
+		tRightTop.localPosition = new Vector3(right, y, 0f);
+		tRightBottom.localPosition = new Vector3(right, bottom, 0f);
 
 		CaptureScreen ();
 	}
 
 	public void UpdateRectScale(Vector3 scale)
 	{
-		Vector3 scale2 = tRect.localScale + scale;
-		if (scale2.x < 128f || scale2.y < 128f) {
-			scale2.x = 128f;
-			scale2.y = 128f;
+		Vector3 newScale = tRect.localScale + scale;
+		if (newScale.x < 128f || newScale.y < 128f) {
+			newScale.x = 128f;
+			newScale.y = 128f;
 		}
 		Vector3 cpos = tRect.localPosition;
-		float x = cpos.x - (scale2.x / 2f);
-		float y = cpos.y + (scale2.y / 2f);
-		float tw = cpos.x + (scale2.x / 2f);
-		float th = cpos.y - (scale2.y / 2f);
+		float x = cpos.x - (newScale.x / 2f);
+		float y = cpos.y + (newScale.y / 2f);
+		float right = cpos.x + (newScale.x / 2f);
+		float bottom = cpos.y - (newScale.y / 2f);
 
-		if (x >= m_limitRect.xMin && y <= m_limitRect.yMax && tw <= m_limitRect.xMax && th >= m_limitRect.yMin) {
-			tRect.localScale = scale2;
+		if (x >= m_limitRect.xMin && y <= m_limitRect.yMax && right <= m_limitRect.xMax && bottom >= m_limitRect.yMin) {
+			tRect.localScale = newScale;
 		}
 	}
 
@@ -146,11 +146,11 @@ public class XResizePhoto : MonoBehaviour
 
 		Debug.Log ("px: " + px + ", py: " + py + ", fwidth: " + fw + ", fheight: " + fh);
 
-		int width = (int)((float)m_photoTex.width * fw);
-		int height = (int)((float)m_photoTex.height * fh);
+		int width = (int)(m_photoTex.width * fw);
+		int height = (int)(m_photoTex.height * fh);
 
-		int x = (int)((float)m_photoTex.width * px);
-		int y = (int)((float)m_photoTex.height * py);
+		int x = (int)(m_photoTex.width * px);
+		int y = (int)(m_photoTex.height * py);
 
 		Debug.Log ("step1 >> x: " + x + ", y: " + y + ", width: " + width + ", height: " + height);
 

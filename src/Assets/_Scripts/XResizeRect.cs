@@ -56,10 +56,10 @@ public class XResizeRect : MonoBehaviour {
 			Vector3 cpos = base.transform.localPosition;
 			float x = cpos.x - (base.transform.localScale.x / 2f);
 			float y = cpos.y + (base.transform.localScale.y / 2f);
-			float tw = cpos.x + (base.transform.localScale.x / 2f);
-			float th = cpos.y - (base.transform.localScale.y / 2f);
+			float right = cpos.x + (base.transform.localScale.x / 2f);
+			float bottom = cpos.y - (base.transform.localScale.y / 2f);
 
-			if (x < m_limitRect.xMin || y > m_limitRect.yMax || tw > m_limitRect.xMax || th < m_limitRect.yMin) {
+			if (x < m_limitRect.xMin || y > m_limitRect.yMax || right > m_limitRect.xMax || bottom < m_limitRect.yMin) {
 				base.transform.position -= offset;
 			}
 		}
