@@ -66,8 +66,8 @@ public class XDotsFacebookFriends : XDots {
 				}
 			}
 			Debug.Log(formatStr);
-			string disc = string.Format("{0}", "블록버스터 리듬액션 게임 STUM!!!  STUM의 음악은 세계최고의 EDM(Electronic Dance Music)음악, 세계최고의 DJ와 Producer들의 음악을 사용하고 있습니다. 가입후 발급된 쿠폰을 입력하시면 보상이 있습니다. " + "쿠폰번호:" + formatStr);
-			Dictionary<string, string> kParam = new Dictionary<string, string>(){ { "to", m_selectID }, { "name", "STUM"}, {"description", disc}, {"link", ZGameURL.StumDownURL}, {"picture", "http://www.promo.example/PR_image.jpg"} };
+			string description = string.Format("{0}", "블록버스터 리듬액션 게임 STUM!!!  STUM의 음악은 세계최고의 EDM(Electronic Dance Music)음악, 세계최고의 DJ와 Producer들의 음악을 사용하고 있습니다. 가입후 발급된 쿠폰을 입력하시면 보상이 있습니다. " + "쿠폰번호:" + formatStr);
+			Dictionary<string, string> kParam = new Dictionary<string, string>(){ { "to", m_selectID }, { "name", "STUM"}, {"description", description}, {"link", ZGameURL.StumDownURL}, {"picture", "http://www.promo.example/PR_image.jpg"} };
 			FacebookAndroid.showDialog("feed", kParam);
 
 		}
