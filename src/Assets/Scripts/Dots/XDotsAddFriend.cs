@@ -341,10 +341,10 @@ public class XDotsAddFriend : XDots
 					{
 						for( int j=0 ; j<jsonData["data"][i]["scores"]["data"].Count ; j++ )
 						{
-							JsonData use = jsonData["data"][i]["scores"]["data"][j];
-							if( use["application"]["id"].ToString() == ZGameApp.FacebookAppID ) 
+							JsonData score = jsonData["data"][i]["scores"]["data"][j];
+							if( score["application"]["id"].ToString() == ZGameApp.FacebookAppID ) 
 							{
-								int uid = (int)use["score"];
+								int uid = (int)score["score"];
 								// 나와 같으면 패스
 								if( ZGameApp.Player.uid == uid )
 									continue;
