@@ -372,8 +372,8 @@ public class XNoteManager : MonoBehaviour {
 				m_fReplayAddScoreTime.Enqueue(i);
 			}
 
-			m_fReplayTimeMachine = ZGameMusic.CurMusic.loadData.GetItemTime(1008);
-			m_fReplayShield = ZGameMusic.CurMusic.loadData.GetItemTime(1006);
+			m_fReplayTimeMachine = ZGameMusic.CurMusic.loadData.GetItemTime((int)ITEM_ID.TIMEMACHINE);
+			m_fReplayShield = ZGameMusic.CurMusic.loadData.GetItemTime((int)ITEM_ID.SHIELD);
 
 			stumTimeButton.collider.enabled = false;
 		}
