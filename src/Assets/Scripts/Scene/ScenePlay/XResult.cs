@@ -307,7 +307,7 @@ public class XResult : MonoBehaviour
 			m_nLifeBonus += m_nHpOneBonus;
 			labelLifeBonus.text = string.Format("{0:N0}", m_nLifeBonus);
 			sliderHP.gameObject.SetActive(true);
-			sliderHP.sliderValue = (float)m_nCurHP / (float)m_score.nMaxHP;
+			sliderHP.sliderValue = (float)m_nCurHP / m_score.nMaxHP;
 
 			if (contentsObj.audio.clip == null)
 			{
@@ -532,7 +532,7 @@ public class XResult : MonoBehaviour
 			labelMiss.text = string.Format("{0}", m_score.missCount);
 		}
 
-		sliderHP.sliderValue = (float)m_score.nCurHP / (float)m_score.nMaxHP;
+		sliderHP.sliderValue = (float)m_score.nCurHP / m_score.nMaxHP;
 
 		ShowResultContents();
 	}
@@ -717,7 +717,7 @@ public class XResult : MonoBehaviour
 				labelMiss.text = string.Format("{0}", m_score.missCount);
 			}
 
-			sliderHP.sliderValue = (float)m_score.nCurHP / (float)m_score.nMaxHP;
+			sliderHP.sliderValue = (float)m_score.nCurHP / m_score.nMaxHP;
 			
 			ShowResultContents();
 
