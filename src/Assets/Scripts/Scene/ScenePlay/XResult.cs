@@ -681,11 +681,11 @@ public class XResult : MonoBehaviour
 			}
 
 			int prevMusicRank = ZGameMusic.CurMusic.GetUserRank(ZGameApp.Player.uid);
-			int curMusicRank2 = ZGameMusic.CurMusic.GetScoreRank(totalScore);
+			int curScoreRank = ZGameMusic.CurMusic.GetScoreRank(totalScore);
 
-			if (prevMusicRank !=0 && curMusicRank2 != 0 && curMusicRank2 < prevMusicRank)
+			if (prevMusicRank !=0 && curScoreRank != 0 && curScoreRank < prevMusicRank)
 			{
-				rankUpObj.GetComponent<XResultRankUp>().InitRank(prevMusicRank, curMusicRank2, totalScore);
+				rankUpObj.GetComponent<XResultRankUp>().InitRank(prevMusicRank, curScoreRank, totalScore);
 				m_eventPopup.Enqueue(rankUpObj);
 			}
 
