@@ -109,8 +109,8 @@ public class XRingNote : XBaseNote
                 break;
 
             case NoteState.PASSING :
-                float fRatio2 = 1f - (m_noteData.fPlayTime + ZGameMusic.CurMusic.badTime - XNoteManager.currentTime) / m_fDuration;
-                notePoint.alpha = Mathf.Lerp(1f, 0f, fRatio2);
+                float fPassRatio = 1f - (m_noteData.fPlayTime + ZGameMusic.CurMusic.badTime - XNoteManager.currentTime) / m_fDuration;
+                notePoint.alpha = Mathf.Lerp(1f, 0f, fPassRatio);
                 break;
         }
     }

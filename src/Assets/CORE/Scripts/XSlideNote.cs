@@ -225,8 +225,8 @@ public class XSlideNote : XBaseNote
                 break;
 
             case NoteState.PASSING :
-                float fMoveRatio2 = 1f - (m_curData.fPlayTime + releaseTime - XNoteManager.currentTime) / m_fDuration;
-                notePoint.alpha = Mathf.Lerp(1f, 0f, fMoveRatio2);
+                float fPassRatio = 1f - (m_curData.fPlayTime + releaseTime - XNoteManager.currentTime) / m_fDuration;
+                notePoint.alpha = Mathf.Lerp(1f, 0f, fPassRatio);
                 break;
         }
     }

@@ -167,10 +167,10 @@ public class XLongNote : XBaseNote
         {
             case NoteState.ENTERING:
             case NoteState.WAITING:
-                float f0 = 1f - (m_noteData.fPlayTime - XNoteManager.currentTime) / m_fDuration;
-                notePoint.alpha = Mathf.Lerp(startAlpha, 1, f0);
-                gameObject.transform.localPosition = Vector3.Lerp(startPosition, m_vTarPos, f0 + ZGameMusic.CurMusic.noteDecideRatio);
-                gameObject.transform.localScale = Vector3.Lerp(startScale, Vector3.one, f0 + ZGameMusic.CurMusic.noteDecideRatio);
+                float fRatio = 1f - (m_noteData.fPlayTime - XNoteManager.currentTime) / m_fDuration;
+                notePoint.alpha = Mathf.Lerp(startAlpha, 1, fRatio);
+                gameObject.transform.localPosition = Vector3.Lerp(startPosition, m_vTarPos, fRatio + ZGameMusic.CurMusic.noteDecideRatio);
+                gameObject.transform.localScale = Vector3.Lerp(startScale, Vector3.one, fRatio + ZGameMusic.CurMusic.noteDecideRatio);
                 if (ZGameApp.bNoteGuide)
                 {
                     trailRenderer.startWidth = gameObject.transform.localScale.x;
@@ -187,21 +187,21 @@ public class XLongNote : XBaseNote
                 }
                 break;
             case NoteState.PASSING:
-                float f2 = 1f - (m_noteData.fPlayTime + ZGameMusic.CurMusic.badTime - XNoteManager.currentTime) / m_fDuration;
-                notePoint.alpha = Mathf.Lerp(1f, 0f, f2);
+                float fPassRatio = 1f - (m_noteData.fPlayTime + ZGameMusic.CurMusic.badTime - XNoteManager.currentTime) / m_fDuration;
+                notePoint.alpha = Mathf.Lerp(1f, 0f, fPassRatio);
                 break;
             case NoteState.PRESSED:
-				float f = 1f - (m_noteData.fLongTime - XNoteManager.currentTime) / m_fPressTime;
-				noteFill.transform.localScale = Vector3.Lerp(fillEffect.from, fillEffect.to, f);
-				noteRotate.transform.localRotation = Quaternion.Euler(rotateEffect.from + (rotateEffect.to - rotateEffect.from) * f);
+				float fPressRatio = 1f - (m_noteData.fLongTime - XNoteManager.currentTime) / m_fPressTime;
+				noteFill.transform.localScale = Vector3.Lerp(fillEffect.from, fillEffect.to, fPressRatio);
+				noteRotate.transform.localRotation = Quaternion.Euler(rotateEffect.from + (rotateEffect.to - rotateEffect.from) * fPressRatio);
 				noteEffect.transform.localRotation = noteRotate.transform.localRotation;
-                float f1 = m_fFlashTime / flashDuration;
-                noteRing.color = noteRotate.color = Color.Lerp(ringColor, Color.white, f1);
-                noteFlash.alpha = Mathf.Lerp(0, 0.8f, f1);
+                float fFlashRatio = m_fFlashTime / flashDuration;
+                noteRing.color = noteRotate.color = Color.Lerp(ringColor, Color.white, fFlashRatio);
+                noteFlash.alpha = Mathf.Lerp(0, 0.8f, fFlashRatio);
 				break;
             case NoteState.RELEASED:
-                float f3 = m_fFlashTime / flashDuration;
-                noteRing.color = noteRotate.color = Color.Lerp(ringColor, Color.white, f3);
+                float fReleaseFlashRatio = m_fFlashTime / flashDuration;
+                noteRing.color = noteRotate.color = Color.Lerp(ringColor, Color.white, fReleaseFlashRatio);
 				break;
         }
     }
