@@ -29,7 +29,7 @@ public class XLongNote : XBaseNote
     public UISprite notePoint;
     public UISprite noteFlash;
     public UISprite noteRing;
-    public Color ringColor = (Color)new Color32(0, 95, 255, 255);
+    public Color ringColor = new Color32(0, 95, 255, 255);
     public UISprite noteFill;
     public UISprite noteRotate;
 	public FlashEffect flashEffect;
