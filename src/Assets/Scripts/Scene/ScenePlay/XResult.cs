@@ -307,7 +307,7 @@ public class XResult : MonoBehaviour
 			m_nLifeBonus += m_nHpOneBonus;
 			labelLifeBonus.text = string.Format("{0:N0}", m_nLifeBonus);
 			sliderHP.gameObject.SetActive(true);
-			sliderHP.sliderValue = (float)m_nCurHP / (float)m_score.nMaxHP;
+			sliderHP.sliderValue = (float)m_nCurHP / m_score.nMaxHP;
 
 			if (contentsObj.audio.clip == null)
 			{
@@ -532,7 +532,7 @@ public class XResult : MonoBehaviour
 			labelMiss.text = string.Format("{0}", m_score.missCount);
 		}
 
-		sliderHP.sliderValue = (float)m_score.nCurHP / (float)m_score.nMaxHP;
+		sliderHP.sliderValue = (float)m_score.nCurHP / m_score.nMaxHP;
 
 		ShowResultContents();
 	}
@@ -681,11 +681,11 @@ public class XResult : MonoBehaviour
 			}
 
 			int prevMusicRank = ZGameMusic.CurMusic.GetUserRank(ZGameApp.Player.uid);
-			int curMusicRank2 = ZGameMusic.CurMusic.GetScoreRank(totalScore);
+			int curScoreRank = ZGameMusic.CurMusic.GetScoreRank(totalScore);
 
-			if (prevMusicRank !=0 && curMusicRank2 != 0 && curMusicRank2 < prevMusicRank)
+			if (prevMusicRank !=0 && curScoreRank != 0 && curScoreRank < prevMusicRank)
 			{
-				rankUpObj.GetComponent<XResultRankUp>().InitRank(prevMusicRank, curMusicRank2, totalScore);
+				rankUpObj.GetComponent<XResultRankUp>().InitRank(prevMusicRank, curScoreRank, totalScore);
 				m_eventPopup.Enqueue(rankUpObj);
 			}
 
@@ -717,7 +717,7 @@ public class XResult : MonoBehaviour
 				labelMiss.text = string.Format("{0}", m_score.missCount);
 			}
 
-			sliderHP.sliderValue = (float)m_score.nCurHP / (float)m_score.nMaxHP;
+			sliderHP.sliderValue = (float)m_score.nCurHP / m_score.nMaxHP;
 			
 			ShowResultContents();
 
