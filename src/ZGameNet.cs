@@ -10,7 +10,6 @@ using Prime31;
 public static class ZGameNet
 {
 	public const int ZERROR_NONE = 0;
-	public enum Error { OK = 0 }
 
 	public static AESEncoder aesEncoder = new AESEncoder("YOUR_AES_KEY_16B", "YOUR_AES_KEY_16B");
     public static string netSequence = string.Empty;
@@ -77,7 +76,7 @@ public static class ZGameNet
 				
                 switch (result)
                 {
-                    case 0:
+                    case ZERROR_NONE:
 						bool bFindCookie = false;
 						
                         if (www.responseHeaders.ContainsKey("SET-COOKIE"))
@@ -207,7 +206,7 @@ public static class ZGameNet
 
 						switch (result)
 						{
-							case 0:
+							case ZERROR_NONE:
 								break;
 
 							case 1:

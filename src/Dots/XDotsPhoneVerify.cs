@@ -257,7 +257,7 @@ public class XDotsPhoneVerify : XDots
 	{
 		XDotsManager.GetInstance().PopWait(gameObject, "DotsAccountInfoURL");
 		
-		if (result == 0)
+		if (result == ZGameNet.ZERROR_NONE)
 		{
 			try
 			{
@@ -303,7 +303,7 @@ public class XDotsPhoneVerify : XDots
 		
 		switch (result)
 		{
-		case 0:	// 요청 성공
+		case ZGameNet.ZERROR_NONE:	// 요청 성공
 			if(jsonData["user"][1] == null)
 			{
 				SetWaitVerify(DateTime.Now.AddMinutes(5));
@@ -343,7 +343,7 @@ public class XDotsPhoneVerify : XDots
 		
 		switch (result)
 		{
-		case 0:	// 요청 성공
+		case ZGameNet.ZERROR_NONE:	// 요청 성공
 			ZGameApp.Player.isPhoneVerify = true;
 			SetCompleteVerify();
 			
@@ -366,7 +366,7 @@ public class XDotsPhoneVerify : XDots
 		
 		switch(result)
 		{
-		case 0: // 요청 성공
+		case ZGameNet.ZERROR_NONE: // 요청 성공
 			try
 			{
 				ZGameApp.Player.freeEnergy = int.Parse(jsonData["user"][0].ToString());

@@ -81,7 +81,7 @@ public class XDotsPhotoItem : MonoBehaviour
 	{		
 		XDotsManager.GetInstance ().PopWait (gameObject);
 
-		if (result == 0)
+		if (result == ZGameNet.ZERROR_NONE)
 		{
 			try
 			{	
@@ -101,7 +101,7 @@ public class XDotsPhotoItem : MonoBehaviour
 
 	private void OnNetPhoto(int result, Texture texPhoto)
 	{
-		if (result == 0 && texPhoto != null)
+		if (result == ZGameNet.ZERROR_NONE && texPhoto != null)
 		{		
 			ZGameApp.Player.userPhoto[photoSlot -1] = texPhoto;
 			
@@ -117,7 +117,7 @@ public class XDotsPhotoItem : MonoBehaviour
 	{		
 		XDotsManager.GetInstance ().PopWait (gameObject);
 
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 		
 		if (target != null && changeFuncName != null)

@@ -64,7 +64,7 @@ public class XDotsPhotoUploadItem : MonoBehaviour
 	
 	private void OnNetSlotPhoto(int result, LitJson.JsonData jsonData)
 	{		
-		if (result == 0)
+		if (result == ZGameNet.ZERROR_NONE)
 		{
 			try
 			{	
@@ -84,7 +84,7 @@ public class XDotsPhotoUploadItem : MonoBehaviour
 	
 	private void OnNetPhoto(int result, Texture texPhoto)
 	{
-		if (result == 0 && texPhoto != null)
+		if (result == ZGameNet.ZERROR_NONE && texPhoto != null)
 		{		
 			ZGameApp.Player.userPhoto[photoSlot -1] = texPhoto;
 			

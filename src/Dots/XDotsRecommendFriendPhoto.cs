@@ -55,7 +55,7 @@ public class XDotsRecommendFriendPhoto : MonoBehaviour
 	
 	private void OnNetUserPhoto(int result, LitJson.JsonData jsonData)
 	{		
-		if (result == 0)
+		if (result == ZGameNet.ZERROR_NONE)
 		{
 			try
 			{	
@@ -75,7 +75,7 @@ public class XDotsRecommendFriendPhoto : MonoBehaviour
 	
 	private void OnNetPhoto(int result, Texture texPhoto)
 	{
-		if (result == 0 && texPhoto != null)
+		if (result == ZGameNet.ZERROR_NONE && texPhoto != null)
 		{		
 			ZUser.SetUserPhoto(m_userID, texPhoto);
 			

@@ -238,7 +238,7 @@ public class XMusicItem : MonoBehaviour {
 	void OnNetTop3Rank(int result, LitJson.JsonData jsonData) {
         XMainManager.instance.PopWait(gameObject, "OnNetTop3Rank");
 
-		if(result != 0) return;
+		if(result != ZGameNet.ZERROR_NONE) return;
 		
 		try {
             if (jsonData["ranking"].Count == 0)
@@ -300,7 +300,7 @@ public class XMusicItem : MonoBehaviour {
 	void OnNetFriendRank(int result, LitJson.JsonData jsonData) {
         XMainManager.instance.PopWait(gameObject, "MusicFriendRankURL");
 
-		if(result != 0) return;
+		if(result != ZGameNet.ZERROR_NONE) return;
 		
 		try {
 			List<FriendData> list = new List<FriendData>();

@@ -179,7 +179,7 @@ public class XStumPoint : MonoBehaviour
 		inputWait.PopWait (gameObject, "SkillUpURL");
 
 		switch (result) {
-		case 0:
+		case ZGameNet.ZERROR_NONE:
 			try {
 				// update status
 				ZGameApp.Player.skillpoint = int.Parse(jsonData ["user"] [0].ToString ());
@@ -217,7 +217,7 @@ public class XStumPoint : MonoBehaviour
 		inputWait.PopWait (gameObject, "SkillInitURL");
 
 		switch (result) {
-		case 0:
+		case ZGameNet.ZERROR_NONE:
 			try {
 				// update status
 				ZGameApp.Player.skillpoint = int.Parse(jsonData ["user"] [0].ToString ());

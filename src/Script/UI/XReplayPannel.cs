@@ -393,7 +393,7 @@ public class XReplayPannel : MonoBehaviour {
 	{
 		XPlayManager.instance.PopWait(gameObject, "FavoriteAddURL");
 
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			favorBtn.isChecked = m_curMusic.musicData.isFavor;
 			return;
@@ -407,7 +407,7 @@ public class XReplayPannel : MonoBehaviour {
 	{
 		XPlayManager.instance.PopWait(gameObject, "FavoriteDelURK");
 
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			favorBtn.isChecked = m_curMusic.musicData.isFavor;
 			return;
@@ -419,7 +419,7 @@ public class XReplayPannel : MonoBehaviour {
 
 	void OnNetGamePlay(int result, JsonData jsonData)
 	{
-		if(result == 0)
+		if(result == ZGameNet.ZERROR_NONE)
 		{
 			try
 			{

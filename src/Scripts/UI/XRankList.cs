@@ -274,7 +274,7 @@ public class XRankList : MonoBehaviour
 	{
 		XMainManager.instance.PopWait( gameObject, "OnNetMyRanking" );
 
-		if( result != 0 ) return;
+		if( result != ZGameNet.ZERROR_NONE ) return;
 
 		try
 		{
@@ -320,7 +320,7 @@ public class XRankList : MonoBehaviour
 	{
 		XMainManager.instance.PopWait( gameObject, "OnNetTotalRanking" );
 
-		if( result != 0 ) return;
+		if( result != ZGameNet.ZERROR_NONE ) return;
 
 		try
 		{
@@ -426,7 +426,7 @@ public class XRankList : MonoBehaviour
 	{
 		XMainManager.instance.PopWait( gameObject, "OnNetFriendRanking" );
 
-		if( result != 0 ) return;
+		if( result != ZGameNet.ZERROR_NONE ) return;
 
 		try
 		{
@@ -525,7 +525,7 @@ public class XRankList : MonoBehaviour
 	{
 		XMainManager.instance.PopWait( gameObject, "OnNetTotalUpdateDate" );
 
-		if( result != 0 ) return;
+		if( result != ZGameNet.ZERROR_NONE ) return;
 
 		try
 		{
@@ -574,7 +574,7 @@ public class XRankList : MonoBehaviour
 	{
 		XMainManager.instance.PopWait( gameObject, "OnNetFriendReseteDate" );
 
-		if( result != 0 ) return;
+		if( result != ZGameNet.ZERROR_NONE ) return;
 
 		try
 		{

@@ -70,7 +70,7 @@ public class XRecommendRegiste : MonoBehaviour {
 	{
 		XMainManager.instance.PopWait( gameObject, "RecommanderConfirmURL" );
 
-		if( result == 0 )
+		if( result == ZGameNet.ZERROR_NONE )
 		{
 			try
 			{
@@ -110,7 +110,7 @@ public class XRecommendRegiste : MonoBehaviour {
 	{
 		XMainManager.instance.PopWait( gameObject, "UserPhotoURL" );
 
-		if( result == 0 )
+		if( result == ZGameNet.ZERROR_NONE )
 		{
 			string url;
 
@@ -132,7 +132,7 @@ public class XRecommendRegiste : MonoBehaviour {
 
 	private void OnNetPhoto( int result, Texture texPhoto )
 	{
-		if( result == 0 && texPhoto != null )
+		if( result == ZGameNet.ZERROR_NONE && texPhoto != null )
 		{
 			ZUser.SetUserPhoto( m_userID, texPhoto );
 			if( this != null )

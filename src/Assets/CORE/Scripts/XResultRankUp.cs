@@ -138,7 +138,7 @@ public class XResultRankUp : MonoBehaviour
     {
         XPlayManager.instance.PopWait( gameObject, "UserPhotoURL" );
 
-        if (result == 0)
+        if (result == ZGameNet.ZERROR_NONE)
         {
             try
             {
@@ -158,7 +158,7 @@ public class XResultRankUp : MonoBehaviour
 
     void OnNetPhoto( int result, Texture texPhoto )
     {
-        if (result == 0 && texPhoto != null)
+        if (result == ZGameNet.ZERROR_NONE && texPhoto != null)
         {
 			texPhoto2.mainTexture = texPhoto;
 			ZUser.SetUserPhoto( m_tarUserID, texPhoto );

@@ -445,7 +445,7 @@ public class XDotsAccount : XDots
     void OnNetAccountInfo(int result, JsonData jsonData)
     {
         XDotsManager.GetInstance().PopWait(this.gameObject);
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -525,7 +525,7 @@ public class XDotsAccount : XDots
     void OnNetChangeAccount(int result, JsonData jsonData)
     {
         XDotsManager.GetInstance().PopWait(this.gameObject, "OnNetChangeAccount");
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             ZNativeSDK.ShowToast("사용할수 없는 이름입니다.", true);
 
@@ -546,7 +546,7 @@ public class XDotsAccount : XDots
 
     void OnNetLogout(int result, JsonData jsonData)
     {
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -557,7 +557,7 @@ public class XDotsAccount : XDots
     void OnNetWithdraw(int result, JsonData jsonData)
     {
         XDotsManager.GetInstance().PopWait(this.gameObject);
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -604,7 +604,7 @@ public class XDotsAccount : XDots
         XDotsManager.GetInstance().PopWait(this.gameObject);
         switch(result)
         {
-            case 0:
+            case ZGameNet.ZERROR_NONE:
                 if (m_iSelectPhotoSlot >= 1 && m_iSelectPhotoSlot <= 4)
                 {
                     texPhoto[m_iSelectPhotoSlot - 1].mainTexture = m_texUpload;
@@ -626,7 +626,7 @@ public class XDotsAccount : XDots
         XDotsManager.GetInstance().PopWait(this.gameObject);
         switch (result)
         {
-            case 0:
+            case ZGameNet.ZERROR_NONE:
                 ZNativeSDK.ShowAlert("STUM", "이메일 인증키가 발송되었습니다. 받은메일함에서 확인되지 않으면 스펨메일함을 확인해 보세요", "확인", string.Empty);
                 break;
         }

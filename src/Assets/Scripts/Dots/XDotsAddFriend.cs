@@ -425,7 +425,7 @@ public class XDotsAddFriend : XDots
 	{
 		XDotsManager.GetInstance ().PopWait (gameObject,"OnNetKakaoPublish");
 		
-		if (result != ZErrorCode.RESULT_SUCCESS)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 		
 		try 
@@ -472,7 +472,7 @@ public class XDotsAddFriend : XDots
 	{
 		XDotsManager.GetInstance ().PopWait (gameObject,"OnNetFacebookPostPublish");
 		
-		if (result != ZErrorCode.RESULT_SUCCESS)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 		
 		try 
@@ -518,7 +518,7 @@ public class XDotsAddFriend : XDots
 	{
 		XDotsManager.GetInstance ().PopWait (gameObject,"OnNetTwitterPostPublish");
 		
-		if (result != ZErrorCode.RESULT_SUCCESS)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 		
 		try 
@@ -557,7 +557,7 @@ public class XDotsAddFriend : XDots
 	{
 		XDotsManager.GetInstance().PopWait (gameObject);		
 		
-		if (result != ZErrorCode.RESULT_SUCCESS)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 		
 		try 
@@ -613,7 +613,7 @@ public class XDotsAddFriend : XDots
 	{
 		XDotsManager.GetInstance().PopWait (gameObject);		
 		
-		if (result != ZErrorCode.RESULT_SUCCESS)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 		
 		try 
@@ -649,7 +649,7 @@ public class XDotsAddFriend : XDots
 	{
 		XDotsManager.GetInstance().PopWait (gameObject);		
 		
-		if (result != ZErrorCode.RESULT_SUCCESS)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 		
 		m_friendsID.Clear ();
@@ -688,7 +688,7 @@ public class XDotsAddFriend : XDots
 	{
 		XDotsManager.GetInstance().PopWait (gameObject);		
 		
-		if (result != ZErrorCode.RESULT_SUCCESS)
+		if (result != ZGameNet.ZERROR_NONE)
 			return;
 	
 		m_recommendID.Clear();

@@ -95,7 +95,7 @@ public class XDotsChangeEmail : XDots {
 	void OnNetAccountInfo(int result, LitJson.JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(base.gameObject, string.Empty);
-		if(result != 0) {
+		if(result != ZGameNet.ZERROR_NONE) {
 			return;
 		}
 		
@@ -127,7 +127,7 @@ public class XDotsChangeEmail : XDots {
 		XDotsManager.GetInstance().PopWait(base.gameObject, string.Empty);
 
 		switch (result) {
-		case 0:
+		case ZGameNet.ZERROR_NONE:
 			ZNativeSDK.ShowAlert("DOTS", "등록하신 이메일로 인증 요청메일이 발송되었습니다.\n이메일을 확인하시고 인증하기를 클릭해 주세요.\n이메일 확인이 되지 않는 경우 스팸편지함을 다시 한번 확인해 주시기 바랍니다", "확인", string.Empty);
 			labelUserEmail.text = inputNewEmail.text;
 			break;
@@ -143,7 +143,7 @@ public class XDotsChangeEmail : XDots {
 		XDotsManager.GetInstance().PopWait(base.gameObject, string.Empty);
 
 		switch (result) {
-		case 0:
+		case ZGameNet.ZERROR_NONE:
 			ZNativeSDK.ShowAlert("STUM", "등록하신 이메일로 인증 요청메일이 발송되었습니다.\n이메일을 확인하시고 인증하기를 클릭해 주세요.\n이메일 확인이 되지 않는 경우 스팸편지함을 다시 한번 확인해 주시기 바랍니다.", "확인", string.Empty);
 			break;
 		default:

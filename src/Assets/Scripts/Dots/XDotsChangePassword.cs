@@ -66,7 +66,7 @@ public class XDotsChangePassword : MonoBehaviour {
 	void OnNetChangePass(int result, LitJson.JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(base.gameObject, string.Empty);
-		if(result != 0) {
+		if(result != ZGameNet.ZERROR_NONE) {
 			return;
 		}
 		ZGameApp.UserPW = labelNewPass.text;

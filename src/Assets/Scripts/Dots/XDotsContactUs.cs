@@ -54,7 +54,7 @@ public class XDotsContactUs : XDots {
 	void OnNetInquire(int result, LitJson.JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, string.Empty);
-		if(result == 0) {
+		if(result == ZGameNet.ZERROR_NONE) {
 			ZNativeSDK.ShowAlert("STUM", "문의 내용이 전송되었습니다.\n", "확인", string.Empty);
 		}
 		XDotsManager.GetInstance().CloseDots(this.gameObject);

@@ -52,7 +52,7 @@ public class XDotsFacebookFriends : XDots {
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, "OnNetFacebookPublish");
 		
-		if(result != 0) {
+		if(result != ZGameNet.ZERROR_NONE) {
 			return;
 		}
 		

@@ -87,7 +87,7 @@ public class XDotsFindDotsID : XDots {
 	void OnNetFindID(int result, LitJson.JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, string.Empty);
-		if(result != 0) {
+		if(result != ZGameNet.ZERROR_NONE) {
 			return;
 		}
 		

@@ -83,7 +83,7 @@ public class XDotsFriendItem : MonoBehaviour {
 	void OnNetUserPhoto(int result, LitJson.JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, "UserPhotoURL");
-		if(result == 0) {
+		if(result == ZGameNet.ZERROR_NONE) {
 			try {
 				string src = jsonData["src"].ToString();
 				if(src != "0") {
@@ -98,7 +98,7 @@ public class XDotsFriendItem : MonoBehaviour {
 
 	void OnNetPhoto(int result, Texture texPhoto)
 	{
-		if(result == 0 && texPhoto != null)
+		if(result == ZGameNet.ZERROR_NONE && texPhoto != null)
 		{
 			ZUser.SetUserPhoto(m_uid, texPhoto);
 
@@ -112,7 +112,7 @@ public class XDotsFriendItem : MonoBehaviour {
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, "OnNetUserInfo");
 		
-		if(result != 0) {
+		if(result != ZGameNet.ZERROR_NONE) {
 			return;
 		}
 		

@@ -160,7 +160,7 @@ public class XDotsHome : XDots
 	void OnNetUserInfo(int result, JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, "DotsUserInfoURL");
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}
@@ -242,7 +242,7 @@ public class XDotsHome : XDots
 	void OnNetFriends(int result, JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, "OnNetFriends");
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}
@@ -286,7 +286,7 @@ public class XDotsHome : XDots
 	void OnNetFriendInfo(int result, JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, "OnNetFriendInfo");
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}
@@ -347,7 +347,7 @@ public class XDotsHome : XDots
 	void OnNetFriendAll(int result, JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, "OnNetFriendAll");
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}
@@ -379,7 +379,7 @@ public class XDotsHome : XDots
 	void OnNetChangeStatus(int result, JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, string.Empty);
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}

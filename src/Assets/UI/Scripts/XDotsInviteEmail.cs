@@ -76,7 +76,7 @@ public class XDotsInviteEmail : XDots
 	void OnNetInviteEmail(int result, JsonData jsonData)
 	{
 		XDotsManager.GetInstance().PopWait(this.gameObject, string.Empty);
-		if(result != 0)
+		if(result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}

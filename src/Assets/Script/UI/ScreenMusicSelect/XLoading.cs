@@ -178,7 +178,7 @@ public class XLoading : MonoBehaviour {
 
 	void OnNetUserPhoto(int result, JsonData jsonData)
 	{
-		if(result == (int)ZGameNet.Error.OK) 
+		if(result == ZGameNet.ZERROR_NONE) 
 		{
 			try{
 				string photoURL = jsonData["src"].ToString();
@@ -199,7 +199,7 @@ public class XLoading : MonoBehaviour {
 
 	void OnNetPhoto(int result, Texture texPhoto)
 	{
-		if(result == (int)ZGameNet.Error.OK)
+		if(result == ZGameNet.ZERROR_NONE)
 		{
 			if(texPhoto != null)
 			{

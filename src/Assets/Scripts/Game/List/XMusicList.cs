@@ -782,7 +782,7 @@ public class XMusicList : MonoBehaviour
 	{
 		XMainManager.instance.PopWait(gameObject, string.Empty);
 
-		if (result == 0)
+		if (result == ZGameNet.ZERROR_NONE)
 		{
 			// backup
 			Dictionary<int, int> rankingDic = new Dictionary<int, int>();

@@ -324,7 +324,7 @@ public class XRegistrationObject : MonoBehaviour
 		XLoginManager.instance.PopWait( gameObject, "" );
 
 		switch( result ) {
-			case (int)P31ErrorCode.Success:
+			case ZGameNet.ZERROR_NONE:
 				bool bUsed = false;
 
 				try { bUsed = int.Parse( jsonData["use"].ToString() ) == 1; }
@@ -354,7 +354,7 @@ public class XRegistrationObject : MonoBehaviour
 		XLoginManager.instance.PopWait( gameObject, "" );
 
 		switch( result ) {
-			case (int)P31ErrorCode.Success:
+			case ZGameNet.ZERROR_NONE:
 				descPW.color = new Color( 1, 1, 1 );
 				descPW.text = "사용가능 합니다.";
 				m_bPassPW = true;
@@ -374,7 +374,7 @@ public class XRegistrationObject : MonoBehaviour
 		XLoginManager.instance.PopWait( gameObject, "" );
 
 		switch( result ) {
-			case (int)P31ErrorCode.Success:
+			case ZGameNet.ZERROR_NONE:
 				bool bUsed = false;
 
 				try { bUsed = int.Parse( jsonData["use"].ToString() ) == 1; }
@@ -404,7 +404,7 @@ public class XRegistrationObject : MonoBehaviour
 		XLoginManager.instance.PopWait( gameObject, "" );
 
 		switch( result ) {
-			case (int)P31ErrorCode.Success:
+			case ZGameNet.ZERROR_NONE:
 				ZGameApp.UserID = inputID.text;
 				ZGameApp.UserPW = inputPW.text;
 

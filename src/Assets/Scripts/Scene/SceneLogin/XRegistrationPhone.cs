@@ -178,7 +178,7 @@ public class XRegistrationPhone : MonoBehaviour
 		XLoginManager.instance.PopWait( gameObject, "" );
 
 		switch( result ) {
-			case (int)P31ErrorCode.Success:
+			case ZGameNet.ZERROR_NONE:
 				break;
 			default:
 				SetNeedVerify();
@@ -194,7 +194,7 @@ public class XRegistrationPhone : MonoBehaviour
 		inputVerify.text = "";
 
 		switch( result ) {
-			case (int)P31ErrorCode.Success:
+			case ZGameNet.ZERROR_NONE:
 				ZGameApp.Player.isPhoneVerify = true;
 				SetCompleteVerify();
 				break;

@@ -145,7 +145,7 @@ public class XMailBoxPanel : MonoBehaviour {
 	void OnNetMailBoxConfirm( int result, JsonData jsonData ) {
 		XMainManager.instance.PopWait( gameObject, "MailBoxConfirmURL");
 		
-		if( result != 0 ) {
+		if( result != ZGameNet.ZERROR_NONE ) {
 			return;
 		}
 

@@ -65,7 +65,7 @@ public class XMailboxNoticeItem : MonoBehaviour {
 	void OnNetNoticeRead( int result, JsonData jsonData ) {
 		XMainManager.instance.PopWait( gameObject, "NoticeReadURL" );
 		
-		if( result != 0 ) {
+		if( result != ZGameNet.ZERROR_NONE ) {
 			return;
 		}
 

@@ -161,7 +161,7 @@ public class XMainManager : MonoBehaviour {
 		instance.PopWait(gameObject, "AttendURL");
 
 		switch (result) {
-			case 0: {
+			case ZGameNet.ZERROR_NONE: {
 					try {
 						int attend = int.Parse(jsonData["attend"][0].ToString());
 						int itemID = int.Parse(jsonData["attend"][1].ToString());
@@ -188,7 +188,7 @@ public class XMainManager : MonoBehaviour {
 		instance.PopWait(gameObject, "NoticeURL");
 
 		switch (result) {
-			case 0: {
+			case ZGameNet.ZERROR_NONE: {
 					try {
 						ZNoticeBox.Clear();
 						for (int i = 0; i < jsonData["notice"].Count; ++i) {
@@ -213,7 +213,7 @@ public class XMainManager : MonoBehaviour {
 		instance.PopWait(gameObject, "MailBoxURL");
 
 		switch (result) {
-			case 0: {
+			case ZGameNet.ZERROR_NONE: {
 					try {
 						ZMailBox.Clear();
 						for (int i = 0; i < jsonData["mailbox"].Count; ++i) {
@@ -243,7 +243,7 @@ public class XMainManager : MonoBehaviour {
 
 	void OnNetWeekRecord(int result, JsonData jsonData) {
 		switch (result) {
-			case 0: {
+			case ZGameNet.ZERROR_NONE: {
 					try {
 						if (jsonData["weekrecords"] != null) {
 							ZMusicDB.ResetWeekMusicRecord();
@@ -275,7 +275,7 @@ public class XMainManager : MonoBehaviour {
 	//----------------------------------------------------//
 	void OnNetReplay(int result, JsonData jsonData) {
 		switch (result) {
-			case 0: {
+			case ZGameNet.ZERROR_NONE: {
 					try {
 						string url = jsonData["src"].ToString();
 						if (url != "0") {

@@ -126,7 +126,7 @@ public class XMainTopInfo : MonoBehaviour {
 
 	void OnNetEnergy(int result, JsonData jsonData) {
 		switch (result) {
-			case 0: {
+			case ZGameNet.ZERROR_NONE: {
 					try {
 						int oldEnergy = ZGameApp.Player.freeEnergy;
 						ZGameApp.Player.freeEnergy = int.Parse(jsonData["user"][0].ToString());

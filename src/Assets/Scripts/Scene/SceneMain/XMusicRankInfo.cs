@@ -237,7 +237,7 @@ public class XMusicRankInfo : MonoBehaviour {
     {
 		XMainManager.instance.PopWait(gameObject, "OnNetReseteDate");
 		
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -276,7 +276,7 @@ public class XMusicRankInfo : MonoBehaviour {
 	
 	void OnNetMusciBestRank(int result, JsonData jsonData) {
 		XMainManager.instance.PopWait(gameObject, "MusicBestScoreURL");
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -377,7 +377,7 @@ public class XMusicRankInfo : MonoBehaviour {
 	}
 	
 	void OnNetUserPhoto(int result, JsonData jsonData) {
-        if (result == 0)
+        if (result == ZGameNet.ZERROR_NONE)
         {
             try
             {
@@ -395,7 +395,7 @@ public class XMusicRankInfo : MonoBehaviour {
     }
 
     void OnNetPhoto(int result, Texture texPhoto) {
-        if (result == 0 && texPhoto != null)
+        if (result == ZGameNet.ZERROR_NONE && texPhoto != null)
         {
             ZUser.SetUserPhoto(m_bestUserID, texPhoto);
             if (this != null)   // async call에 대한 검사
@@ -411,7 +411,7 @@ public class XMusicRankInfo : MonoBehaviour {
 	
 	void OnNetTotalRanking(int result, JsonData jsonData) {
 		XMainManager.instance.PopWait(gameObject, "MusicTotalRankURL");
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -492,7 +492,7 @@ public class XMusicRankInfo : MonoBehaviour {
     
     void OnNetFriendRanking(int result, JsonData jsonData) {
 		XMainManager.instance.PopWait(gameObject, "MusicFriendRankURL");
-        if (result != 0)
+        if (result != ZGameNet.ZERROR_NONE)
         {
             return;
         }

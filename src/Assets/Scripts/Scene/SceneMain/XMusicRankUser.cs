@@ -208,7 +208,7 @@ public class XMusicRankUser : MonoBehaviour {
 	}
 
     void OnNetUserPhoto(int result, JsonData jsonData) {
-        if (result == 0)
+        if (result == ZGameNet.ZERROR_NONE)
         {
             try
             {
@@ -226,7 +226,7 @@ public class XMusicRankUser : MonoBehaviour {
     }
 
     void OnNetPhoto(int result, Texture texPhoto) {
-        if (result == 0 && texPhoto != null)
+        if (result == ZGameNet.ZERROR_NONE && texPhoto != null)
         {
             ZUser.SetUserPhoto(m_userID, texPhoto);
             if (this != null)   // async call에 대한 검사

@@ -453,7 +453,7 @@ public class XPlayPannel : MonoBehaviour
 	void OnNetBookMarkAdd(int result, JsonData data)
 	{
 		XMainManager.instance.PopWait(gameObject, "FavoriteAddURL");
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 		{
 			favorBtn.isChecked = m_curMusic.musicData.isFavor;
 			return;
@@ -469,7 +469,7 @@ public class XPlayPannel : MonoBehaviour
 	void OnNetBookMarkDel(int result, JsonData data)
 	{
 		XMainManager.instance.PopWait(gameObject, "FavoriteDelURK");
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 		{
 			favorBtn.isChecked = m_curMusic.musicData.isFavor;
 			return;
@@ -486,7 +486,7 @@ public class XPlayPannel : MonoBehaviour
 	{
 		switch (result)
 		{
-			case 0:		// success
+			case ZGameNet.ZERROR_NONE:		// success
 				try
 				{
 	    			int oldPaidEnergy = ZGameApp.Player.paidEnergy;

@@ -542,7 +542,7 @@ public class XResult : MonoBehaviour
 		XPlayManager.instance.PopWait(gameObject, string.Empty);
 		
 		ZGameNet.netPlayKey = string.Empty;
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}
@@ -755,7 +755,7 @@ public class XResult : MonoBehaviour
 	{
 		XPlayManager.instance.PopWait(gameObject, "EnergyInfoURL");
 
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 		{
 			return;
 		}
@@ -783,7 +783,7 @@ public class XResult : MonoBehaviour
 	{
 		XPlayManager.instance.PopWait(gameObject, "ReplayAddURL");
 
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 		{
 			UnityEngine.Debug.Log("Replay data send failed.");
 			return;
@@ -799,7 +799,7 @@ public class XResult : MonoBehaviour
 	{
 		XPlayManager.instance.PopWait(gameObject, "FavoriteAddURL");
 		
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 		{
 			checkMyMusic.isChecked = ZGameMusic.CurMusic.musicData.isFavor;
 			return;
@@ -814,7 +814,7 @@ public class XResult : MonoBehaviour
 	{
 		XPlayManager.instance.PopWait(gameObject, "FavoriteDelURK");
 		
-		if (result != 0)
+		if (result != ZGameNet.ZERROR_NONE)
 		{
 			checkMyMusic.isChecked = ZGameMusic.CurMusic.musicData.isFavor;
 			return;

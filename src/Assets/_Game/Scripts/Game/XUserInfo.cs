@@ -139,7 +139,7 @@ public class XUserInfo : MonoBehaviour
     {
         XMainManager.instance.PopWait(this.gameObject, "StatInfoURL");
 
-        if(result != 0)
+        if(result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -279,7 +279,7 @@ public class XUserInfo : MonoBehaviour
     {
         XMainManager.instance.PopWait(this.gameObject, "DotsFriendAddURL");
 
-        if(result != 0)
+        if(result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -295,7 +295,7 @@ public class XUserInfo : MonoBehaviour
     {
         XMainManager.instance.PopWait(this.gameObject, "OnNetRanking");
 
-        if(result != 0)
+        if(result != ZGameNet.ZERROR_NONE)
         {
             return;
         }
@@ -331,7 +331,7 @@ public class XUserInfo : MonoBehaviour
 
         switch(result) 
         {
-            case 0:
+            case ZGameNet.ZERROR_NONE:
                 try
                 {
                     string src = jsonData["src"].ToString();
@@ -350,7 +350,7 @@ public class XUserInfo : MonoBehaviour
 
     void OnNetPhoto( int result, Texture texPhoto )
     {
-        if(result == 0 && texPhoto != null)
+        if(result == ZGameNet.ZERROR_NONE && texPhoto != null)
         {
             ZUser.SetUserPhoto(m_userID, texPhoto);
             if(this != null)

@@ -189,7 +189,7 @@ public class XFavorItem : MonoBehaviour
 
         switch (result)
         {
-            case 0:
+            case ZGameNet.ZERROR_NONE:
                 try
                 {
                     ZGameApp.Player.ResetFriend();
@@ -465,7 +465,7 @@ public class XFavorItem : MonoBehaviour
 
         switch (result)
         {
-            case 0:
+            case ZGameNet.ZERROR_NONE:
                 try
                 {
                     int nCount = jsonData["favorites"].Count;

@@ -173,7 +173,7 @@ public class XFriendItem : MonoBehaviour
     {
         switch (result)
         {
-            case 0:
+            case ZGameNet.ZERROR_NONE:
                 try
                 {
                     string strPhotoURI = jsonData["src"].ToString();
@@ -194,7 +194,7 @@ public class XFriendItem : MonoBehaviour
     {
         switch (result)
         {
-            case 0:
+            case ZGameNet.ZERROR_NONE:
                 if (texPhoto != null)
                 {
                     ZUser.SetUserPhoto(m_userID, texPhoto);

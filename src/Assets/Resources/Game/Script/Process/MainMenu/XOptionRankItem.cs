@@ -188,7 +188,7 @@ public class XOptionRankItem : MonoBehaviour
 	
 	private void OnNetUserPhoto(int result, JsonData jsonData)
 	{
-		if (result == 0)
+		if (result == ZGameNet.ZERROR_NONE)
 		{
 			try
 			{
@@ -207,7 +207,7 @@ public class XOptionRankItem : MonoBehaviour
 	
 	private void OnNetPhoto(int result, Texture texPhoto)
 	{
-		if (result == 0 && texPhoto != null)
+		if (result == ZGameNet.ZERROR_NONE && texPhoto != null)
 		{
 			ZUser.SetUserPhoto(m_userID, texPhoto);
 			

@@ -568,7 +568,7 @@ public class XOptionStore : MonoBehaviour
 		
 		switch (result)
 		{
-		case 0:
+		case ZGameNet.ZERROR_NONE:
 			{
 				try
 				{
@@ -625,7 +625,7 @@ public class XOptionStore : MonoBehaviour
 		
 		switch (result)
 		{
-		case 0:
+		case ZGameNet.ZERROR_NONE:
 			{
 				try
 				{
