@@ -57,7 +57,7 @@ public static class ZGameURL
 	public static string PopularMusicURL = ServerURL + "/stum/popular_music.php";
 	public static string FavoriteFriendURL = ServerURL + "/stum/favorites_friend.php";
 	public static string FavoriteAddURL = ServerURL + "/stum/favorites_add.php";
-	public static string FavoriteDelURK = ServerURL + "/stum/favorites_delete.php";
+	public static string FavoriteDelURL = ServerURL + "/stum/favorites_delete.php";
 	public static string ReqPlayURL = ServerURL + "/stum/play.php";
 	public static string ResultURL = ServerURL + "/stum/saveresult.php";
 	public static string ReplayAddURL = ServerURL + "/stum/replay_add.php";

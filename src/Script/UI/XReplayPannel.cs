@@ -365,8 +365,8 @@ public class XReplayPannel : MonoBehaviour {
 			}
 			else
 			{
-				XPlayManager.instance.PushWait(gameObject, "FavoriteDelURK");
-				StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteDelURK, param, OnNetBookMarkDel));
+				XPlayManager.instance.PushWait(gameObject, "FavoriteDelURL");
+				StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteDelURL, param, OnNetBookMarkDel));
 			}
 		}
 	}
@@ -405,7 +405,7 @@ public class XReplayPannel : MonoBehaviour {
 
 	void OnNetBookMarkDel(int result, JsonData data)
 	{
-		XPlayManager.instance.PopWait(gameObject, "FavoriteDelURK");
+		XPlayManager.instance.PopWait(gameObject, "FavoriteDelURL");
 
 		if(result != ZGameNet.ZERROR_NONE)
 		{

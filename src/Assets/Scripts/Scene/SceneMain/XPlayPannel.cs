@@ -401,8 +401,8 @@ public class XPlayPannel : MonoBehaviour
 			}
 			else
 			{
-				XMainManager.instance.PushWait(gameObject, "FavoriteDelURK");
-				StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteDelURK, parameter, OnNetBookMarkDel));
+				XMainManager.instance.PushWait(gameObject, "FavoriteDelURL");
+				StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteDelURL, parameter, OnNetBookMarkDel));
 			}
 		}
 	}
@@ -468,7 +468,7 @@ public class XPlayPannel : MonoBehaviour
 	
 	void OnNetBookMarkDel(int result, JsonData data)
 	{
-		XMainManager.instance.PopWait(gameObject, "FavoriteDelURK");
+		XMainManager.instance.PopWait(gameObject, "FavoriteDelURL");
 		if (result != ZGameNet.ZERROR_NONE)
 		{
 			favorBtn.isChecked = m_curMusic.musicData.isFavor;

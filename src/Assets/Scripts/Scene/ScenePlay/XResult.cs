@@ -478,8 +478,8 @@ public class XResult : MonoBehaviour
 			}
 			else
 			{
-				XPlayManager.instance.PushWait(gameObject, "FavoriteDelURK");
-				StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteDelURK, param, OnNetBookMarkDel));
+				XPlayManager.instance.PushWait(gameObject, "FavoriteDelURL");
+				StartCoroutine(ZGameNet.ReqServer(ZGameURL.FavoriteDelURL, param, OnNetBookMarkDel));
 			}
 		}
 	}
@@ -812,7 +812,7 @@ public class XResult : MonoBehaviour
 
 	void OnNetBookMarkDel(int result, JsonData data)
 	{
-		XPlayManager.instance.PopWait(gameObject, "FavoriteDelURK");
+		XPlayManager.instance.PopWait(gameObject, "FavoriteDelURL");
 		
 		if (result != ZGameNet.ZERROR_NONE)
 		{
