@@ -451,22 +451,22 @@ public class ZNoteReader
 											{
 												if (type == "MotionStart")
 												{
-													noteInfo.iType = 9;
+													noteInfo.iType = (byte)eNoteInfoType.START;
 												}
 											}
 											else
 											{
-												noteInfo.iType = 8;
+												noteInfo.iType = (byte)eNoteInfoType.SOLOEND;
 											}
 										}
 										else
 										{
-											noteInfo.iType = 7;
+											noteInfo.iType = (byte)eNoteInfoType.SOLOSTART;
 										}
 									}
 									else
 									{
-										noteInfo.iType = 6;
+										noteInfo.iType = (byte)eNoteInfoType.EVENT;
 									}
 								}
 								else
