@@ -56,7 +56,7 @@ public static class ZGameApp
 		s_sessionCookie = null;
 	}
 
-	public static bool IsSessionCookieIsSet
+	public static bool IsSessionCookieSet
 	{
 		get { return !string.IsNullOrEmpty(s_sessionCookie); }
 	}

@@ -172,7 +172,7 @@ public static class ZGameNet
 				form.AddField("encrypt", cipherText);
 
 				WWW www = null;
-				if(ZGameApp.IsSessionCookieIsSet) {
+				if(ZGameApp.IsSessionCookieSet) {
 					www = new WWW(url, form.data, ZGameApp.SessionCookie);
 				}else {
 					www = new WWW(url, form);

@@ -46,7 +46,7 @@ public class LoginTests
 		ZGameApp.UserID = "auto";
 		ZGameApp.UserPW = "auto1234";
 		Game.Boot();
-		Assert.True(ZGameApp.IsSessionCookieIsSet);
+		Assert.True(ZGameApp.IsSessionCookieSet);
 		Assert.True(Game.Shown("Login/touchBtn"));
 		Assert.False(Game.Shown("Login/loginBtn"));
 	}
@@ -66,7 +66,7 @@ public class LoginTests
 		Game.Play("tap " + Box + "/positiveButton", "set Login/LoginObject/inputID popup", "set Login/LoginObject/inputPW wrong123", "send Login/LoginObject OnButtonLogin");
 		Assert.Equal("아이디와 암호가 올바르지 않습니다.\n다시한번 확인해 주세요.", Game.Label(Box + "/labelDesc"));
 		Assert.True(Game.Shown("Login/LoginObject") && Game.Shown("Login/loginBtn"));
-		Assert.False(ZGameApp.IsSessionCookieIsSet);
+		Assert.False(ZGameApp.IsSessionCookieSet);
 
 		Game.Play("tap " + Box + "/positiveButton", "set Login/LoginObject/inputPW popup123", "send Login/LoginObject OnButtonLogin");
 		Assert.Equal(user.Uid, ZGameApp.Player.uid);

@@ -71,7 +71,7 @@ public class NetTests
 		EtceteraAndroid.answerAlert(EtceteraAndroid.openAlert[0]);
 		PlayerLoop.Frame();
 		Assert.Equal("Login", PlayerLoop.loadedLevelName);
-		Assert.False(ZGameApp.IsSessionCookieIsSet);
+		Assert.False(ZGameApp.IsSessionCookieSet);
 
 		Game.Login();
 		PlayerLoop.RunUntilIdle();
@@ -101,7 +101,7 @@ public class NetTests
 		User user = Game.Login();
 		user.Items[User.Gold] = 4321;
 		Game.Login();
-		Assert.True(ZGameApp.IsSessionCookieIsSet);
+		Assert.True(ZGameApp.IsSessionCookieSet);
 		Assert.Equal("tester", ZGameApp.UserID);
 		Assert.Equal((user.Uid, "TESTER", 4321), (ZGameApp.Player.uid, ZGameApp.Player.userName, ZGameApp.Player.gold));
 		Assert.Equal(300, ZPlayItem.Find(ITEM_ID.SHIELD).price);

@@ -55,7 +55,7 @@ public class XPlayManager : MonoBehaviour
 
 	void Awake ()
     {
-        if (!ZGameApp.bToolMode && !ZGameApp.IsSessionCookieIsSet)
+        if (!ZGameApp.bToolMode && !ZGameApp.IsSessionCookieSet)
         {
             ZGameApp.LoadLoginScene();
             return;

@@ -56,7 +56,7 @@ public class XMainManager : MonoBehaviour {
 
 	// Use this for initialization
 	void Start() {
-		if (ZGameApp.IsSessionCookieIsSet == false) {
+		if (ZGameApp.IsSessionCookieSet == false) {
 			ZGameApp.LoadLoginScene();
 			return;
 		}

@@ -34,7 +34,7 @@ public class XMainTopInfo : MonoBehaviour {
 	}
 
 	void OnEnable() {
-		if (ZGameApp.IsSessionCookieIsSet == true) {
+		if (ZGameApp.IsSessionCookieSet == true) {
 
 			if (ZGameApp.Player.isPhoneVerify == true) {
 				chargeTimeObj.SetActive(true);
@@ -59,7 +59,7 @@ public class XMainTopInfo : MonoBehaviour {
 			CancelInvoke("UpdateEnergyTime");
 			StopCoroutine("ReqEnergyInfo");
 		} else {
-			if (ZGameApp.IsSessionCookieIsSet == true) {
+			if (ZGameApp.IsSessionCookieSet == true) {
 				InvokeRepeating("UpdateEnergyTime", 0.1f, 1.0f);
 			}
 		}
